@@ -1,0 +1,139 @@
+using System.Xml.Serialization;
+using UnityEngine;
+
+
+[System.Serializable]
+public class Team
+{
+    [System.Xml.Serialization.XmlAttribute]
+    public string id { get; private set; }
+    public string name { get; private set; }
+
+    public int wins { get; private set; }
+    public int draws { get; private set; }
+    public int loses { get; private set; }
+    public int goalsDiff { get; private set; }
+
+    [System.Xml.Serialization.XmlAttribute]
+    public string group { get; private set; }
+
+    [System.Xml.Serialization.XmlAttribute]
+    public int rating { get; private set; }
+
+    [System.Xml.Serialization.XmlAttribute]
+    public int price { get; private set; }
+
+    [System.Xml.Serialization.XmlAttribute]
+    public int complexity { get; private set; }
+    [System.Xml.Serialization.XmlAttribute]
+    public int complexity_normal { get; private set; }
+    [System.Xml.Serialization.XmlAttribute]
+    public int complexity_hard { get; private set; }
+
+    [System.Xml.Serialization.XmlAttribute]
+    public string priceType { get; private set; }
+
+    private int prevDiff;
+    private bool prefWin;
+    private bool prefDraw;
+    private bool prefLose;
+
+    public Team()
+	{
+	}
+
+    public Team(Team _team)
+    {
+        id = _team.id;
+        name = _team.name;
+        group = _team.group;
+        rating = _team.rating;
+        price = _team.price;
+        complexity = _team.complexity;
+        priceType = _team.priceType;
+    }
+
+    /// <summary>
+    /// Считаем кол-во очков
+    /// </summary>
+    public int CalculatePoints()
+    {
+        return wins * 3 + draws;
+    }
+
+    /// <summary>
+    /// Set new ID
+    /// </summary>
+    public void SetId(string newId)
+    {
+        id = newId;
+    }
+
+    /// <summary>
+    /// Set new name
+    /// </summary>
+    public void SetLocalizedName(string newName)
+    {
+        name = newName;
+
+    }
+
+    /// <summary>
+    /// Set scored goals for and against
+    /// </summary>
+    public void SetResult(int _goalsFor, int _goalsAgainst)
+    {
+        prevDiff = 0;
+        prefWin = false;
+        prefDraw = false;
+        prefLose = false;
+
+        if (_goalsFor > _goalsAgainst)
+        {
+            wins++;
+            prefWin = true;
+        }
+        else if (_goalsFor == _goalsAgainst)
+        {
+            draws++;
+            prefDraw = true;
+        }
+        else
+        {
+            loses++;
+            prefLose = true;
+        }
+
+        goalsDiff += _goalsFor - _goalsAgainst;
+        prevDiff = _goalsFor - _goalsAgainst;
+    }
+
+    public void RevertPrevious()
+    {
+        goalsDiff -= prevDiff;
+
+        if (prefWin)
+        {
+            wins--;
+        }
+        else if (prefDraw)
+        {
+            draws--;
+        }
+        else if (prefLose)
+        {
+            loses--;
+        }
+
+        prevDiff = 0;
+        prefWin = false;
+        prefDraw = false;
+        prefLose = false;
+    }
+
+    public void SetPlayerRating()
+    {
+        rating = 1000;
+    }
+
+}

@@ -1,0 +1,70 @@
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+using Spine.Unity;
+
+public class SpeedUpBuff : MonoBehaviour
+{
+	public delegate void SpeedUpBuffCollision();
+	public static SpeedUpBuffCollision speedUpBuffCollision;
+	
+	private SkeletonAnimation skeleton;
+	private MeshRenderer rend;
+	
+	private void Awake()
+	{
+		rend = GetComponent<MeshRenderer>();
+		
+		if (MainRoot.Instance.gameMode == GAMEMODE.ZOMBIE)
+		{
+			rend.sortingLayerName = "Player";
+		}
+	}
+	
+	private void Update()
+	{
+		if (MainRoot.Instance.gameMode == GAMEMODE.ZOMBIE)
+		{
+			var order = Mathf.RoundToInt((transform.position.y - NewCameraController.sortingOrderStaicPos) * 100) * -1;
+			rend.sortingOrder = order;
+		}
+	}
+
+	// Use this for initialization
+	void Start () 
+	{
+		skeleton = GetComponent<SkeletonAnimation>();
+		skeleton.state.SetAnimation(0, "Appearance", false).Complete += delegate 
+		{
+			skeleton.state.SetAnimation(0, "Idle", true);
+				
+		};	
+		
+		StartCoroutine(DelayView());
+	}
+
+	IEnumerator DelayView()
+	{
+		yield return new WaitForSeconds(0.1f);
+		
+		rend.enabled = true;
+	}
+	
+	private void OnTriggerEnter2D(Collider2D collision)
+	{
+		if (collision.CompareTag("Ball"))
+		{
+			AkSoundEngine.PostEvent("Play_SpeedBuff", gameObject);
+			
+			
+			if(speedUpBuffCollision != null)
+				speedUpBuffCollision();
+			
+			skeleton.state.SetAnimation(0, "FlayingAway", false).Complete += delegate 
+			{
+				Destroy(gameObject);
+					
+			};
+		}
+	}
+}

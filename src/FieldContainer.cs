@@ -1,0 +1,38 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Xml.Serialization;
+
+[Serializable]
+public class Field
+{
+    [XmlAttribute]
+    public string id { get; private set; }
+
+    public string name { get; private set; }
+
+    [XmlAttribute]
+    public int price { get; private set; }
+
+    [XmlAttribute]
+    public string priceType { get; private set; }
+
+    public void SetLocalizedName(string value)
+    {
+        name = value;
+    }
+}
+
+[Serializable]
+public class FieldContainer
+{
+    [XmlArray("fields")] [XmlArrayItem("field")]
+    public List<Field> fields = new List<Field>();
+
+    public static FieldContainer Load(string path)
+    {
+        var serializer = new XmlSerializer(typeof(FieldContainer));
+        var text = ServiceResources.Load(path);
+        return serializer.Deserialize(new StringReader(text.text)) as FieldContainer;
+    }
+}

@@ -1,0 +1,44 @@
+using System;
+using System.Xml.Serialization;
+using System.Collections.Generic;
+using System.IO;
+
+
+[Serializable]
+public class CCBotconf
+{
+	[XmlAttribute("id")]	
+	public string id;
+	
+	[XmlAttribute("probablity")]
+	public int probability;
+	
+	[XmlAttribute("count")]
+	public int count;
+}
+
+[Serializable]
+public class CCStageconf
+{
+	[XmlAttribute("stageNumber")]
+	public int stageNumber;
+	
+	[XmlArray("bots")]
+	[XmlArrayItem("bot")]
+	public List<CCBotconf> bots = new List<CCBotconf>();
+}
+
+[Serializable]
+public class CCConfigsContainer
+{
+	[XmlArray("configs")]
+	[XmlArrayItem("config")]
+	public List<CCConfig> configs = new List<CCConfig>();
+	
+	public static CCConfigsContainer Load(string path)
+	{
+		var serializer = new XmlSerializer(typeof(CCConfigsContainer));
+		var resUnityTextAsset = (UnityEngine.TextAsset)ServiceResources.Load(path);
+		return serializer.Deserialize(new StringReader(resUnityTextAsset.text)) as CCConfigsContainer;		
+	}
+}

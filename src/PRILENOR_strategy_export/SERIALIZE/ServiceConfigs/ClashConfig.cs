@@ -1,0 +1,33 @@
+using System;
+using System.Xml.Serialization;
+using System.Collections.Generic;
+using System.IO;
+
+
+[Serializable]
+public class Botconf
+{
+	[XmlAttribute("id")]	
+	public string id;
+	
+	[XmlAttribute("probablity")]
+	public int probability;
+	
+	[XmlAttribute("count")]
+	public int count;
+}
+
+[Serializable]
+public class ConfigsContainer
+{
+	[XmlArray("configs")]
+	[XmlArrayItem("config")]
+	public List<Config> configs = new List<Config>();
+	
+	public static ConfigsContainer Load(string path)
+	{
+		var serializer = new XmlSerializer(typeof(ConfigsContainer));
+		var resUnityTextAsset = (UnityEngine.TextAsset)ServiceResources.Load(path);
+		return serializer.Deserialize(new StringReader(resUnityTextAsset.text)) as ConfigsContainer;		
+	}
+}

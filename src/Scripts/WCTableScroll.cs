@@ -1,0 +1,78 @@
+using UnityEngine;
+using UnityEngine.UI;
+using UnityEngine.EventSystems;
+
+public class WCTableScroll : MonoBehaviour, IBeginDragHandler, IEndDragHandler
+{
+    [SerializeField]
+    private RectTransform content;
+
+    [SerializeField]
+    private ScrollRect scroll;
+
+    private float yVelocity;
+
+    private float targetValue;
+
+    private bool isDragging;
+
+    private float step;
+
+    [SerializeField]
+    private float smoothTime = 0.1f;
+
+    public void OnBeginDrag(PointerEventData eventData)
+    {
+        isDragging = true;
+    }
+
+    public void OnEndDrag(PointerEventData data)
+    {
+        isDragging = false;
+        if (Mathf.Abs((data.position - data.pressPosition).x) > 100)
+        {
+            Vector3 result = (Vector3)(data.position - data.pressPosition).normalized;
+            DragDirection dragDirection = GetDragDirection(result);
+            if (dragDirection == DragDirection.Left)
+            {
+                if (targetValue + step <= 1.1f)
+                {
+                    targetValue = targetValue + step;
+                }
+            }
+            else if (dragDirection == DragDirection.Right)
+            {
+                if (targetValue - step >= 0)
+                {
+                    targetValue = targetValue - step;
+                }
+            }
+        }
+
+    }
+
+
+    enum DragDirection { Right, Left };
+
+    private DragDirection GetDragDirection(Vector3 dragVector)
+    {
+        DragDirection dragDirection = (dragVector.x > 0) ? DragDirection.Right : DragDirection.Left;
+        return dragDirection;
+    }
+
+    private void Update()
+    {
+        if (!isDragging)
+        {
+            float newPos = Mathf.SmoothDamp(scroll.horizontalNormalizedPosition, targetValue, ref yVelocity, smoothTime);
+            scroll.horizontalNormalizedPosition = newPos;
+        }
+    }
+
+    public void MoveTo(int groupIndex)
+    {
+        step = 1.0f / (content.childCount - 1);
+        targetValue = groupIndex * step;
+        scroll.horizontalNormalizedPosition = targetValue;
+    }
+}
