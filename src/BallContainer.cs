@@ -7,13 +7,13 @@ using System.Xml.Serialization;
 public class Ball
 {
 	[XmlAttribute]
-	public string id { get; private set; }
+	public string id { get; set; }
 
-	public string name { get; private set; }
+	public string name { get; set; }
 
-	[XmlAttribute] public int price { get; private set; }
+	[XmlAttribute] public int price { get; set; }
 
-	[XmlAttribute] public string priceType { get; private set; }
+	[XmlAttribute] public string priceType { get; set; }
 
 	public void SetLocalizedName(string value)
 	{

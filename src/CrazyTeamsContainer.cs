@@ -8,15 +8,15 @@ using UnityEngine;
 public class CrazyTeam
 {
     [XmlAttribute]
-    public string id { get; private set; }
+    public string id { get; set; }
 
-    public string name { get; private set; }
-
-    [XmlAttribute]
-    public int price { get; private set; }
+    public string name { get; set; }
 
     [XmlAttribute]
-    public string priceType { get; private set; }
+    public int price { get; set; }
+
+    [XmlAttribute]
+    public string priceType { get; set; }
 
     public void SetLocalizedName(string value)
     {

@@ -9,7 +9,7 @@ using UnityEngine.Purchasing;
 public class Pack
 {
     [XmlAttribute]
-    public string id { get; private set; }
+    public string id { get; set; }
 
     [XmlArray("items")]
     [XmlArrayItem("item")]

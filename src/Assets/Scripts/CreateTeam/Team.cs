@@ -6,32 +6,32 @@ using UnityEngine;
 public class Team
 {
     [System.Xml.Serialization.XmlAttribute]
-    public string id { get; private set; }
-    public string name { get; private set; }
+    public string id { get; set; }
+    public string name { get; set; }
 
-    public int wins { get; private set; }
-    public int draws { get; private set; }
-    public int loses { get; private set; }
-    public int goalsDiff { get; private set; }
-
-    [System.Xml.Serialization.XmlAttribute]
-    public string group { get; private set; }
+    public int wins { get; set; }
+    public int draws { get; set; }
+    public int loses { get; set; }
+    public int goalsDiff { get; set; }
 
     [System.Xml.Serialization.XmlAttribute]
-    public int rating { get; private set; }
+    public string group { get; set; }
 
     [System.Xml.Serialization.XmlAttribute]
-    public int price { get; private set; }
+    public int rating { get; set; }
 
     [System.Xml.Serialization.XmlAttribute]
-    public int complexity { get; private set; }
-    [System.Xml.Serialization.XmlAttribute]
-    public int complexity_normal { get; private set; }
-    [System.Xml.Serialization.XmlAttribute]
-    public int complexity_hard { get; private set; }
+    public int price { get; set; }
 
     [System.Xml.Serialization.XmlAttribute]
-    public string priceType { get; private set; }
+    public int complexity { get; set; }
+    [System.Xml.Serialization.XmlAttribute]
+    public int complexity_normal { get; set; }
+    [System.Xml.Serialization.XmlAttribute]
+    public int complexity_hard { get; set; }
+
+    [System.Xml.Serialization.XmlAttribute]
+    public string priceType { get; set; }
 
     private int prevDiff;
     private bool prefWin;

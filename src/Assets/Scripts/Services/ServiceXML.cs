@@ -6,6 +6,7 @@ using Firebase.Analytics;
 using Firebase.RemoteConfig;
 using Lean.Localization;
 using UnityEngine;
+using static MainMenu;
 
 public class ServiceXML : MonoBehaviour
 {
@@ -756,10 +757,10 @@ public class ServiceXML : MonoBehaviour
                     level = wcEnemyPassesHard.Max(t => t.level);
                 }
                 
-                int count2 = wcEnemyPassesHard.FindAll(x => x.level == level).Count;
-                if (numberCollision > count2)
+                int count3 = wcEnemyPassesHard.FindAll(x => x.level == level).Count;
+                if (numberCollision > count3)
                 {
-                    numberCollision = count2;
+                    numberCollision = count3;
                 }
                 
                 return wcEnemyPassesHard.FindAll(x => x.level == level).Find(x => x.collisionNumber == numberCollision).pass;

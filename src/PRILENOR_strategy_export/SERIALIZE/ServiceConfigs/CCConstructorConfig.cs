@@ -5,6 +5,26 @@ using System.IO;
 
 
 [Serializable]
+public class CCConfig
+{
+	[XmlAttribute("level")]
+	public int level;
+
+	[XmlAttribute("teamId")]
+	public string teamId;
+
+	[XmlAttribute("ballId")]
+	public string ballId;
+
+	[XmlAttribute("fieldId")]
+	public string fieldId;
+
+	[XmlArray("stages")]
+	[XmlArrayItem("stage")]
+	public List<CCStageconf> stages = new List<CCStageconf>();
+}
+
+[Serializable]
 public class CCBotconf
 {
 	[XmlAttribute("id")]	

@@ -5,6 +5,17 @@ using System.IO;
 
 
 [Serializable]
+public class Config
+{
+	[XmlAttribute("level")]
+	public int level;
+
+	[XmlArray("bots")]
+	[XmlArrayItem("bot")]
+	public List<Botconf> bots = new List<Botconf>();
+}
+
+[Serializable]
 public class Botconf
 {
 	[XmlAttribute("id")]	

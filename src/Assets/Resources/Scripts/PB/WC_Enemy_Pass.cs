@@ -21,3 +21,14 @@ public class WCEnemyPassContainerNormal
         return serializer.Deserialize(new System.IO.StringReader(text)) as WCEnemyPassContainerNormal;
     }
 }
+
+[System.Serializable]
+public class WCEnemyPassNormal
+{
+    [XmlAttribute("level")]
+    public int level;
+    [XmlAttribute("collision_number")]
+    public int collisionNumber;
+    [XmlAttribute("pass")]
+    public int pass;
+}

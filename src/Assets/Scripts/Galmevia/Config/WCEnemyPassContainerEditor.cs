@@ -79,3 +79,72 @@ public class WCEnemyPassContainerHard
         return serializer.Deserialize(new StringReader(text)) as WCEnemyPassContainerHard;
     }
 }
+[System.Serializable]
+public class WCEnemyPassContainer
+{
+    [XmlArray("enemy_passes"), XmlArrayItem("enemy_pass")]
+    public List<WCEnemyPass> wcEnemyPasses = new List<WCEnemyPass>();
+
+    public static WCEnemyPassContainer Load(string path)
+    {
+        var serializer = new XmlSerializer(typeof(WCEnemyPassContainer));
+        var text = (TextAsset)ServiceResources.Load(path);
+        return serializer.Deserialize(new StringReader(text.text)) as WCEnemyPassContainer;
+    }
+
+    public static WCEnemyPassContainer LoadFromText(string text)
+    {
+        var serializer = new XmlSerializer(typeof(WCEnemyPassContainer));
+        return serializer.Deserialize(new StringReader(text)) as WCEnemyPassContainer;
+    }
+}
+[System.Serializable]
+public class WCEnemyPass
+{
+    [XmlAttribute("level")]
+    public int level;
+    [XmlAttribute("collision_number")]
+    public int collisionNumber;
+    [XmlAttribute("pass")]
+    public int pass;
+}
+[System.Serializable]
+public class WCEnemyPassHard
+{
+    [XmlAttribute("level")]
+    public int level;
+    [XmlAttribute("collision_number")]
+    public int collisionNumber;
+    [XmlAttribute("pass")]
+    public int pass;
+}
+[System.Serializable]
+public class WCEnemyPassGroup
+{
+    [XmlAttribute("level")]
+    public int level;
+    [XmlAttribute("collision_number")]
+    public int collisionNumber;
+    [XmlAttribute("pass")]
+    public int pass;
+}
+[System.Serializable]
+public class WCEnemyPassGroupNormal
+{
+    [XmlAttribute("level")]
+    public int level;
+    [XmlAttribute("collision_number")]
+    public int collisionNumber;
+    [XmlAttribute("pass")]
+    public int pass;
+}
+[System.Serializable]
+public class WCEnemyPassGroupHard
+{
+    [XmlAttribute("level")]
+    public int level;
+    [XmlAttribute("collision_number")]
+    public int collisionNumber;
+    [XmlAttribute("pass")]
+    public int pass;
+}

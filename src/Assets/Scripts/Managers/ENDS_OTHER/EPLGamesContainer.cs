@@ -22,3 +22,31 @@ public class EPLGamesContainer
         return serializer.Deserialize(new StringReader(xml.text)) as EPLGamesContainer;
     }
 }
+
+[Serializable]
+public class MatchdayXML
+{
+    [XmlAttribute("number")]
+    public int number;
+
+    [XmlElement("match")]
+    public List<MatchXML> matches = new List<MatchXML>();
+
+    public MatchdayXML()
+    {
+    }
+}
+
+[Serializable]
+public class MatchXML
+{
+    // EPL team ids (epl_teams); team1 plays at home
+    [XmlAttribute("team1")]
+    public string team1;
+    [XmlAttribute("team2")]
+    public string team2;
+
+    public MatchXML()
+    {
+    }
+}

@@ -1,0 +1,203 @@
+// The console host: plays Unity's part. It creates what the game's first scene holds, builds each scene the
+// game loads (SceneKit and the builders in Scenes/), runs frames of a fixed step and takes the player's commands.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using System.Reflection;
+using System.Text;
+using TMPro;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Object = UnityEngine.Object;
+
+namespace Host
+{
+    public class GameHost
+    {
+        public const float FrameStep = 0.02f;
+
+        // What Unity's first scene holds: the services the game finds through `.Instance`, in the order they wake.
+        private static readonly string[] Bootstrap =
+        {
+            "ServiceGameSave", "MainRoot", "Preloader", "LeanLocalization", "ServiceFirebaseAnalytics", "ServiceGameAnalytics",
+            "ServiceFacebook", "ServiceIronSource", "ServiceGooglePlay", "IAPManager", "ServiceXML", "ServiceSprites",
+        };
+
+        private readonly StringBuilder log = new StringBuilder();
+        private bool quitCommand;
+
+        public bool Quit => quitCommand || EngineHost.QuitRequested;
+
+        public void Boot()
+        {
+            EngineHost.Reset();
+            EngineHost.Log = s => log.AppendLine(s);
+            EngineHost.SceneBuilder = SceneKit.Build;
+            SceneKit.RegisterPrefabs();
+            foreach (var name in Bootstrap)
+            {
+                var type = SceneKit.FindType(name);
+                if (type == null) { log.AppendLine("bootstrap: no type " + name); continue; }
+                var go = EngineHost.CreateInactive(name);
+                var c = go.AddComponent(type);
+                SceneKit.Fill(c);
+                go.SetActive(true);
+            }
+            Frames(1);
+            SceneManager.LoadScene("Menu", LoadSceneMode.Single);
+            Frames(5);
+        }
+
+        public void Shutdown()
+        {
+            EngineHost.SendToAll("OnApplicationQuit");
+        }
+
+        public void Frames(int n)
+        {
+            for (int i = 0; i < n && !Quit; i++) EngineHost.Step(FrameStep);
+        }
+
+        public void Wait(float seconds) => Frames((int)Math.Ceiling(seconds / FrameStep - 1e-4));
+
+        public string Run(string line)
+        {
+            var parts = line.Trim().Split(' ', StringSplitOptions.RemoveEmptyEntries);
+            if (parts.Length == 0) return "";
+            try
+            {
+                switch (parts[0])
+                {
+                    case "click": Click(parts[1]); Frames(1); break;
+                    case "wait": Wait(float.Parse(parts[1], CultureInfo.InvariantCulture)); break;
+                    case "key":
+                        if (parts[1] != "escape") return "unknown key " + parts[1];
+                        EngineHost.PressKey(KeyCode.Escape); Frames(1); break;
+                    case "trigger": EngineHost.Trigger(ResolveObject(parts[1]), ResolveObject(parts[2])); Frames(1); break;
+                    case "drag": Drag(parts[1], Parse(parts[2]), Parse(parts[3])); Frames(1); break;
+                    case "focus":
+                        bool on = parts[1] == "on";
+                        EngineHost.SendToAll("OnApplicationPause", !on);
+                        EngineHost.SendToAll("OnApplicationFocus", on);
+                        Frames(1); break;
+                    case "screen": break;
+                    case "quit": Shutdown(); quitCommand = true; return TakeLog() + "bye";
+                    default: return "unknown command " + parts[0];
+                }
+            }
+            catch (HostException e) { log.AppendLine(e.Message); }
+            return TakeLog() + Screen();
+        }
+
+        private static float Parse(string s) => float.Parse(s, CultureInfo.InvariantCulture);
+
+        public string TakeLog()
+        {
+            var s = log.ToString();
+            log.Clear();
+            return s;
+        }
+
+        // ---- what the screen shows ----
+        public string Screen()
+        {
+            var sb = new StringBuilder();
+            sb.AppendLine("scene: " + SceneManager.GetActiveScene().name);
+            var panels = EngineHost.AllGameObjects().Where(g => g.activeInHierarchy && IsPanel(g.name)).Select(g => g.name);
+            sb.AppendLine("panels: " + string.Join(", ", panels));
+            foreach (var t in EngineHost.FindAll<TMP_Text>().Where(t => t.isActiveAndEnabled && !string.IsNullOrEmpty(t.text)))
+                sb.AppendLine($"  {t.name}: {t.text.Replace("\n", " / ")}");
+            return sb.ToString();
+        }
+
+        private static bool IsPanel(string name)
+        {
+            var n = name.ToLowerInvariant();
+            return n.Contains("panel") || n.Contains("popup");
+        }
+
+        // ---- input ----
+        public void Click(string spec)
+        {
+            var target = Resolve(spec);
+            var button = target as Button ?? (target as Component)?.GetComponent<Button>() ?? (target as GameObject)?.GetComponent<Button>();
+            if (button == null) throw new HostException($"click: {spec} is not a button");
+            if (!button.gameObject.activeInHierarchy || !button.interactable) throw new HostException($"click: {spec} is not shown or not interactable");
+            button.onClick.Invoke();
+        }
+
+        public void Drag(string spec, float dx, float dy)
+        {
+            var go = ResolveObject(spec);
+            var rt = (RectTransform)go.transform;
+            var data = new PointerEventData { pressPosition = new Vector2(UnityEngine.Screen.width / 2f, UnityEngine.Screen.height / 2f) };
+            data.position = data.pressPosition + new Vector2(dx, dy);
+            foreach (var h in EngineHost.Components(go).OfType<IBeginDragHandler>()) h.OnBeginDrag(data);
+            rt.anchoredPosition += new Vector2(dx, dy);
+            var scroll = go.GetComponent<ScrollRect>();
+            if (scroll != null && rt.childCount > 1)
+            {
+                var width = rt.GetChild(0).GetComponent<RectTransform>().rect.width * (rt.childCount - 1);
+                scroll.horizontalNormalizedPosition = Mathf.Clamp(-rt.anchoredPosition.x / width, 0, 1);
+            }
+            foreach (var h in EngineHost.Components(go).OfType<IEndDragHandler>()) h.OnEndDrag(data);
+        }
+
+        // ---- naming things: `Type.field[.field][i]` or a GameObject path ----
+        public GameObject ResolveObject(string spec)
+        {
+            var o = Resolve(spec);
+            return o as GameObject ?? (o as Component)?.gameObject ?? throw new HostException($"{spec} is not an object");
+        }
+
+        public object Resolve(string spec)
+        {
+            var dot = spec.IndexOf('.');
+            var type = dot > 0 ? SceneKit.FindType(spec.Substring(0, dot)) : null;
+            if (type == null) return FindPath(spec) ?? throw new HostException($"no object {spec}");
+            var owners = EngineHost.FindAll<Component>().Where(type.IsInstanceOfType).OrderByDescending(c => c.gameObject.activeInHierarchy).ToList();
+            if (owners.Count == 0) throw new HostException($"no {type.Name} in the scene");
+            object value = owners[0];
+            foreach (var part in spec.Substring(dot + 1).Split('.'))
+            {
+                var name = part;
+                int index = -1;
+                var bracket = part.IndexOf('[');
+                if (bracket > 0) { index = int.Parse(part.Substring(bracket + 1).TrimEnd(']')); name = part.Substring(0, bracket); }
+                value = Member(value, name) ?? throw new HostException($"{spec}: {name} is empty");
+                if (index >= 0) value = ((IList)value)[index];
+            }
+            return value;
+        }
+
+        private static object Member(object owner, string name)
+        {
+            for (var t = owner.GetType(); t != null; t = t.BaseType)
+            {
+                var f = t.GetField(name, BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
+                if (f != null) return f.GetValue(owner);
+                var p = t.GetProperty(name, BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
+                if (p != null) return p.GetValue(owner);
+            }
+            throw new HostException($"{owner.GetType().Name} has no member {name}");
+        }
+
+        private static GameObject FindPath(string path)
+        {
+            var all = EngineHost.AllGameObjects().ToList();
+            return all.Where(g => PathOf(g) == path || PathOf(g).EndsWith("/" + path) || g.name == path)
+                      .OrderByDescending(g => g.activeInHierarchy).FirstOrDefault();
+        }
+
+        public static string PathOf(GameObject g) => g.transform.parent == null ? g.name : PathOf(g.transform.parent.gameObject) + "/" + g.name;
+    }
+
+    public class HostException : Exception
+    {
+        public HostException(string message) : base(message) { }
+    }
+}

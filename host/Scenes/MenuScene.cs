@@ -1,0 +1,10 @@
+// The "Menu" scene.
+namespace Host
+{
+    public static class MenuScene
+    {
+        public static void Build(SceneKit.Scene scene)
+        {
+        }
+    }
+}

@@ -1,0 +1,11 @@
+// The scene builders, one for each scene name the game loads.
+namespace Host
+{
+    public static partial class SceneKit
+    {
+        static SceneKit()
+        {
+            Register("Menu", MenuScene.Build);
+        }
+    }
+}

@@ -1,0 +1,6 @@
+public enum ChooseTeamPage
+{
+    team,
+    ball,
+    field
+}

@@ -1,0 +1,8 @@
+public enum Mode
+{
+    WorldCup,
+    CrazyCup,
+    Endless,
+    Zombie,
+    EPL
+}

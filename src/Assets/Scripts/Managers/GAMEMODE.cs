@@ -1,0 +1,10 @@
+public enum GAMEMODE
+{
+    ENDLESS = 0,
+    WC,
+    CRAZY,
+    ZOMBIE,
+    EPL,
+    INF,
+    NEWENDLESS
+}

@@ -1,0 +1,8 @@
+public enum TutorialMode
+{
+    ENDLESS,
+    ZOMBIE,
+    WC,
+    CC,
+    EPL
+}

@@ -1,0 +1,5 @@
+public enum EPLChooseTeamPage
+{
+    ball,
+    field
+}
