@@ -1,8 +1,9 @@
 // Stand-in for spine-unity 3.6 (Spine.Unity): SkeletonRenderer, SkeletonAnimation and SkeletonGraphic, and the
 // assets SkeletonDataAsset and AtlasAsset; and its AttachmentTools module (Spine.Unity.Modules.AttachmentTools).
 // A SkeletonAnimation has its skeleton data asset (one atlas with one material), its Skeleton and its
-// AnimationState from the moment it is made, a SkeletonGraphic its AnimationState. Each one's own Update plays
-// its state on by Time.deltaTime (times timeScale for SkeletonAnimation). Nothing is drawn.
+// AnimationState from the moment it is made, and plays its starting animation (AnimationName) when it wakes;
+// a SkeletonGraphic has its AnimationState. Each one's own Update plays its state on by Time.deltaTime (times
+// timeScale for SkeletonAnimation). Nothing is drawn.
 using System;
 using UnityEngine;
 using UnityEngine.UI;
@@ -61,7 +62,30 @@ namespace Spine.Unity
 
         public float timeScale = 1f;
 
+        // The starting animation, as set in Unity's inspector (the host sets it on the objects it builds):
+        // played on track 0 when the component wakes, looping if `loop`.
+        [SerializeField] private string _animationName;
+        public bool loop;
+
         public AnimationState AnimationState => state;
+
+        public string AnimationName
+        {
+            get => _animationName;
+            set
+            {
+                if (value == _animationName) return;
+                _animationName = value;
+                if (string.IsNullOrEmpty(value)) state.ClearTrack(0);
+                else state.SetAnimation(0, value, loop);
+            }
+        }
+
+        private void Awake()
+        {
+            Initialize();
+            if (!string.IsNullOrEmpty(_animationName) && state.GetCurrent(0) == null) state.SetAnimation(0, _animationName, loop);
+        }
 
         private void Update() => state?.Update(Time.deltaTime * timeScale);
     }
