@@ -6,6 +6,7 @@ namespace Host
         static SceneKit()
         {
             Register("Menu", MenuScene.Build);
+            Register("Endless", EndlessScene.Build);
         }
     }
 }

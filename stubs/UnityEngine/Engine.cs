@@ -323,18 +323,20 @@ namespace UnityEngine
             LoadPendingScenes();
             Input.BeginFrame();
 
+            // Start comes before the first FixedUpdate, as in Unity's order of execution.
+            foreach (var b in Live())
+            {
+                if (b.started || !b.isActiveAndEnabled || !b.awoken) continue;
+                b.started = true;
+                if (Send(b, "Start") is IEnumerator routine && b is MonoBehaviour mb && mb.gameObject.activeInHierarchy) StartCoroutine(mb, routine);
+            }
+
             if (Time.deltaTime > 0)
             {
                 foreach (var b in Live()) if (b.isActiveAndEnabled) Send(b, "FixedUpdate");
                 foreach (var rb in components.OfType<Rigidbody2D>().ToList())
                     if (!rb.isDestroyed && rb.gameObject.activeInHierarchy && !rb.isKinematic && rb.velocity != Vector2.zero)
                         rb.transform.position += (Vector3)(rb.velocity * Time.deltaTime);
-            }
-            foreach (var b in Live())
-            {
-                if (b.started || !b.isActiveAndEnabled || !b.awoken) continue;
-                b.started = true;
-                if (Send(b, "Start") is IEnumerator routine && b is MonoBehaviour mb && mb.gameObject.activeInHierarchy) StartCoroutine(mb, routine);
             }
             foreach (var b in Live()) if (b.started && b.isActiveAndEnabled) Send(b, "Update");
             RunCoroutines(false);

@@ -123,6 +123,7 @@ public class EndlessManager : MonoBehaviour
     public TextMeshProUGUI goalText { get { return _goalText; } set { _goalText = value; } }
     public TextMeshProUGUI scoreText { get { return _scoreText; } set { _scoreText = value; } }
     public int countGoal { get { return _countGoal; } set { _countGoal = value; } }
+    public bool IsTutorial { get { return isTutorial; } set { isTutorial = value; } }
 
     void Awake()
     {

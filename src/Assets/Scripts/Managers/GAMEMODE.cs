@@ -5,6 +5,6 @@ public enum GAMEMODE
     CRAZY,
     ZOMBIE,
     EPL,
-    INF,
-    NEWENDLESS
+    NEWENDLESS,
+    INF = ENDLESS
 }

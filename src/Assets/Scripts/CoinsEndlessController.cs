@@ -1,0 +1,21 @@
+using UnityEngine;
+
+public class CoinsEndlessController : MonoBehaviour
+{
+    public static CoinsEndlessController instance;
+
+    [SerializeField] private GameObject coinPrefab;
+    [SerializeField] private int coinsProbability = 30;
+
+    void Awake()
+    {
+        instance = this;
+    }
+
+    // A coin for a bot slot, now and then.
+    public GameObject GetCoins()
+    {
+        if (coinPrefab == null || Random.Range(0, 100) >= coinsProbability) return null;
+        return Instantiate(coinPrefab, Vector3.zero, Quaternion.identity);
+    }
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class NEManager : MonoBehaviour
+{
+    public delegate void StartRoundLoad();
+
+    public static StartRoundLoad StartRoundGame;
+}
