@@ -113,7 +113,7 @@ namespace Host
             scene.Add<EndlessTutorial>();
         }
 
-        private static GameObject Place(GameObject go, float x, float y)
+        public static GameObject Place(GameObject go, float x, float y)
         {
             go.transform.position = new Vector3(x, y, 0);
             return go;
@@ -128,7 +128,7 @@ namespace Host
             return anim;
         }
 
-        private static void Gate(Transform field, string name, float y, GateController.TypeGate type)
+        public static void Gate(Transform field, string name, float y, GateController.TypeGate type)
         {
             var gate = Place(Child(field, name, false), 0, y);
             gate.AddComponent<BoxCollider2D>().size = new Vector2(4, 1);
@@ -136,7 +136,7 @@ namespace Host
             gate.SetActive(true);
         }
 
-        private static void Keeper(Transform field, string name, float y, GoalkeeperBot.TypeGoalkeeper type, float direction)
+        public static void Keeper(Transform field, string name, float y, GoalkeeperBot.TypeGoalkeeper type, float direction)
         {
             var keeper = Place(Child(field, name, false), 0, y);
             keeper.layer = 10;

@@ -7,6 +7,8 @@ namespace Host
         {
             Register("Menu", MenuScene.Build);
             Register("Endless", EndlessScene.Build);
+            Register("Table", TableScene.Build);
+            Register("WorldCup", WorldCupScene.Build);
         }
     }
 }

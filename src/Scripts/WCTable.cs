@@ -451,7 +451,7 @@ public class WCTable : MonoBehaviour
 
     }
 
-    public void TooglePanle(bool _state)
+    public void TooglePanle(bool _state = true)
     {
         if (_state == true)
         {

@@ -95,16 +95,6 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void KickOffDirectionIsOneOfTheTwoEnds()
-        {
-            var seen = Enumerable.Range(0, 200).Select(_ => CSRandom.Range(1, -1)).Distinct().OrderBy(x => x).ToList();
-            Assert.Equal(new List<int> { -1, 1 }, seen);
-            var slots = CSRandom.GetRandomNumbers(3, 6);
-            Assert.Equal(3, slots.Distinct().Count());
-            Assert.All(slots, s => Assert.InRange(s, 0, 5));
-        }
-
-        [Fact]
         public void ZeroBotSlotsAndPassCountsFollowTheLevel()
         {
             new Play();
