@@ -129,7 +129,9 @@ namespace Host
             var button = target as Button ?? (target as Component)?.GetComponent<Button>() ?? (target as GameObject)?.GetComponent<Button>();
             if (button == null) throw new HostException($"click: {spec} is not a button");
             if (!button.gameObject.activeInHierarchy || !button.interactable) throw new HostException($"click: {spec} is not shown or not interactable");
-            button.onClick.Invoke();
+            // Unity's event system logs an exception thrown by a button's handler, and the game goes on.
+            try { button.onClick.Invoke(); }
+            catch (Exception e) { log.AppendLine($"Exception in {spec}'s click handler: {e.GetType().Name}: {e.Message}\n{e.StackTrace}"); }
         }
 
         public void Drag(string spec, float dx, float dy)

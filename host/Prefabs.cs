@@ -18,6 +18,8 @@ namespace Host
             EngineHost.RegisterPrefab("Prefabs/Enemy/EnemyBotType2", EnemySlot("EnemyBotType2", 0, false, -1, 1));
             EngineHost.RegisterPrefab("Prefabs/Enemy/EnemyBotType3", EnemySlot("EnemyBotType3", 0, true));
             EngineHost.RegisterPrefab("Prefabs/Enemy/EnemyBotType20", EnemySlot("EnemyBotType20", null, false));
+            PrefabsCrazyCup.Register(holder);
+            PrefabsZombie.Register(holder);
         }
 
         private static GameObject EnemySlot(string name, int? single, bool moving, params float[] xs)

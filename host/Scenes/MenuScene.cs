@@ -35,6 +35,7 @@ namespace Host
             scene.Hide(customization.gameObject);
             Get<Button>(menu, "removeAdsBtn").gameObject.SetActive(false);
             Get<TextMeshProUGUI>(menu, "coinText").gameObject.SetActive(false);
+            foreach (var f in new[] { "coinText", "facebookCompanyTxt", "instagramCompanyTxt" }) Get<TextMeshProUGUI>(menu, f).text = "+200";
             foreach (var f in new[] { "crazyBtn", "zombieBtn", "endlessBtn" }) Get<Button>(menu, f).gameObject.AddComponent<ButtonVisualBehaviour>();
 
             var settingsPanel = Get<GameObject>(menu, "settingsPanel");
@@ -60,6 +61,13 @@ namespace Host
             Set(customization, "settingsPanel", settingsPanel);
             Set(customization, "backBTN", Get<Button>(menu, "customizationCloseBtn"));
             Fill(customization);
+            Under(customization, Get<GameObject>(customization, "teamSkinsPanel"), "teamNameTXT", "worldCupPanel", "crazyPanel");
+            Under(customization, Get<GameObject>(customization, "ballSkinsPanel"), "ballNameTXT");
+            Under(customization, Get<GameObject>(customization, "fieldsPanel"), "fieldNameTXT");
+            Under(customization, Get<GameObject>(customization, "buttonForCoins"), "buttonForCoinsTxt");
+            Under(customization, Get<GameObject>(customization, "buttonForAdd"), "buttonForAddTxt");
+            Get<GameObject>(customization, "randomPurchasePanel").SetActive(false);
+            Get<GameObject>(customization, "packPanel").SetActive(false);
             Scroll(Get<Transform>(customization, "teamWCPreviewScroll"), customization.OnNormalTeamScrollValueChanged);
             Scroll(Get<Transform>(customization, "teamCrazyPreviewScroll"), customization.OnCrazyTeamScrollValueChanged);
             Scroll(Get<Transform>(customization, "ballPreviewScroll"), customization.OnBallScrollValueChanged);
@@ -80,6 +88,13 @@ namespace Host
             Set(chooseTeam, "settingsPanel", settingsPanel);
             Fill(chooseTeam);
             AllUnder(chooseTeam, Get<GameObject>(chooseTeam, "panel"));
+            // Its header buttons stay outside the panel: InitChoose reads their labels before it shows the panel.
+            foreach (var f in new[] { "worldCupBTN", "crazyBTN", "randomBtn" }) Get<Button>(chooseTeam, f).transform.SetParent(chooseTeam.transform, false);
+            Under(chooseTeam, Get<GameObject>(chooseTeam, "teamPage"), "teamNameTXT");
+            Under(chooseTeam, Get<GameObject>(chooseTeam, "ballPage"), "ballNameTXT");
+            Under(chooseTeam, Get<GameObject>(chooseTeam, "fieldPage"), "fieldNameTXT");
+            Under(chooseTeam, Get<GameObject>(chooseTeam, "buttonForCoins"), "buttonForCoinsTxt");
+            Under(chooseTeam, Get<GameObject>(chooseTeam, "buttonForAdd"), "buttonForAddTxt");
             Get<GameObject>(chooseTeam, "panel").SetActive(false);
             Get<GameObject>(chooseTeam, "randomPurchasePanel").SetActive(false);
             Get<GameObject>(chooseTeam, "packPanel").SetActive(false);

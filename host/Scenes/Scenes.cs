@@ -9,6 +9,13 @@ namespace Host
             Register("Endless", EndlessScene.Build);
             Register("Table", TableScene.Build);
             Register("WorldCup", WorldCupScene.Build);
+            Register("Zombie", ZombieScene.Build);
+            Register("NewEndless", NewEndlessScene.Build);
+            Register("EPLTable", EPLTableScene.Build);
+            Register("EPL", EPLScene.Build);
+            Register("ShootOut", ShootOutScene.Build);
+            Register("CrazyCupMenu", CrazyCupMenuScene.Build);
+            Register("CrazyCup", CrazyCupScene.Build);
         }
     }
 }

@@ -27,6 +27,10 @@ public class GateController : MonoBehaviour
                 if (isPlayerGoal) { if (CCManager.ScoreGoalPlayer != null) CCManager.ScoreGoalPlayer(); }
                 else if (CCManager.ScoreGoalEnemy != null) CCManager.ScoreGoalEnemy();
                 break;
+            case GAMEMODE.NEWENDLESS:
+                if (isPlayerGoal) { if (NEManager.goalPlayer != null) NEManager.goalPlayer(); }
+                else if (NEManager.gameOver != null) NEManager.gameOver();
+                break;
             case GAMEMODE.EPL:
                 if (isPlayerGoal) { if (EPLManager.ScoreGoalPlayer != null) EPLManager.ScoreGoalPlayer(); }
                 else if (EPLManager.ScoreGoalEnemy != null) EPLManager.ScoreGoalEnemy();

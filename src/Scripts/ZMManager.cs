@@ -290,7 +290,7 @@ public class ZMManager : MonoBehaviour
 
     private IEnumerator SpawnBuffs()
     {
-        for (var i = 0; i < currentWave.buffCount - buffContainer.transform.childCount; i++)
+        for (int i = 0, count = currentWave.buffCount - buffContainer.transform.childCount; i < count; i++)
         {
             yield return new WaitForSeconds(currentWave.buffCooldown);
             SpawnBuff();

@@ -244,7 +244,7 @@ namespace UnityEngine
             if (obj is null || obj.isDestroyed) return;
             if (obj is GameObject go)
             {
-                if (go.activeInHierarchy) PropagateActive(go, false);
+                if (go.activeInHierarchy) go.SetActive(false);
                 foreach (var child in go.transform.children.ToList()) DestroyNow(child.gameObject);
                 foreach (var c in go.components.ToList()) DestroyComponent(c);
                 if (go.transform.parentT != null) go.transform.parentT.children.Remove(go.transform);

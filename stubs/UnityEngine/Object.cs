@@ -232,13 +232,15 @@ namespace UnityEngine
             return null;
         }
 
+        // The object's own components and those of its children that are themselves active: the game reads
+        // the label of a button it has just hidden, or of a tab under a panel not yet shown.
         public T GetComponentInChildren<T>()
         {
-            if (!activeInHierarchy) return default;
             var own = GetComponent(typeof(T));
             if (own != null) return (T)(object)own;
             foreach (var child in transform.children)
             {
+                if (!child.gameObject.activeSelf) continue;
                 var found = child.gameObject.GetComponentInChildren<T>();
                 if (found != null) return found;
             }

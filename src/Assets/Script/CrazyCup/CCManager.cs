@@ -775,6 +775,7 @@ public class CCManager : MonoBehaviour
         enemyContainer = new GameObject("EnemyContrainer");
 
         buffManager.GetRandomConfBuff();
+        obstacleManager.GetRandomConfObstacle();
 
         int counter = 0;
         var countPoints = spawnPointsBotCount[MainRoot.Instance.userConfig.levelStage % 3].Count;
@@ -819,6 +820,11 @@ public class CCManager : MonoBehaviour
 
                 buff.transform.SetParent(buffContainer);
             }
+
+            GameObject cloneObstacle = obstacleManager.GetObstacle(i);
+
+            if (cloneObstacle != null)
+                Instantiate(cloneObstacle, bot.transform.Find("ObstaclePoint").position, Quaternion.identity).transform.SetParent(obstacleContainer);
 
             enemyContainer.transform.SetParent(GameManagers.instance.dynamicObjectContainer);
             bot.transform.SetParent(enemyContainer.transform);

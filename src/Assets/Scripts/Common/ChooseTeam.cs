@@ -267,6 +267,7 @@ public class ChooseTeam : MonoBehaviour {
 	}
 	
 	public void InitChoose(){
+		isFirstTimeInMode = false;
 		if (choosenMode == Mode.WorldCup) {
 			FillWorldCupTeamsScroll ();
 			FillCrazyTeamsScroll ();

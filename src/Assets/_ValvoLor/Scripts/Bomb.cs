@@ -75,7 +75,7 @@ public class Bomb : MonoBehaviour
 					
 					if (colls[i].gameObject.layer == 10)
 					{
-						var botRemove = GameManagers.instance.listBots.FindIndex(x => x.name.Contains(colls[i].name));
+						var botRemove = GameManagers.instance.listBots.FindIndex(x => x.name == colls[i].name);
 
 						if (botRemove != -1)
 						{

@@ -1,0 +1,173 @@
+// The "CrazyCup" scene: a Crazy Cup match (CCManager) on the match machinery of EndlessScene. Each stage of a level
+// has its own field (fields[levelStage % 3]): longer each stage, with its enemy gate and keeper at its far end and
+// more enemy slots (listPoints, listPointsHard, listPointsVeryHard) between the gates.
+using System.Collections.Generic;
+using System.Linq;
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
+using static Host.SceneKit;
+
+namespace Host
+{
+    public static class CrazyCupScene
+    {
+        // The far end of each stage's field: the camera's border (CCManager.EnableField) plus the screen's half height.
+        private static readonly float[] FieldEnds = { 42, 62, 80 };
+        private static readonly int[] SlotCounts = { 7, 11, 14 };
+
+        public static void Build(Scene scene)
+        {
+            var managers = scene.Add<GameManagers>();
+            var field = managers.transform;
+            Set(managers, "ball", Ball(field, "Ball", "Ball").GetComponent<BallController>());
+
+            var cam = Child(field, "Main Camera");
+            cam.tag = "MainCamera";
+            cam.transform.position = new Vector3(0, 0, -10);
+            Child(cam.transform, "Background");
+            Set(managers, "cam", cam.AddComponent<Camera>());
+            cam.AddComponent<CameraController>();
+            Set(managers, "dynamicObjectContainer", Child(field, "DynamicObjects").transform);
+
+            EndlessScene.Place(Child(field, "LeftWall"), -5, 0);
+            EndlessScene.Place(Child(field, "RightWall"), 5, 0);
+            var bottom = EndlessScene.Place(Child(field, "BottomWall"), 0, -11);
+            bottom.AddComponent<BoxCollider2D>().size = new Vector2(10, 1);
+            bottom.AddComponent<BottomWallController>();
+            EndlessScene.Gate(field, "PlayerGate", -10, GateController.TypeGate.PLAYER);
+            EndlessScene.Keeper(field, "PlayerGoalkeeper", -8, GoalkeeperBot.TypeGoalkeeper.PLAYER, 1);
+
+            // The three fields, shown by the stage, with the enemy slots in rows up to the enemy's gate.
+            var fields = new List<GameObject>();
+            var dynamics = new List<GameObject>();
+            var slotLists = new[] { managers.listPoints, managers.listPointsHard, managers.listPointsVeryHard };
+            for (int s = 0; s < 3; s++)
+            {
+                var stageField = Child(field, "Field" + s, false);
+                EndlessScene.Gate(stageField.transform, "EnemyGate", FieldEnds[s], GateController.TypeGate.ENEMY);
+                EndlessScene.Keeper(stageField.transform, "EnemyGoalkeeper", FieldEnds[s] - 2, GoalkeeperBot.TypeGoalkeeper.ENEMY, -1);
+                fields.Add(stageField);
+                dynamics.Add(Child(field, "DynamicObject" + s, false));
+                float step = (FieldEnds[s] - 7) / SlotCounts[s];
+                for (int i = 0; i < SlotCounts[s]; i++)
+                {
+                    var p = Child(stageField.transform, "Point" + i);
+                    p.transform.position = new Vector3(i % 2 == 0 ? -2 : 2, 3 + step * i, 0);
+                    slotLists[s].Add(p.transform);
+                }
+            }
+
+            var team = Child(field, "PlayerTeam");
+            for (int i = 0; i < 3; i++)
+            {
+                var player = EndlessScene.Place(Child(team.transform, "Player" + i), -3 + 3 * i, -5);
+                player.tag = "Player";
+                EndlessScene.Skeleton(player, "Idle");
+                foreach (var part in new[] { "Head", "Body", "Leg", "BottomLeg" })
+                    Child(player.transform, part).AddComponent<BoxCollider2D>();
+            }
+
+            var customize = scene.Add<EndlessCustomizeManager>();
+            var ballSprites = Get<List<Sprite>>(customize, "ballSprites");
+            foreach (var b in ServiceXML.Instance.balls) ballSprites.Add(Blank(b.id));
+
+            // The coins, buffs and obstacles by the enemy slots.
+            Set(scene.Add<CoinsCCController>(), "coinPrefab", PrefabsCrazyCup.Coin);
+            var buffs = scene.Add<BuffManager>();
+            Get<List<GameObject>>(buffs, "buffPrefabs").AddRange(PrefabsCrazyCup.Buffs);
+            // The extra balls of the multiplier: clones of the ball, tagged apart from it.
+            PrefabsCrazyCup.Buffs.Find(b => b.name == "MultiplierBuff").GetComponent<MultiplierBuff>().ballPrefab = Ball(scene.Templates.transform, "BallClone", "BallClone");
+            var obstacles = scene.Add<ObstacleManager>();
+            Get<List<GameObject>>(obstacles, "obstaclePrefabs").AddRange(PrefabsCrazyCup.Obstacles);
+
+            // The screen: the match's texts, buttons and popups, and the drag area over the field.
+            var canvas = scene.Root("Canvas");
+            var drag = Child(canvas.transform, "DragArea");
+            Set(drag.AddComponent<PlayerController>(), "team", team.transform);
+
+            var popUp = scene.Add<PopUpUI>("PopUp");
+            Fill(popUp);
+            var reward = RewardPanel(scene, popUp);
+            var manager = scene.Add<CCManager>();
+            Set(manager, "popUp", popUp);
+            Set(manager, "cCRewardPanel", reward);
+            Set(manager, "buffManager", buffs);
+            Set(manager, "obstacleManager", obstacles);
+            Set(manager, "fields", fields);
+            Set(manager, "dynamicObject", dynamics);
+            var golden = Child(manager.transform, "goldenBallPopup");
+            Child(Child(golden.transform, "Window").transform, "Title").AddComponent<TextMeshProUGUI>();
+            Set(manager, "goldenBallPopup", golden);
+            var scoreBar = Child(canvas.transform, "ScoreBar");
+            Set(manager, "scoreGoalText", Child(scoreBar.transform, "scoreGoalText").AddComponent<TextMeshProUGUI>());
+            Set(manager, "playerFlag", Child(Child(scoreBar.transform, "PlayerFlagBar").transform, "playerFlag").AddComponent<Image>());
+            Set(manager, "enemyFlag", Child(Child(scoreBar.transform, "EnemyFlagBar").transform, "enemyFlag").AddComponent<Image>());
+            Set(manager, "softCurrency", Child(Child(canvas.transform, "CoinsBar").transform, "softCurrency").AddComponent<TextMeshProUGUI>());
+            Fill(manager);
+            AllUnder(manager, canvas);
+            var endMatch = Get<GameObject>(manager, "endMatchPopup");
+            Under(manager, endMatch, "continueADS", "buttons", "sharePopup", "titleEndMatch", "title0", "title1", "title2", "backgroundVictory", "backgroundEndMatch", "reMatchPanel");
+            Under(manager, Get<GameObject>(manager, "continueADS"), "timeSlider", "playADS", "adLoading", "softCurrencyText", "adsRematchText");
+            Under(manager, Get<GameObject>(manager, "buttons"), "backBtn", "backMenu", "shareBtn", "replayBtn");
+            Under(manager, Get<GameObject>(manager, "pausePopup"), "resumeBtn", "backBtnPause", "soundBtn", "musicBtn");
+            foreach (var f in new[] { "pausePopup", "endMatchPopup", "sharePopup", "sharePanel", "shareChPanel", "backgroundStaticGoal", "goldenBallPopup", "adLoading", "backgroundVictory" })
+                Get<GameObject>(manager, f).SetActive(false);
+            foreach (var f in new[] { "timerText1", "timerText2", "timerText3", "goalCoinText", "goalStaticText0", "goalStaticText1", "goalStaticText2" })
+                Get<TextMeshProUGUI>(manager, f).gameObject.SetActive(false);
+            Get<TMP_Text>(manager, "timerText1").text = "1";
+            Get<TMP_Text>(manager, "timerText2").text = "2";
+            Get<TMP_Text>(manager, "timerText3").text = "3";
+            Get<TMP_Text>(manager, "goalCoinText").text = "+3";
+
+            // The champion's animation, which leads to the same reward panel.
+            var win = Get<CCWinAnimation>(manager, "winAnimation");
+            Set(win, "rewardPanel", reward);
+            Get<GameObject>(win, "panel").SetActive(false);
+            Get<Component>(win, "anim").gameObject.SetActive(false);
+            Get<Component>(win, "okBtn").transform.SetParent(Get<GameObject>(win, "panel").transform, false);
+        }
+
+        // The reward roulette (CCRewardPanel) on an active object, its panel hidden; its scroll items are templates.
+        public static CCRewardPanel RewardPanel(Scene scene, PopUpUI popUp)
+        {
+            var reward = scene.Add<CCRewardPanel>("RewardRoulette");
+            Set(reward, "popUp", popUp);
+            foreach (var f in new[] { "teamPrefab", "ballPrefab", "fieldPrefab" })
+            {
+                var item = scene.Template("Reward" + f);
+                Child(item.transform, "Preview").AddComponent<Image>();
+                Set(reward, f, item);
+            }
+            var coin = scene.Template("RewardCoin");
+            Child(coin.transform, "Amount").AddComponent<TextMeshProUGUI>();
+            Set(reward, "coinPrefab", coin);
+            Fill(reward);
+            var panel = Get<GameObject>(reward, "panel");
+            foreach (Transform child in reward.transform.Cast<Transform>().ToList())
+                if (child.gameObject != panel && child.name != "rateUs" && child.name != "settingsPanel") child.SetParent(panel.transform, false);
+            panel.SetActive(false);
+            Get<GameObject>(reward, "settingsPanel").SetActive(false);
+            return reward;
+        }
+
+        // A ball: tagged, with its trails (named after the balls) and a speed-up trail.
+        public static GameObject Ball(Transform parent, string name, string tag)
+        {
+            var ball = Child(parent, name, false);
+            ball.tag = tag;
+            ball.AddComponent<Rigidbody2D>();
+            ball.AddComponent<BoxCollider2D>().size = new Vector2(0.5f, 0.5f);
+            ball.AddComponent<Animator>();
+            ball.AddComponent<SpriteRenderer>();
+            var controller = ball.AddComponent<BallController>();
+            var trails = Get<List<GameObject>>(controller, "presetsBalls");
+            foreach (var id in ServiceXML.Instance.balls.Select(b => b.id).Where(id => id.EndsWith("Ball")))
+                trails.Add(Child(ball.transform, id.Substring(0, id.Length - 4) + "Trail", false));
+            trails.Add(Child(ball.transform, "SpeedUpTrail", false));
+            while (trails.Count < 6) trails.Add(Child(ball.transform, "Trail" + trails.Count, false));
+            ball.SetActive(true);
+            return ball;
+        }
+    }
+}

@@ -1,0 +1,108 @@
+// The "NewEndless" scene: Endless (NEManager). The field runs up the y axis in parts of 9.48: the camera carries the
+// player's gate, team and bottom wall, and climbs a part each time the ball leaves the top of the current one; the
+// enemy's gate stands above the level's last part. Six enemy slots a part, in three rows.
+using System.Collections.Generic;
+using System.Linq;
+using TMPro;
+using UnityEngine;
+using static Host.SceneKit;
+
+namespace Host
+{
+    public static class NewEndlessScene
+    {
+        public static void Build(Scene scene)
+        {
+            var managers = scene.Add<GameManagers>();
+            var field = managers.transform;
+
+            var ball = Child(field, "Ball", false);
+            ball.tag = "Ball";
+            ball.AddComponent<Rigidbody2D>();
+            ball.AddComponent<BoxCollider2D>().size = new Vector2(0.5f, 0.5f);
+            ball.AddComponent<Animator>();
+            ball.AddComponent<SpriteRenderer>();
+            var controller = ball.AddComponent<BallController>();
+            var trails = Get<List<GameObject>>(controller, "presetsBalls");
+            foreach (var id in ServiceXML.Instance.balls.Select(b => b.id).Where(id => id.EndsWith("Ball")))
+                trails.Add(Child(ball.transform, id.Substring(0, id.Length - 4) + "Trail", false));
+            trails.Add(Child(ball.transform, "SpeedUpTrail", false));
+            while (trails.Count < 6) trails.Add(Child(ball.transform, "Trail" + trails.Count, false));
+            ball.SetActive(true);
+            Set(managers, "ball", controller);
+
+            var cam = Child(field, "Main Camera");
+            cam.tag = "MainCamera";
+            cam.transform.position = new Vector3(0, 0, -10);
+            Set(managers, "cam", cam.AddComponent<Camera>());
+            var cameraController = cam.AddComponent<NewCameraController>();
+
+            // The slots of a part, from its bottom edge.
+            var points = Child(field, "Points");
+            for (int i = 0; i < 6; i++)
+            {
+                var p = Child(points.transform, "Point" + i);
+                p.transform.position = new Vector3(i % 2 == 0 ? -2 : 2, 2 + 3 * (i / 2), 0);
+                managers.listPoints.Add(p.transform);
+            }
+            Set(managers, "dynamicObjectContainer", Child(field, "DynamicObjects").transform);
+
+            EndlessScene.Place(Child(field, "LeftWall"), -5, 0);
+            EndlessScene.Place(Child(field, "RightWall"), 5, 0);
+            var bottom = EndlessScene.Place(Child(cam.transform, "BottomWall"), 0, -11);
+            bottom.AddComponent<BoxCollider2D>().size = new Vector2(10, 1);
+            bottom.AddComponent<BottomWallController>();
+            EndlessScene.Gate(cam.transform, "PlayerGate", -10, GateController.TypeGate.PLAYER);
+            EndlessScene.Gate(field, "EnemyGate", 0, GateController.TypeGate.ENEMY);
+            EndlessScene.Keeper(field, "PlayerGoalkeeper", -8, GoalkeeperBot.TypeGoalkeeper.PLAYER, 1);
+
+            var team = Child(cam.transform, "PlayerTeam");
+            for (int i = 0; i < 3; i++)
+            {
+                var player = EndlessScene.Place(Child(team.transform, "Player" + i), -3 + 3 * i, -5);
+                player.tag = "Player";
+                EndlessScene.Skeleton(player, "Idle");
+                foreach (var part in new[] { "Head", "Body", "Leg", "BottomLeg" })
+                    Child(player.transform, part).AddComponent<BoxCollider2D>();
+            }
+
+            var customize = scene.Add<NewEndlessCustomizeManager>();
+            var ballSprites = Get<List<Sprite>>(customize, "ballSprites");
+            foreach (var b in ServiceXML.Instance.balls) ballSprites.Add(Blank(b.id));
+
+            // The screen: level, parts passed, coins, the continue popup, and the drag area over the field.
+            var canvas = scene.Root("Canvas");
+            var drag = Child(canvas.transform, "DragArea");
+            Set(drag.AddComponent<PlayerController>(), "team", team.transform);
+
+            var popUp = scene.Add<PopUpUI>("PopUp");
+            Fill(popUp);
+            var manager = scene.Add<NEManager>();
+            Set(manager, "cameraController", cameraController);
+            Set(manager, "enemyGate", field.Find("EnemyGate").gameObject);
+            Set(manager, "popUp", popUp);
+            Set(manager, "coinPrefab", Pickup(scene, "Coin", typeof(CoinsBuff)));
+            Set(manager, "speedUpBuffPrefab", Pickup(scene, "SpeedUpBuff", typeof(SpeedUpBuff)));
+            Set(manager, "freezeBuffPrefab", Pickup(scene, "FreezeBuff", typeof(FreezeBuff)));
+            var bomb = Pickup(scene, "Bomb", typeof(Bomb));
+            Set(bomb.GetComponent<Bomb>(), "explosion", Child(bomb.transform, "Explosion", false));
+            Set(manager, "bombPrefab", bomb);
+            Fill(manager);
+            AllUnder(manager, canvas);
+            var continuePopup = Get<GameObject>(manager, "continuePopup");
+            Under(manager, continuePopup, "continuePanel", "homeBtn", "bestText");
+            Under(manager, Get<GameObject>(manager, "continuePanel"), "continueAdBtn", "continueCoinsBtn");
+            Get<Component>(manager, "continueCoinsBtn").transform.GetChild(0).GetComponent<TextMeshProUGUI>().text = "200";
+        }
+
+        // A pickup on the field: Spine animated, with a trigger collider.
+        private static GameObject Pickup(Scene scene, string name, System.Type component)
+        {
+            var go = scene.Template(name);
+            EndlessScene.Skeleton(go, "Idle");
+            go.AddComponent<BoxCollider2D>();
+            go.AddComponent(component);
+            return go;
+        }
+    }
+}
