@@ -111,7 +111,7 @@ namespace Host
             sb.AppendLine("scene: " + SceneManager.GetActiveScene().name);
             var panels = EngineHost.AllGameObjects().Where(g => g.activeInHierarchy && IsPanel(g.name)).Select(g => g.name);
             sb.AppendLine("panels: " + string.Join(", ", panels));
-            foreach (var t in EngineHost.FindAll<TMP_Text>().Where(t => t.isActiveAndEnabled && !string.IsNullOrEmpty(t.text)))
+            foreach (var t in EngineHost.FindAll<TMP_Text>().Where(t => t.isActiveAndEnabled && t.color.a > 0 && !string.IsNullOrEmpty(t.text)))
                 sb.AppendLine($"  {t.name}: {t.text.Replace("\n", " / ")}");
             return sb.ToString();
         }

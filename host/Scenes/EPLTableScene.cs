@@ -62,8 +62,6 @@ namespace Host
             Set(customize, "fieldPreviewPrefab", preview);
             Fill(customize);
             AllUnder(customize, customizePanel);
-            // Its tab and random buttons stay outside the panel: InitChoose reads their labels before it shows the panel.
-            foreach (var f in new[] { "ballsBtn", "fieldsBtn", "randomBtn" }) Get<Button>(customize, f).transform.SetParent(customize.transform, false);
             Under(customize, Get<GameObject>(customize, "ballPage"), "ballPreviewScroll", "ballNameTXT");
             Under(customize, Get<GameObject>(customize, "fieldPage"), "fieldPreviewScroll", "fieldNameTXT");
             Under(customize, Get<GameObject>(customize, "buttonForCoins"), "buttonForCoinsTxt");

@@ -36,6 +36,8 @@ namespace Host
             Get<Button>(menu, "removeAdsBtn").gameObject.SetActive(false);
             Get<TextMeshProUGUI>(menu, "coinText").gameObject.SetActive(false);
             foreach (var f in new[] { "coinText", "facebookCompanyTxt", "instagramCompanyTxt" }) Get<TextMeshProUGUI>(menu, f).text = "+200";
+            Under(menu, Get<Button>(menu, "facebookCompanyBtn").gameObject, "facebookCompanyTxt");
+            Under(menu, Get<Button>(menu, "instagramCompanyBtn").gameObject, "instagramCompanyTxt");
             foreach (var f in new[] { "crazyBtn", "zombieBtn", "endlessBtn" }) Get<Button>(menu, f).gameObject.AddComponent<ButtonVisualBehaviour>();
 
             var settingsPanel = Get<GameObject>(menu, "settingsPanel");
@@ -88,8 +90,6 @@ namespace Host
             Set(chooseTeam, "settingsPanel", settingsPanel);
             Fill(chooseTeam);
             AllUnder(chooseTeam, Get<GameObject>(chooseTeam, "panel"));
-            // Its header buttons stay outside the panel: InitChoose reads their labels before it shows the panel.
-            foreach (var f in new[] { "worldCupBTN", "crazyBTN", "randomBtn" }) Get<Button>(chooseTeam, f).transform.SetParent(chooseTeam.transform, false);
             Under(chooseTeam, Get<GameObject>(chooseTeam, "teamPage"), "teamNameTXT");
             Under(chooseTeam, Get<GameObject>(chooseTeam, "ballPage"), "ballNameTXT");
             Under(chooseTeam, Get<GameObject>(chooseTeam, "fieldPage"), "fieldNameTXT");
