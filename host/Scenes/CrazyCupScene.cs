@@ -20,21 +20,14 @@ namespace Host
         {
             var managers = scene.Add<GameManagers>();
             var field = managers.transform;
-            Set(managers, "ball", Ball(field, "Ball", "Ball").GetComponent<BallController>());
+            Set(managers, "ball", EndlessScene.Ball(field).GetComponent<BallController>());
 
-            var cam = Child(field, "Main Camera");
-            cam.tag = "MainCamera";
-            cam.transform.position = new Vector3(0, 0, -10);
+            var cam = EndlessScene.MainCamera(field, managers);
             Child(cam.transform, "Background");
-            Set(managers, "cam", cam.AddComponent<Camera>());
             cam.AddComponent<CameraController>();
             Set(managers, "dynamicObjectContainer", Child(field, "DynamicObjects").transform);
 
-            EndlessScene.Place(Child(field, "LeftWall"), -5, 0);
-            EndlessScene.Place(Child(field, "RightWall"), 5, 0);
-            var bottom = EndlessScene.Place(Child(field, "BottomWall"), 0, -11);
-            bottom.AddComponent<BoxCollider2D>().size = new Vector2(10, 1);
-            bottom.AddComponent<BottomWallController>();
+            EndlessScene.Walls(field, field);
             EndlessScene.Gate(field, "PlayerGate", -10, GateController.TypeGate.PLAYER);
             EndlessScene.Keeper(field, "PlayerGoalkeeper", -8, GoalkeeperBot.TypeGoalkeeper.PLAYER, 1);
 
@@ -58,26 +51,16 @@ namespace Host
                 }
             }
 
-            var team = Child(field, "PlayerTeam");
-            for (int i = 0; i < 3; i++)
-            {
-                var player = EndlessScene.Place(Child(team.transform, "Player" + i), -3 + 3 * i, -5);
-                player.tag = "Player";
-                EndlessScene.Skeleton(player, "Idle");
-                foreach (var part in new[] { "Head", "Body", "Leg", "BottomLeg" })
-                    Child(player.transform, part).AddComponent<BoxCollider2D>();
-            }
+            var team = EndlessScene.Team(field);
 
-            var customize = scene.Add<EndlessCustomizeManager>();
-            var ballSprites = Get<List<Sprite>>(customize, "ballSprites");
-            foreach (var b in ServiceXML.Instance.balls) ballSprites.Add(Blank(b.id));
+            var customize = EndlessScene.BallSprites(scene.Add<EndlessCustomizeManager>());
 
             // The coins, buffs and obstacles by the enemy slots.
             Set(scene.Add<CoinsCCController>(), "coinPrefab", PrefabsCrazyCup.Coin);
             var buffs = scene.Add<BuffManager>();
             Get<List<GameObject>>(buffs, "buffPrefabs").AddRange(PrefabsCrazyCup.Buffs);
             // The extra balls of the multiplier: clones of the ball, tagged apart from it.
-            PrefabsCrazyCup.Buffs.Find(b => b.name == "MultiplierBuff").GetComponent<MultiplierBuff>().ballPrefab = Ball(scene.Templates.transform, "BallClone", "BallClone");
+            PrefabsCrazyCup.Buffs.Find(b => b.name == "MultiplierBuff").GetComponent<MultiplierBuff>().ballPrefab = EndlessScene.Ball(scene.Templates.transform, "BallClone", "BallClone");
             var obstacles = scene.Add<ObstacleManager>();
             Get<List<GameObject>>(obstacles, "obstaclePrefabs").AddRange(PrefabsCrazyCup.Obstacles);
 
@@ -149,25 +132,6 @@ namespace Host
             panel.SetActive(false);
             Get<GameObject>(reward, "settingsPanel").SetActive(false);
             return reward;
-        }
-
-        // A ball: tagged, with its trails (named after the balls) and a speed-up trail.
-        public static GameObject Ball(Transform parent, string name, string tag)
-        {
-            var ball = Child(parent, name, false);
-            ball.tag = tag;
-            ball.AddComponent<Rigidbody2D>();
-            ball.AddComponent<BoxCollider2D>().size = new Vector2(0.5f, 0.5f);
-            ball.AddComponent<Animator>();
-            ball.AddComponent<SpriteRenderer>();
-            var controller = ball.AddComponent<BallController>();
-            var trails = Get<List<GameObject>>(controller, "presetsBalls");
-            foreach (var id in ServiceXML.Instance.balls.Select(b => b.id).Where(id => id.EndsWith("Ball")))
-                trails.Add(Child(ball.transform, id.Substring(0, id.Length - 4) + "Trail", false));
-            trails.Add(Child(ball.transform, "SpeedUpTrail", false));
-            while (trails.Count < 6) trails.Add(Child(ball.transform, "Trail" + trails.Count, false));
-            ball.SetActive(true);
-            return ball;
         }
     }
 }

@@ -17,26 +17,9 @@ namespace Host
             var managers = scene.Add<GameManagers>();
             var field = managers.transform;
 
-            // The ball: tagged "Ball", with its trails (named after the balls) and a speed-up trail.
-            var ball = Child(field, "Ball", false);
-            ball.tag = "Ball";
-            ball.AddComponent<Rigidbody2D>();
-            ball.AddComponent<BoxCollider2D>().size = new Vector2(0.5f, 0.5f);
-            ball.AddComponent<Animator>();
-            ball.AddComponent<SpriteRenderer>();
-            var controller = ball.AddComponent<BallController>();
-            var trails = Get<List<GameObject>>(controller, "presetsBalls");
-            foreach (var id in ServiceXML.Instance.balls.Select(b => b.id).Where(id => id.EndsWith("Ball")))
-                trails.Add(Child(ball.transform, id.Substring(0, id.Length - 4) + "Trail", false));
-            trails.Add(Child(ball.transform, "SpeedUpTrail", false));
-            while (trails.Count < 6) trails.Add(Child(ball.transform, "Trail" + trails.Count, false));
-            ball.SetActive(true);
-            Set(managers, "ball", controller);
+            Set(managers, "ball", Ball(field).GetComponent<BallController>());
 
-            var cam = Child(field, "Main Camera");
-            cam.tag = "MainCamera";
-            cam.transform.position = new Vector3(0, 0, -10);
-            Set(managers, "cam", cam.AddComponent<Camera>());
+            var cam = MainCamera(field, managers);
             cam.AddComponent<CameraController>();
 
             // Six enemy slots, in three rows.
@@ -49,34 +32,16 @@ namespace Host
             }
             Set(managers, "dynamicObjectContainer", Child(field, "DynamicObjects").transform);
 
-            Place(Child(field, "LeftWall"), -5, 0);
-            Place(Child(field, "RightWall"), 5, 0);
-            var bottom = Place(Child(field, "BottomWall"), 0, -11);
-            bottom.AddComponent<BoxCollider2D>().size = new Vector2(10, 1);
-            bottom.AddComponent<BottomWallController>();
+            Walls(field, field);
             Gate(field, "PlayerGate", -10, GateController.TypeGate.PLAYER);
             Gate(field, "EnemyGate", 20, GateController.TypeGate.ENEMY);
             Keeper(field, "PlayerGoalkeeper", -8, GoalkeeperBot.TypeGoalkeeper.PLAYER, 1);
             Keeper(field, "EnemyGoalkeeper", 18, GoalkeeperBot.TypeGoalkeeper.ENEMY, -1);
 
-            // The player's team: footballers whose parts the ball reacts to.
-            var team = Child(field, "PlayerTeam");
-            for (int i = 0; i < 3; i++)
-            {
-                var player = Place(Child(team.transform, "Player" + i), -3 + 3 * i, -5);
-                player.tag = "Player";
-                Skeleton(player, "Idle");
-                foreach (var part in new[] { "Head", "Body", "Leg", "BottomLeg" })
-                {
-                    var c = Child(player.transform, part);
-                    c.AddComponent<BoxCollider2D>();
-                }
-            }
+            var team = Team(field);
 
             // The sprites and coins of the match.
-            var customize = scene.Add<EndlessCustomizeManager>();
-            var ballSprites = Get<List<Sprite>>(customize, "ballSprites");
-            foreach (var b in ServiceXML.Instance.balls) ballSprites.Add(Blank(b.id));
+            var customize = BallSprites(scene.Add<EndlessCustomizeManager>());
             var coins = scene.Add<CoinsEndlessController>();
             var coin = scene.Template("Coin");
             coin.AddComponent<MeshRenderer>();
@@ -111,6 +76,67 @@ namespace Host
             Get<TMP_Text>(manager, "goalCoinText").text = "+3";
             Get<TMP_Text>(manager, "addTimeText").text = "+15";
             scene.Add<EndlessTutorial>();
+        }
+
+        // A ball: tagged, with its trails (named after the balls) and a speed-up trail.
+        public static GameObject Ball(Transform parent, string name = "Ball", string tag = "Ball")
+        {
+            var ball = Child(parent, name, false);
+            ball.tag = tag;
+            ball.AddComponent<Rigidbody2D>();
+            ball.AddComponent<BoxCollider2D>().size = new Vector2(0.5f, 0.5f);
+            ball.AddComponent<Animator>();
+            ball.AddComponent<SpriteRenderer>();
+            var controller = ball.AddComponent<BallController>();
+            var trails = Get<List<GameObject>>(controller, "presetsBalls");
+            foreach (var id in ServiceXML.Instance.balls.Select(b => b.id).Where(id => id.EndsWith("Ball")))
+                trails.Add(Child(ball.transform, id.Substring(0, id.Length - 4) + "Trail", false));
+            trails.Add(Child(ball.transform, "SpeedUpTrail", false));
+            while (trails.Count < 6) trails.Add(Child(ball.transform, "Trail" + trails.Count, false));
+            ball.SetActive(true);
+            return ball;
+        }
+
+        public static GameObject MainCamera(Transform field, GameManagers managers)
+        {
+            var cam = Child(field, "Main Camera");
+            cam.tag = "MainCamera";
+            cam.transform.position = new Vector3(0, 0, -10);
+            Set(managers, "cam", cam.AddComponent<Camera>());
+            return cam;
+        }
+
+        // The side walls at x = ±5, and the bottom wall that sends the ball back.
+        public static void Walls(Transform field, Transform bottomParent)
+        {
+            Place(Child(field, "LeftWall"), -5, 0);
+            Place(Child(field, "RightWall"), 5, 0);
+            var bottom = Place(Child(bottomParent, "BottomWall"), 0, -11);
+            bottom.AddComponent<BoxCollider2D>().size = new Vector2(10, 1);
+            bottom.AddComponent<BottomWallController>();
+        }
+
+        // The player's team: footballers whose parts the ball reacts to.
+        public static GameObject Team(Transform parent)
+        {
+            var team = Child(parent, "PlayerTeam");
+            for (int i = 0; i < 3; i++)
+            {
+                var player = Place(Child(team.transform, "Player" + i), -3 + 3 * i, -5);
+                player.tag = "Player";
+                Skeleton(player, "Idle");
+                foreach (var part in new[] { "Head", "Body", "Leg", "BottomLeg" })
+                    Child(player.transform, part).AddComponent<BoxCollider2D>();
+            }
+            return team;
+        }
+
+        // The match's ball sprites, one blank sprite named after each ball.
+        public static T BallSprites<T>(T customize) where T : Component
+        {
+            var ballSprites = Get<List<Sprite>>(customize, "ballSprites");
+            foreach (var b in ServiceXML.Instance.balls) ballSprites.Add(Blank(b.id));
+            return customize;
         }
 
         public static GameObject Place(GameObject go, float x, float y)

@@ -16,25 +16,9 @@ namespace Host
             var managers = scene.Add<GameManagers>();
             var field = managers.transform;
 
-            var ball = Child(field, "Ball", false);
-            ball.tag = "Ball";
-            ball.AddComponent<Rigidbody2D>();
-            ball.AddComponent<BoxCollider2D>().size = new Vector2(0.5f, 0.5f);
-            ball.AddComponent<Animator>();
-            ball.AddComponent<SpriteRenderer>();
-            var controller = ball.AddComponent<BallController>();
-            var trails = Get<List<GameObject>>(controller, "presetsBalls");
-            foreach (var id in ServiceXML.Instance.balls.Select(b => b.id).Where(id => id.EndsWith("Ball")))
-                trails.Add(Child(ball.transform, id.Substring(0, id.Length - 4) + "Trail", false));
-            trails.Add(Child(ball.transform, "SpeedUpTrail", false));
-            while (trails.Count < 6) trails.Add(Child(ball.transform, "Trail" + trails.Count, false));
-            ball.SetActive(true);
-            Set(managers, "ball", controller);
+            Set(managers, "ball", EndlessScene.Ball(field).GetComponent<BallController>());
 
-            var cam = Child(field, "Main Camera");
-            cam.tag = "MainCamera";
-            cam.transform.position = new Vector3(0, 0, -10);
-            Set(managers, "cam", cam.AddComponent<Camera>());
+            var cam = EndlessScene.MainCamera(field, managers);
             var cameraController = cam.AddComponent<NewCameraController>();
 
             // The slots of a part, from its bottom edge.
@@ -47,28 +31,14 @@ namespace Host
             }
             Set(managers, "dynamicObjectContainer", Child(field, "DynamicObjects").transform);
 
-            EndlessScene.Place(Child(field, "LeftWall"), -5, 0);
-            EndlessScene.Place(Child(field, "RightWall"), 5, 0);
-            var bottom = EndlessScene.Place(Child(cam.transform, "BottomWall"), 0, -11);
-            bottom.AddComponent<BoxCollider2D>().size = new Vector2(10, 1);
-            bottom.AddComponent<BottomWallController>();
+            EndlessScene.Walls(field, cam.transform);
             EndlessScene.Gate(cam.transform, "PlayerGate", -10, GateController.TypeGate.PLAYER);
             EndlessScene.Gate(field, "EnemyGate", 0, GateController.TypeGate.ENEMY);
             EndlessScene.Keeper(field, "PlayerGoalkeeper", -8, GoalkeeperBot.TypeGoalkeeper.PLAYER, 1);
 
-            var team = Child(cam.transform, "PlayerTeam");
-            for (int i = 0; i < 3; i++)
-            {
-                var player = EndlessScene.Place(Child(team.transform, "Player" + i), -3 + 3 * i, -5);
-                player.tag = "Player";
-                EndlessScene.Skeleton(player, "Idle");
-                foreach (var part in new[] { "Head", "Body", "Leg", "BottomLeg" })
-                    Child(player.transform, part).AddComponent<BoxCollider2D>();
-            }
+            var team = EndlessScene.Team(cam.transform);
 
-            var customize = scene.Add<NewEndlessCustomizeManager>();
-            var ballSprites = Get<List<Sprite>>(customize, "ballSprites");
-            foreach (var b in ServiceXML.Instance.balls) ballSprites.Add(Blank(b.id));
+            var customize = EndlessScene.BallSprites(scene.Add<NewEndlessCustomizeManager>());
 
             // The screen: level, parts passed, coins, the continue popup, and the drag area over the field.
             var canvas = scene.Root("Canvas");

@@ -17,29 +17,14 @@ namespace Host
         {
             var managers = scene.Add<GameManagers>();
             var field = managers.transform;
-            Set(managers, "ball", Ball(field, "Ball", "Ball"));
+            Set(managers, "ball", EndlessScene.Ball(field).GetComponent<BallController>());
 
-            var cam = Child(field, "Main Camera");
-            cam.tag = "MainCamera";
-            cam.transform.position = new Vector3(0, 0, -10);
-            Set(managers, "cam", cam.AddComponent<Camera>());
+            var cam = EndlessScene.MainCamera(field, managers);
             var cameraController = cam.AddComponent<CameraController>();
 
-            EndlessScene.Place(Child(field, "LeftWall"), -5, 0);
-            EndlessScene.Place(Child(field, "RightWall"), 5, 0);
-            var bottom = EndlessScene.Place(Child(field, "BottomWall"), 0, -11);
-            bottom.AddComponent<BoxCollider2D>().size = new Vector2(10, 1);
-            bottom.AddComponent<BottomWallController>();
+            EndlessScene.Walls(field, field);
 
-            var team = Child(field, "PlayerTeam");
-            for (int i = 0; i < 3; i++)
-            {
-                var player = EndlessScene.Place(Child(team.transform, "Player" + i), -3 + 3 * i, -5);
-                player.tag = "Player";
-                EndlessScene.Skeleton(player, "Idle");
-                foreach (var part in new[] { "Head", "Body", "Leg", "BottomLeg" })
-                    Child(player.transform, part).AddComponent<BoxCollider2D>();
-            }
+            var team = EndlessScene.Team(field);
 
             // The fans: their line is a trigger that notices the zombies reaching it.
             var fans = EndlessScene.Place(Child(field, "Fans", false), 0, -30);
@@ -67,9 +52,7 @@ namespace Host
             detector.head = Child(detector.notification.transform, "head").AddComponent<RectTransform>();
             detectorGo.SetActive(true);
 
-            var customize = scene.Add<EndlessCustomizeManager>();
-            var ballSprites = Get<List<Sprite>>(customize, "ballSprites");
-            foreach (var b in ServiceXML.Instance.balls) ballSprites.Add(Blank(b.id));
+            var customize = EndlessScene.BallSprites(scene.Add<EndlessCustomizeManager>());
 
             var canvas = scene.Root("Canvas");
             var drag = Child(canvas.transform, "DragArea");
@@ -77,7 +60,7 @@ namespace Host
             Set(drag.AddComponent<PlayerController>(), "team", team.transform);
 
             // The buffs, in ZMManager's order, and the clone ball of the multiplier.
-            var cloneBall = Ball(scene.Templates.transform, "BallClone", "BallClone");
+            var cloneBall = EndlessScene.Ball(scene.Templates.transform, "BallClone", "BallClone");
             var buffs = new List<GameObject>
             {
                 Buff(scene, "Bomb", typeof(Bomb)), Buff(scene, "FreezeBuff", typeof(FreezeBuff)),
@@ -128,25 +111,6 @@ namespace Host
             Get<GameObject>(endMatch, "sharePanel").SetActive(false);
             Get<TextMeshProUGUI>(endMatch, "goalCoinText").gameObject.SetActive(false);
             panel.SetActive(false);
-        }
-
-        // A match ball: tagged, with its trails (named after the balls) and the speed-up trail.
-        private static BallController Ball(Transform parent, string name, string tag)
-        {
-            var ball = Child(parent, name, false);
-            ball.tag = tag;
-            ball.AddComponent<Rigidbody2D>();
-            ball.AddComponent<BoxCollider2D>().size = new Vector2(0.5f, 0.5f);
-            ball.AddComponent<Animator>();
-            ball.AddComponent<SpriteRenderer>();
-            var controller = ball.AddComponent<BallController>();
-            var trails = Get<List<GameObject>>(controller, "presetsBalls");
-            foreach (var id in ServiceXML.Instance.balls.Select(b => b.id).Where(id => id.EndsWith("Ball")))
-                trails.Add(Child(ball.transform, id.Substring(0, id.Length - 4) + "Trail", false));
-            trails.Add(Child(ball.transform, "SpeedUpTrail", false));
-            while (trails.Count < 6) trails.Add(Child(ball.transform, "Trail" + trails.Count, false));
-            ball.SetActive(true);
-            return controller;
         }
 
         private static GameObject Buff(Scene scene, string name, System.Type type)

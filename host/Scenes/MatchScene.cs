@@ -1,0 +1,83 @@
+// A league or cup match (WCManager, EPLManager) on the match machinery of EndlessScene: the field runs up the y axis,
+// the player's gate at the bottom, the enemy's at the top, seven enemy slots between them.
+using System.Collections.Generic;
+using System.Linq;
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
+using static Host.SceneKit;
+using Object = UnityEngine.Object;
+
+namespace Host
+{
+    public static class MatchScene
+    {
+        // `prepare` sets what the manager needs before the host fills it; `hidden` are its objects that start hidden.
+        public static T Build<T>(Scene scene, System.Action<T> prepare, params string[] hidden) where T : MonoBehaviour
+        {
+            var managers = scene.Add<GameManagers>();
+            var field = managers.transform;
+
+            Set(managers, "ball", EndlessScene.Ball(field).GetComponent<BallController>());
+
+            var cam = EndlessScene.MainCamera(field, managers);
+            Child(cam.transform, "Background");
+            cam.AddComponent<CameraController>();
+
+            // Seven enemy slots, in rows up the field.
+            var points = Child(field, "Points");
+            for (int i = 0; i < 7; i++)
+            {
+                var p = Child(points.transform, "Point" + i);
+                p.transform.position = new Vector3(i % 2 == 0 ? -2 : 2, 3 + 2.5f * i, 0);
+                managers.listPoints.Add(p.transform);
+            }
+            Set(managers, "dynamicObjectContainer", Child(field, "DynamicObjects").transform);
+
+            EndlessScene.Walls(field, field);
+            EndlessScene.Gate(field, "PlayerGate", -10, GateController.TypeGate.PLAYER);
+            EndlessScene.Gate(field, "EnemyGate", 24, GateController.TypeGate.ENEMY);
+            EndlessScene.Keeper(field, "PlayerGoalkeeper", -8, GoalkeeperBot.TypeGoalkeeper.PLAYER, 1);
+            EndlessScene.Keeper(field, "EnemyGoalkeeper", 22, GoalkeeperBot.TypeGoalkeeper.ENEMY, -1);
+
+            var team = EndlessScene.Team(field);
+
+            var customize = EndlessScene.BallSprites(scene.Add<EndlessCustomizeManager>());
+
+            // The screen: the match's texts, buttons and popups, and the drag area over the field.
+            var canvas = scene.Root("Canvas");
+            var drag = Child(canvas.transform, "DragArea");
+            var playerController = drag.AddComponent<PlayerController>();
+            Set(playerController, "team", team.transform);
+
+            var popUp = scene.Add<PopUpUI>("PopUp");
+            Fill(popUp);
+            var manager = scene.Add<T>();
+            Set(manager, "popUp", popUp);
+            prepare(manager);
+            // The score and the flags sit in their bars, which the shoot-out hides.
+            var scoreBar = Child(canvas.transform, "ScoreBar");
+            Set(manager, "scoreGoalText", Child(scoreBar.transform, "scoreGoalText").AddComponent<TextMeshProUGUI>());
+            Set(manager, "playerFlag", Child(Child(scoreBar.transform, "PlayerFlagBar").transform, "playerFlag").AddComponent<Image>());
+            Set(manager, "enemyFlag", Child(Child(scoreBar.transform, "EnemyFlagBar").transform, "enemyFlag").AddComponent<Image>());
+            Set(manager, "softCurrency", Child(Child(canvas.transform, "CoinsBar").transform, "softCurrency").AddComponent<TextMeshProUGUI>());
+            Fill(manager);
+            AllUnder(manager, canvas);
+            var endMatch = Get<GameObject>(manager, "endMatchPopup");
+            Under(manager, endMatch, "continueADS", "buttons", "sharePopup", "titleEndMatch", "title0", "title1", "title2", "backgroundVictory", "backgroundEndMatch");
+            Under(manager, Get<GameObject>(manager, "continueADS"), "timeSlider", "playADS", "playForCoins", "adLoading");
+            Under(manager, Get<GameObject>(manager, "buttons"), "backBtn", "backMenu", "shareBtn");
+            Under(manager, Get<GameObject>(manager, "pausePopup"), "resumeBtn", "backBtnPause", "soundBtn", "musicBtn");
+            foreach (var f in new[] { "pausePopup", "endMatchPopup", "sharePopup", "sharePanel", "shareChPanel", "backgroundStaticGoal", "adLoading" }.Concat(hidden))
+                Get<Object>(manager, f).GetTransform().gameObject.SetActive(false);
+            foreach (var f in new[] { "timerText1", "timerText2", "timerText3", "goalCoinText", "goalStaticText0", "goalStaticText1", "goalStaticText2" })
+                Get<TextMeshProUGUI>(manager, f).gameObject.SetActive(false);
+            Get<TMP_Text>(manager, "timerText1").text = "1";
+            Get<TMP_Text>(manager, "timerText2").text = "2";
+            Get<TMP_Text>(manager, "timerText3").text = "3";
+            Get<TMP_Text>(manager, "goalCoinText").text = "+3";
+
+            return manager;
+        }
+    }
+}
