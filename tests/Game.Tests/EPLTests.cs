@@ -135,8 +135,8 @@ namespace Game.Tests
             // A new season: the menu's EPL button opens the chooser; its confirm loads the table, which starts season 2.
             play.Do("click TableMain.homeBtn", "click MainMenu.ePLBtn");
             Assert.True(UC.eplStartNew);
-            Preloader.Instance.LoadNewScene("EPLTable", 2);
-            screen = play.Do("wait 0.1");
+            for (int i = 0; i < 5 && SceneManager.GetActiveScene().name == "Menu"; i++)
+                screen = play.Do("click ChooseTeam.confirmChoiceBTN", "wait 0.1");
             Assert.Equal((2, 1, 1), (UC.eplSeasons.Count, UC.eplCurrentSeasonId, UC.eplCurrentDay));
             Assert.Contains("1. Liverpool  0  0:0  0", Rows(screen));
         }

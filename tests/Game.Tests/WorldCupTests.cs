@@ -123,8 +123,6 @@ namespace Game.Tests
             Assert.Contains("stageTxt: Group Stage, Matchday 2", screen);
             Assert.Equal(1, Player.wins);
 
-            // The chooser's first visit in this mode hides its random button, whose label it then reads (see the report).
-            UC.wcFreeTeamClaimed = true;
             play.Do("click WCMainPanel.btnHome", "wait 1", "click MainMenu.worldCupBtn", "click MainMenu.newEasyGameBtn");
             Assert.Contains("worldCupPanel", play.Do("click PopUpUI.yesBtn"));
             for (int i = 0; i < 4 && SceneManager.GetActiveScene().name == "Menu"; i++)
