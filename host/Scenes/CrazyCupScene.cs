@@ -82,26 +82,10 @@ namespace Host
             var golden = Child(manager.transform, "goldenBallPopup");
             Child(Child(golden.transform, "Window").transform, "Title").AddComponent<TextMeshProUGUI>();
             Set(manager, "goldenBallPopup", golden);
-            var scoreBar = Child(canvas.transform, "ScoreBar");
-            Set(manager, "scoreGoalText", Child(scoreBar.transform, "scoreGoalText").AddComponent<TextMeshProUGUI>());
-            Set(manager, "playerFlag", Child(Child(scoreBar.transform, "PlayerFlagBar").transform, "playerFlag").AddComponent<Image>());
-            Set(manager, "enemyFlag", Child(Child(scoreBar.transform, "EnemyFlagBar").transform, "enemyFlag").AddComponent<Image>());
-            Set(manager, "softCurrency", Child(Child(canvas.transform, "CoinsBar").transform, "softCurrency").AddComponent<TextMeshProUGUI>());
-            Fill(manager);
-            AllUnder(manager, canvas);
-            var endMatch = Get<GameObject>(manager, "endMatchPopup");
-            Under(manager, endMatch, "continueADS", "buttons", "sharePopup", "titleEndMatch", "title0", "title1", "title2", "backgroundVictory", "backgroundEndMatch", "reMatchPanel");
-            Under(manager, Get<GameObject>(manager, "continueADS"), "timeSlider", "playADS", "adLoading", "softCurrencyText", "adsRematchText");
-            Under(manager, Get<GameObject>(manager, "buttons"), "backBtn", "backMenu", "shareBtn", "replayBtn");
-            Under(manager, Get<GameObject>(manager, "pausePopup"), "resumeBtn", "backBtnPause", "soundBtn", "musicBtn");
-            foreach (var f in new[] { "pausePopup", "endMatchPopup", "sharePopup", "sharePanel", "shareChPanel", "backgroundStaticGoal", "goldenBallPopup", "adLoading", "backgroundVictory" })
-                Get<GameObject>(manager, f).SetActive(false);
-            foreach (var f in new[] { "timerText1", "timerText2", "timerText3", "goalCoinText", "goalStaticText0", "goalStaticText1", "goalStaticText2" })
-                Get<TextMeshProUGUI>(manager, f).gameObject.SetActive(false);
-            Get<TMP_Text>(manager, "timerText1").text = "1";
-            Get<TMP_Text>(manager, "timerText2").text = "2";
-            Get<TMP_Text>(manager, "timerText3").text = "3";
-            Get<TMP_Text>(manager, "goalCoinText").text = "+3";
+            MatchScene.Screen(manager, canvas,
+                new[] { "continueADS", "buttons", "sharePopup", "titleEndMatch", "title0", "title1", "title2", "backgroundVictory", "backgroundEndMatch", "reMatchPanel" },
+                new[] { "timeSlider", "playADS", "adLoading", "softCurrencyText", "adsRematchText" },
+                new[] { "backBtn", "backMenu", "shareBtn", "replayBtn" }, new[] { "goldenBallPopup", "backgroundVictory" });
 
             // The champion's animation, which leads to the same reward panel.
             var win = Get<CCWinAnimation>(manager, "winAnimation");

@@ -55,7 +55,18 @@ namespace Host
             var manager = scene.Add<T>();
             Set(manager, "popUp", popUp);
             prepare(manager);
-            // The score and the flags sit in their bars, which the shoot-out hides.
+            Screen(manager, canvas,
+                new[] { "continueADS", "buttons", "sharePopup", "titleEndMatch", "title0", "title1", "title2", "backgroundVictory", "backgroundEndMatch" },
+                new[] { "timeSlider", "playADS", "playForCoins", "adLoading" },
+                new[] { "backBtn", "backMenu", "shareBtn" }, hidden);
+
+            return manager;
+        }
+
+        // The match's screen: the score and the flags in their bars (which the shoot-out hides), the end-of-match
+        // popup with its rematch and buttons, the pause popup, and the countdown and goal texts, hidden at first.
+        public static void Screen(Component manager, GameObject canvas, string[] endMatch, string[] continueAds, string[] buttons, IEnumerable<string> hidden)
+        {
             var scoreBar = Child(canvas.transform, "ScoreBar");
             Set(manager, "scoreGoalText", Child(scoreBar.transform, "scoreGoalText").AddComponent<TextMeshProUGUI>());
             Set(manager, "playerFlag", Child(Child(scoreBar.transform, "PlayerFlagBar").transform, "playerFlag").AddComponent<Image>());
@@ -63,10 +74,9 @@ namespace Host
             Set(manager, "softCurrency", Child(Child(canvas.transform, "CoinsBar").transform, "softCurrency").AddComponent<TextMeshProUGUI>());
             Fill(manager);
             AllUnder(manager, canvas);
-            var endMatch = Get<GameObject>(manager, "endMatchPopup");
-            Under(manager, endMatch, "continueADS", "buttons", "sharePopup", "titleEndMatch", "title0", "title1", "title2", "backgroundVictory", "backgroundEndMatch");
-            Under(manager, Get<GameObject>(manager, "continueADS"), "timeSlider", "playADS", "playForCoins", "adLoading");
-            Under(manager, Get<GameObject>(manager, "buttons"), "backBtn", "backMenu", "shareBtn");
+            Under(manager, Get<GameObject>(manager, "endMatchPopup"), endMatch);
+            Under(manager, Get<GameObject>(manager, "continueADS"), continueAds);
+            Under(manager, Get<GameObject>(manager, "buttons"), buttons);
             Under(manager, Get<GameObject>(manager, "pausePopup"), "resumeBtn", "backBtnPause", "soundBtn", "musicBtn");
             foreach (var f in new[] { "pausePopup", "endMatchPopup", "sharePopup", "sharePanel", "shareChPanel", "backgroundStaticGoal", "adLoading" }.Concat(hidden))
                 Get<Object>(manager, f).GetTransform().gameObject.SetActive(false);
@@ -76,8 +86,6 @@ namespace Host
             Get<TMP_Text>(manager, "timerText2").text = "2";
             Get<TMP_Text>(manager, "timerText3").text = "3";
             Get<TMP_Text>(manager, "goalCoinText").text = "+3";
-
-            return manager;
         }
     }
 }
