@@ -128,7 +128,7 @@ namespace Host
             var target = Resolve(spec);
             var button = target as Button ?? (target as Component)?.GetComponent<Button>() ?? (target as GameObject)?.GetComponent<Button>();
             if (button == null) throw new HostException($"click: {spec} is not a button");
-            if (!button.gameObject.activeInHierarchy || !button.interactable) throw new HostException($"click: {spec} is not shown or not interactable");
+            if (!button.gameObject.activeInHierarchy || !button.interactable || !button.enabled) throw new HostException($"click: {spec} is not shown or not interactable");
             // Unity's event system logs an exception thrown by a button's handler, and the game goes on.
             try { button.onClick.Invoke(); }
             catch (Exception e) { log.AppendLine($"Exception in {spec}'s click handler: {e.GetType().Name}: {e.Message}\n{e.StackTrace}"); }
@@ -142,12 +142,7 @@ namespace Host
             data.position = data.pressPosition + new Vector2(dx, dy);
             foreach (var h in EngineHost.Components(go).OfType<IBeginDragHandler>()) h.OnBeginDrag(data);
             rt.anchoredPosition += new Vector2(dx, dy);
-            var scroll = go.GetComponent<ScrollRect>();
-            if (scroll != null && rt.childCount > 1)
-            {
-                var width = rt.GetChild(0).GetComponent<RectTransform>().rect.width * (rt.childCount - 1);
-                scroll.horizontalNormalizedPosition = Mathf.Clamp(-rt.anchoredPosition.x / width, 0, 1);
-            }
+            Frames(1); // a drag spans frames: its scroll tells the new position before the drag ends
             foreach (var h in EngineHost.Components(go).OfType<IEndDragHandler>()) h.OnEndDrag(data);
         }
 

@@ -22,9 +22,10 @@ namespace Host
             foreach (var f in new[] { "rewardsTxt", "claimBtn", "closeBtn" }) Get<Component>(daily, f).transform.SetParent(dailyPanel, false);
 
             // The main menu: panels shared with the customization and settings components. The customization
-            // component sits on its panel: its Start reads the tabs' labels, which only an active panel shows.
+            // component, as the chooser, sits on an always-active object with its panel as a child.
+            var customizationPanel = Child(customization.transform, "customizationPanel");
             Set(menu, "popupPanel", popUp.gameObject);
-            Set(menu, "customizationPanel", customization.gameObject);
+            Set(menu, "customizationPanel", customizationPanel);
             Fill(menu);
             Under(menu, Get<GameObject>(menu, "continuePanel"), "continueBtn", "newGameCrazy", "newEasyGameBtn", "newNormalGameBtn", "newNormalGameTxt",
                 "newHardGameBtn", "newHardGameTxt", "newEPLGameBtn", "continueBackBtn", "wcTitleTxt", "ccTitleTxt", "eplTitleTxt");
@@ -32,7 +33,6 @@ namespace Host
                 "otherShoeLineBtn", "otherBlockyWordsBtn");
             foreach (var f in new[] { "settingsPanel", "freeGiftPanel", "continuePanel", "moreGamesPanel" })
                 Get<GameObject>(menu, f).SetActive(false);
-            scene.Hide(customization.gameObject);
             Get<Button>(menu, "removeAdsBtn").gameObject.SetActive(false);
             Get<TextMeshProUGUI>(menu, "coinText").gameObject.SetActive(false);
             foreach (var f in new[] { "coinText", "facebookCompanyTxt", "instagramCompanyTxt" }) Get<TextMeshProUGUI>(menu, f).text = "+200";
@@ -58,7 +58,7 @@ namespace Host
             Fill(settings);
             Under(settings, settingsPanel, "soundBTN", "musicBTN", "playGamesBTN", "okBTN", "pickLanguageBTN", "removeAdsBTN", "achievementBtm", "leaderboadrBtn");
 
-            Set(customization, "customizationPanel", customization.gameObject);
+            Set(customization, "customizationPanel", customizationPanel);
             Set(customization, "mainMenuPanel", Get<GameObject>(menu, "mainMenu"));
             Set(customization, "settingsPanel", settingsPanel);
             Set(customization, "backBTN", Get<Button>(menu, "customizationCloseBtn"));
@@ -68,6 +68,10 @@ namespace Host
             Under(customization, Get<GameObject>(customization, "fieldsPanel"), "fieldNameTXT");
             Under(customization, Get<GameObject>(customization, "buttonForCoins"), "buttonForCoinsTxt");
             Under(customization, Get<GameObject>(customization, "buttonForAdd"), "buttonForAddTxt");
+            var customizationRandom = Get<Transform>(customization, "randomScrollParent");
+            for (int i = 0; i < 5; i++) Child(customizationRandom, "Random" + i).AddComponent<Image>();
+            AllUnder(customization, customizationPanel);
+            customizationPanel.SetActive(false);
             Get<GameObject>(customization, "randomPurchasePanel").SetActive(false);
             Get<GameObject>(customization, "packPanel").SetActive(false);
             Scroll(Get<Transform>(customization, "teamWCPreviewScroll"), customization.OnNormalTeamScrollValueChanged);

@@ -1,5 +1,6 @@
 // Stand-in for Unity UI's scroll view and layout groups (UnityEngine.UI): ScrollRect, LayoutGroup,
-// HorizontalOrVerticalLayoutGroup and HorizontalLayoutGroup. They hold their state; no layout is computed.
+// HorizontalOrVerticalLayoutGroup and HorizontalLayoutGroup. A horizontal group lays out its children; a ScrollRect
+// whose content is its own object tells when that content has moved.
 using System;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
@@ -13,6 +14,7 @@ namespace UnityEngine.UI
         [SerializeField] private float m_HorizontalNormalizedPosition;
         [SerializeField] private float m_VerticalNormalizedPosition;
         [NonSerialized] private ScrollRectEvent m_OnValueChanged = new ScrollRectEvent();
+        [NonSerialized] private Vector2 m_PrevPosition;
 
         public Vector2 velocity { get; set; }
 
@@ -36,6 +38,16 @@ namespace UnityEngine.UI
         public void OnBeginDrag(PointerEventData eventData) => velocity = Vector2.zero;
 
         public void OnEndDrag(PointerEventData eventData) { }
+
+        // As Unity's LateUpdate: a content moved since the last frame tells its new position. The view shows one
+        // child, so the content scrolls over its width less one child's.
+        private void LateUpdate()
+        {
+            var content = (RectTransform)transform;
+            if (content.anchoredPosition == m_PrevPosition) return;
+            m_PrevPosition = content.anchoredPosition;
+            horizontalNormalizedPosition = -m_PrevPosition.x / (content.rect.width - ((RectTransform)content.GetChild(0)).rect.width);
+        }
     }
 
     public abstract class LayoutGroup : UIBehaviour { }
@@ -47,5 +59,20 @@ namespace UnityEngine.UI
         public float spacing { get => m_Spacing; set => m_Spacing = value; }
     }
 
-    public class HorizontalLayoutGroup : HorizontalOrVerticalLayoutGroup { }
+    public class HorizontalLayoutGroup : HorizontalOrVerticalLayoutGroup
+    {
+        // Unity rebuilds the layout once a frame: the children one after another from x = 0, each its width and
+        // the spacing apart, and the group as wide as they are (as its content size fitter makes it).
+        private void LateUpdate()
+        {
+            var group = (RectTransform)transform;
+            float x = 0;
+            foreach (RectTransform child in group)
+            {
+                child.anchoredPosition = new Vector2(x, child.anchoredPosition.y);
+                x += child.rect.width + spacing;
+            }
+            group.sizeDelta = new Vector2(x - spacing, group.sizeDelta.y);
+        }
+    }
 }

@@ -100,6 +100,12 @@ namespace Game.Tests
             play.Do("click ChooseTeam.confirmChoiceBTN");
             Assert.Equal(("NewEndless", "Russia", "FireBall"), (Scene, Play.UC.nePlayerTeamId, Play.UC.neBallId));
 
+            // Reopened, the chooser shows the saved ball, and confirming takes it.
+            play.Restart();
+            Assert.Contains("ballNameTXT: Fire Ball", play.Do("click MainMenu.endlessBtn", "wait 0.1", "click ChooseTeam.confirmChoiceBTN", "wait 0.1"));
+            play.Do("click ChooseTeam.confirmChoiceBTN");
+            Assert.Equal(("NewEndless", "FireBall"), (Scene, Play.UC.neBallId));
+
             play.Restart();
             play.Do("click MainMenu.zombieBtn", "click ChooseTeam.confirmChoiceBTN", "wait 0.1", "click ChooseTeam.confirmChoiceBTN");
             Assert.Equal(("Zombie", "DefaultBall"), (Scene, Play.UC.zBallId));
@@ -111,6 +117,7 @@ namespace Game.Tests
             var play = AfterFirstMatch();
             play.Do("click MainMenu.zombieBtn", "click ChooseTeam.confirmChoiceBTN", "click ChooseTeam.confirmChoiceBTN", "wait 0.1");
             Assert.Contains("randomPurchasePanel", play.Do("click ChooseTeam.randomBtn"));
+            Assert.Contains("randomBtn is not shown or not interactable", play.Do("click ChooseTeam.randomBtn"));
             Assert.Equal(0, Play.UC.softCurrency);
             var screen = play.Do("wait 5");
             Assert.DoesNotContain("randomPurchasePanel", screen);
@@ -121,6 +128,8 @@ namespace Game.Tests
             Assert.Equal(2, Play.UC.purchasedBalls.Count);
             Assert.Contains("softCurrencyTxt: 150", play.Do("click PopUpUI.okBtn", "click ChooseTeam.adBtn"));
             Assert.Equal(150, Play.UC.softCurrency);
+            play.Do("click ChooseTeam.confirmChoiceBTN");
+            Assert.Equal(("Zombie", prize), (Scene, Play.UC.zBallId));
         }
 
         [Fact]
@@ -140,11 +149,24 @@ namespace Game.Tests
             Assert.Equal((0, "MoonField"), (Play.UC.softCurrency, Play.UC.currentField));
             Assert.Contains("MoonField", Play.UC.purchasedFields);
             Assert.Equal(new[] { "MoonFieldTop", "MoonFieldBottom", "MoonFieldTop", "MoonFieldBottom" }, Background());
+            Assert.DoesNotContain("fieldsPanel", play.Do("click MainMenu.customizationCloseBtn"));
 
-            play.Do("drag CustomizationUI.fieldPreviewScroll 100 0", "click CustomizationUI.confirmChoiceBTN");
+            // After a restart the background is the saved field's; closed and reopened, the customization still works.
+            play.Restart();
+            customization = EngineHost.FindAll<CustomizationUI>().First();
+            Assert.Equal("MoonFieldTop", Background()[0]);
+            play.Do("click MainMenu.customizationBtn", "click MainMenu.customizationCloseBtn", "click MainMenu.customizationBtn",
+                "click CustomizationUI.fieldsBTN", "click CustomizationUI.confirmChoiceBTN");
             Assert.Equal("DefaultField", Play.UC.currentField);
             Assert.Equal("DefaultFieldTop", Background()[0]);
-            Assert.DoesNotContain("fieldsPanel", play.Do("click MainMenu.customizationCloseBtn"));
+
+            // Its random button (two ads pay for a team) owns and shows a prize.
+            var owned = Play.UC.purchasedTeams.ToList();
+            play.Do("click CustomizationUI.teamsBTN", "click CustomizationUI.adBTN", "click CustomizationUI.adBTN", "click CustomizationUI.randomBTN");
+            screen = play.Do("wait 5");
+            var prize = Assert.Single(Play.UC.purchasedTeams.Except(owned));
+            Assert.Contains("teamNameTXT: " + ServiceXML.Instance.teams.Find(t => t.id == prize).name, screen);
+            Assert.DoesNotContain("randomPurchasePanel", screen);
         }
 
         [Fact]
