@@ -38,8 +38,6 @@ namespace Host
             EngineHost.Log = s => log.AppendLine(s);
             EngineHost.SceneBuilder = SceneKit.Build;
             SceneKit.RegisterPrefabs();
-            // The billing service owns a bought pack's items for the game, as its purchase handler would.
-            IAPManager.GivePack = id => MainRoot.Instance.userConfig.purchasedTeams.AddRange(ServiceXML.Instance.packs.Find(p => p.id == id).items);
             foreach (var name in Bootstrap)
             {
                 var type = SceneKit.FindType(name);

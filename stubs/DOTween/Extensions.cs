@@ -19,11 +19,7 @@ namespace DG.Tweening
             return t;
         }
 
-        public static T SetEase<T>(this T t, Ease ease) where T : Tween
-        {
-            if (t != null && t.active) t.ease = ease;
-            return t;
-        }
+        public static T SetEase<T>(this T t, Ease ease) where T : Tween => t;
 
         public static T SetId<T>(this T t, object objectId) where T : Tween
         {
@@ -134,20 +130,9 @@ namespace DG.Tweening
                 v => { var p = target.localPosition; p.y = Lerp.Snap(v.y, snapping); target.localPosition = p; },
                 s => new Vector3(s.x, endValue, s.z), Lerp.V3);
 
-        // Shakes the scale out by `punch` and back, `vibrato` times, each swing back `elasticity` as far,
-        // dying away to the scale it started from.
-        public static Tweener DOPunchScale(this Transform target, Vector3 punch, float duration, int vibrato = 10, float elasticity = 1)
-        {
-            int swings = Math.Max(1, vibrato);
-            return Lerp.Make<Vector3, VectorOptions>(target, duration, () => target.localScale, v => target.localScale = v,
-                s => s,
-                (start, _, p) =>
-                {
-                    float wave = (float)Math.Sin(p * Math.PI * swings);
-                    if (wave < 0) wave *= elasticity;
-                    return start + punch * (wave * (1f - p));
-                });
-        }
+        // The punch ends where it started; nothing is drawn, so the scale stays.
+        public static Tweener DOPunchScale(this Transform target, Vector3 punch, float duration, int vibrato = 10, float elasticity = 1) =>
+            Lerp.Make<Vector3, VectorOptions>(target, duration, () => target.localScale, v => target.localScale = v, s => s, Lerp.V3);
 
         public static int DOKill(this Component target, bool complete = false) => DOTween.Kill(target, complete);
     }

@@ -1,7 +1,7 @@
 // Stand-in for DOTween (DG.Tweening): the tween types Tween, Tweener, TweenerCore and Sequence, with Ease,
 // LoopType and TweenCallback. A tween moves its target's value from the value it has when the tween starts
 // (after its delay) to the end value over its duration, on the engine's clock (see DOTween.cs for the ticking).
-// Eases are the usual curves; loops restart or go back and forth (Yoyo); -1 loops for ever.
+// Every ease runs linearly (nothing is drawn); loops restart or go back and forth (Yoyo); -1 loops for ever.
 using System;
 using System.Collections.Generic;
 using DG.Tweening.Core;
@@ -22,7 +22,6 @@ namespace DG.Tweening
         internal float delay;
         internal int loops = 1;              // -1: for ever
         internal LoopType loopType = LoopType.Restart;
-        internal Ease ease;
         internal TweenCallback onStart;
         internal TweenCallback onComplete;
         internal float duration;             // one loop
@@ -99,10 +98,7 @@ namespace DG.Tweening
         }
     }
 
-    public abstract class Tweener : Tween
-    {
-        internal Tweener() { ease = Ease.OutQuad; }   // DOTween's default ease for tweens
-    }
+    public abstract class Tweener : Tween { }
 
     public sealed class Sequence : Tween
     {
@@ -117,8 +113,6 @@ namespace DG.Tweening
         private readonly List<Item> items = new List<Item>();
         private float lastPosition = -1f;
         private int lastLoop = -1;
-
-        internal Sequence() { ease = Ease.Linear; }   // Sequences ease linearly unless told otherwise
 
         internal void AddTween(Tween t)
         {
@@ -160,7 +154,7 @@ namespace DG.Tweening
                 lastLoop = loopIndex;
             }
 
-            float position = Eases.Evaluate(ease, loopPosition) * duration;
+            float position = loopPosition * duration;
             bool forward = position >= lastPosition;
             foreach (var item in items.ToArray())
             {
@@ -176,40 +170,6 @@ namespace DG.Tweening
                 tween.Goto(Math.Min(Math.Max(position - item.start, 0f), item.length));
             }
             lastPosition = position;
-        }
-    }
-
-    internal static class Eases
-    {
-        private const float C1 = 1.70158f, C3 = C1 + 1f;
-
-        public static float Evaluate(Ease ease, float p)
-        {
-            switch (ease)
-            {
-                case Ease.Linear: return p;
-                case Ease.InQuad: return p * p;
-                case Ease.OutQuad: return 1f - (1f - p) * (1f - p);
-                case Ease.InCubic: return p * p * p;
-                case Ease.OutCubic: { float q = 1f - p; return 1f - q * q * q; }
-                case Ease.InOutCubic: { if (p < 0.5f) return 4f * p * p * p; float q = -2f * p + 2f; return 1f - q * q * q / 2f; }
-                case Ease.OutSine: return (float)Math.Sin(p * Math.PI / 2);
-                case Ease.InOutSine: return (float)(-(Math.Cos(Math.PI * p) - 1) / 2);
-                case Ease.InBack: return C3 * p * p * p - C1 * p * p;
-                case Ease.OutBack: { float q = p - 1f; return 1f + C3 * q * q * q + C1 * q * q; }
-                case Ease.InBounce: return 1f - OutBounce(1f - p);
-                default: return p;
-            }
-        }
-
-        private static float OutBounce(float p)
-        {
-            const float n = 7.5625f, d = 2.75f;
-            if (p < 1f / d) return n * p * p;
-            if (p < 2f / d) { p -= 1.5f / d; return n * p * p + 0.75f; }
-            if (p < 2.5f / d) { p -= 2.25f / d; return n * p * p + 0.9375f; }
-            p -= 2.625f / d;
-            return n * p * p + 0.984375f;
         }
     }
 }
@@ -229,7 +189,7 @@ namespace DG.Tweening.Core
         private readonly Func<T1> getter;
         private readonly Action<T1> setter;
         private readonly Func<T1, T1> endFrom;                 // the end value, from the start value
-        private readonly Func<T1, T1, float, T1> interpolate;  // (start, end, eased position)
+        private readonly Func<T1, T1, float, T1> interpolate;  // (start, end, position)
         private T1 startValue, endValue;
 
         internal TweenerCore(object target, float duration, Func<T1> getter, Action<T1> setter,
@@ -250,6 +210,6 @@ namespace DG.Tweening.Core
         }
 
         internal override void Render(float loopPosition, int loopIndex) =>
-            setter(interpolate(startValue, endValue, Eases.Evaluate(ease, loopPosition)));
+            setter(interpolate(startValue, endValue, loopPosition));
     }
 }

@@ -2,8 +2,7 @@
 // There is no store: it is never ready (CheckIfReady false, no product metadata) and every purchase answers
 // unpaid (PurchErr). Only a test's own call, CompletePurchaseForTest, makes a purchase succeed; it then does
 // what the real purchase handler did before telling the game: for no-ads it sets PlayerPrefs "ads_removed" to
-// 1 and raises NoAdsPurch; for the ninja pack it has GivePack (set by the host, which knows the game's data)
-// own the pack's items, then raises NinjaPackPurch.
+// 1 and raises NoAdsPurch.
 using System;
 using UnityEngine;
 using UnityEngine.Purchasing;
@@ -20,9 +19,6 @@ public class IAPManager : MonoBehaviour
     public static PurchaseEvent NoAdsPurch;
     public static PurchaseEvent NinjaPackPurch;
     public static PurchaseEvent PurchErr;
-
-    // Owns the items of the pack with this id (ServiceXML's packs) for the player; set by the host.
-    public static Action<string> GivePack;
 
     private void Awake()
     {
@@ -54,11 +50,6 @@ public class IAPManager : MonoBehaviour
             case PRODUCT_NO_ADS:
                 PlayerPrefs.SetInt("ads_removed", 1);
                 NoAdsPurch?.Invoke();
-                break;
-            case PRODUCT_NINJA_PACK:
-                if (GivePack == null) throw new InvalidOperationException("IAPManager.GivePack is not set: nothing can own the pack's items.");
-                GivePack(productId);
-                NinjaPackPurch?.Invoke();
                 break;
             default:
                 throw new ArgumentException($"No such product: {productId}", nameof(productId));

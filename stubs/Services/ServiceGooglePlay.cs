@@ -1,7 +1,6 @@
 // Stand-in for the game's wrapper of Google Play Games (ServiceGooglePlay, a MonoBehaviour singleton kept
 // across scenes). The player is never signed in (see UnityEngine.Social), so OnGooglePlayConnected is never
-// raised. Achievement and leaderboard reports are recorded for tests to read: Unlocked, Incremented, Scores.
-using System.Collections.Generic;
+// raised. Achievement and leaderboard reports go nowhere.
 using UnityEngine;
 
 public class ServiceGooglePlay : MonoBehaviour
@@ -12,10 +11,6 @@ public class ServiceGooglePlay : MonoBehaviour
 
     // Raised when the player signs in to Google Play.
     public static GooglePlayConnected OnGooglePlayConnected;
-
-    public static readonly List<string> Unlocked = new List<string>();
-    public static readonly List<(string achievementId, int steps)> Incremented = new List<(string, int)>();
-    public static readonly List<(string leaderboardId, long score)> Scores = new List<(string, long)>();
 
     private void Awake()
     {
@@ -30,9 +25,9 @@ public class ServiceGooglePlay : MonoBehaviour
         }
     }
 
-    public void UnlockAchievement(string achievementId) => Unlocked.Add(achievementId);
+    public void UnlockAchievement(string achievementId) { }
 
-    public void IncrementAchievement(string achievementId, int steps) => Incremented.Add((achievementId, steps));
+    public void IncrementAchievement(string achievementId, int steps) { }
 
-    public void ReportScoreLeaderboard(string leaderboardId, long score) => Scores.Add((leaderboardId, score));
+    public void ReportScoreLeaderboard(string leaderboardId, long score) { }
 }

@@ -87,8 +87,7 @@ namespace UnityEngine
 
     public static class Debug
     {
-        public static readonly List<string> Logged = new List<string>();
-        public static void Log(object message) => Logged.Add(message?.ToString());
+        public static void Log(object message) { }
     }
 
     public class TextAsset : Object
@@ -100,9 +99,7 @@ namespace UnityEngine
     {
         internal static readonly Dictionary<string, GameObject> prefabs = new Dictionary<string, GameObject>();
 
-        internal static string Root =>
-            Environment.GetEnvironmentVariable("FOOTBALL_RESOURCES") is string r && r.Length > 0
-                ? r : Path.Combine(AppContext.BaseDirectory, "Assets", "Resources");
+        internal static string Root => Path.Combine(AppContext.BaseDirectory, "Assets", "Resources");
 
         public static T Load<T>(string path) where T : Object
         {

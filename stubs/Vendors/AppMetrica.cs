@@ -1,6 +1,4 @@
-// Stand-in for the Yandex AppMetrica SDK (global AppMetrica and IYandexAppMetrica): nothing is sent; each
-// reported event is recorded in AppMetrica.Reported for tests to read.
-using System.Collections.Generic;
+// Stand-in for the Yandex AppMetrica SDK (global AppMetrica and IYandexAppMetrica): nothing is sent.
 using UnityEngine;
 
 public interface IYandexAppMetrica
@@ -10,14 +8,12 @@ public interface IYandexAppMetrica
 
 public class AppMetrica : MonoBehaviour
 {
-    private sealed class Recorder : IYandexAppMetrica
+    private sealed class Sink : IYandexAppMetrica
     {
-        public void ReportEvent(string message) => Reported.Add(message);
+        public void ReportEvent(string message) { }
     }
 
-    public static readonly List<string> Reported = new List<string>();
-
-    private static readonly IYandexAppMetrica instance = new Recorder();
+    private static readonly IYandexAppMetrica instance = new Sink();
 
     public static IYandexAppMetrica Instance => instance;
 }

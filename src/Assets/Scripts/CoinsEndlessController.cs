@@ -15,7 +15,7 @@ public class CoinsEndlessController : MonoBehaviour
     // A coin for a bot slot, now and then.
     public GameObject GetCoins()
     {
-        if (coinPrefab == null || Random.Range(0, 100) >= coinsProbability) return null;
+        if (Random.Range(0, 100) >= coinsProbability) return null;
         return Instantiate(coinPrefab, Vector3.zero, Quaternion.identity);
     }
 }

@@ -64,15 +64,6 @@ public class DailyRewardManager : MonoBehaviour
         EPLCustomize.dailyClicked -= OpenPanel;
     }
 
-    private void Update()
-    {
-        // A day may pass while the panel is open.
-        if (dailyRewardPanel.activeSelf && claimBtn.interactable != IsRewardReady())
-        {
-            RefreshPanel();
-        }
-    }
-
     public void OpenPanel()
     {
         RefreshPanel();
@@ -91,12 +82,7 @@ public class DailyRewardManager : MonoBehaviour
 
     private List<DailyReward> GetRewards()
     {
-        List<DailyReward> rewards = ServiceXML.Instance.GetDailyRewards();
-        if (rewards == null)
-        {
-            return new List<DailyReward>();
-        }
-        return rewards.OrderBy(r => r.day).ToList();
+        return ServiceXML.Instance.GetDailyRewards().OrderBy(r => r.day).ToList();
     }
 
     // The day after the last one claimed; after the last day, the first again.

@@ -107,52 +107,27 @@ public class ServiceSprites : MonoBehaviour
 
     private List<string> TeamIds()
     {
-        List<string> ids = new List<string>();
-        if (ServiceXML.Instance.teams != null)
-        {
-            ServiceXML.Instance.teams.ForEach(t => ids.Add(t.id));
-        }
-        return ids;
+        return ServiceXML.Instance.teams.ConvertAll(t => t.id);
     }
 
     private List<string> CrazyTeamIds()
     {
-        List<string> ids = new List<string>();
-        if (ServiceXML.Instance.crazyTeams != null)
-        {
-            ServiceXML.Instance.crazyTeams.ForEach(t => ids.Add(t.id));
-        }
-        return ids;
+        return ServiceXML.Instance.crazyTeams.ConvertAll(t => t.id);
     }
 
     private List<string> BallIds()
     {
-        List<string> ids = new List<string>();
-        if (ServiceXML.Instance.balls != null)
-        {
-            ServiceXML.Instance.balls.ForEach(b => ids.Add(b.id));
-        }
-        return ids;
+        return ServiceXML.Instance.balls.ConvertAll(b => b.id);
     }
 
     private List<string> FieldIds()
     {
-        List<string> ids = new List<string>();
-        if (ServiceXML.Instance.fields != null)
-        {
-            ServiceXML.Instance.fields.ForEach(f => ids.Add(f.id));
-        }
-        return ids;
+        return ServiceXML.Instance.fields.ConvertAll(f => f.id);
     }
 
     private List<string> EPLTeamIds()
     {
-        List<string> ids = new List<string>();
-        if (ServiceXML.Instance.eplTeams != null)
-        {
-            ServiceXML.Instance.eplTeams.ForEach(t => ids.Add(t.id));
-        }
-        return ids;
+        return ServiceXML.Instance.eplTeams.ConvertAll(t => t.id);
     }
 
     private List<Sprite> GetSprites(Dictionary<string, Sprite> sprites, List<string> ids)

@@ -91,12 +91,6 @@ public class WCEnemyPassContainer
         var text = (TextAsset)ServiceResources.Load(path);
         return serializer.Deserialize(new StringReader(text.text)) as WCEnemyPassContainer;
     }
-
-    public static WCEnemyPassContainer LoadFromText(string text)
-    {
-        var serializer = new XmlSerializer(typeof(WCEnemyPassContainer));
-        return serializer.Deserialize(new StringReader(text)) as WCEnemyPassContainer;
-    }
 }
 [System.Serializable]
 public class WCEnemyPass

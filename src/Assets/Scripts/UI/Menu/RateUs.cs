@@ -37,11 +37,6 @@ public class RateUs : MonoBehaviour
 
     private void Rate()
     {
-        if (!rateUsPanel.activeSelf)
-        {
-            return;
-        }
-
         MainRoot.Instance.userConfig.stopShowingRateUs = true;
         Application.OpenURL(storeUrl);
         ClosePanel();
