@@ -79,7 +79,10 @@ namespace Host
                     case "key":
                         if (parts[1] != "escape") return "unknown key " + parts[1];
                         EngineHost.PressKey(KeyCode.Escape); Frames(1); break;
-                    case "trigger": EngineHost.Trigger(ResolveObject(parts[1]), ResolveObject(parts[2])); Frames(1); break;
+                    case "trigger":
+                        var untouched = EngineHost.Trigger(ResolveObject(parts[1]), ResolveObject(parts[2]));
+                        if (untouched != null) throw new HostException("trigger: nothing touched: " + untouched);
+                        Frames(1); break;
                     case "drag": Drag(parts[1], Parse(parts[2]), Parse(parts[3])); Frames(1); break;
                     case "focus":
                         bool on = parts[1] == "on";

@@ -30,8 +30,10 @@ namespace Host
             EndlessScene.Walls(field, field);
             EndlessScene.Gate(field, "PlayerGate", -10, GateController.TypeGate.PLAYER);
             EndlessScene.Keeper(field, "PlayerGoalkeeper", -8, GoalkeeperBot.TypeGoalkeeper.PLAYER, 1);
+            MatchScene.KickOff(field);
 
-            // The three fields, shown by the stage, with the enemy slots in rows up to the enemy's gate.
+            // The three fields, shown by the stage, with the enemy slots in rows of two from below the centre line (where
+            // the kick-off passes) up to the enemy's gate.
             var fields = new List<GameObject>();
             var dynamics = new List<GameObject>();
             var slotLists = new[] { managers.listPoints, managers.listPointsHard, managers.listPointsVeryHard };
@@ -42,11 +44,11 @@ namespace Host
                 EndlessScene.Keeper(stageField.transform, "EnemyGoalkeeper", FieldEnds[s] - 2, GoalkeeperBot.TypeGoalkeeper.ENEMY, -1);
                 fields.Add(stageField);
                 dynamics.Add(Child(field, "DynamicObject" + s, false));
-                float step = (FieldEnds[s] - 7) / SlotCounts[s];
+                float step = (FieldEnds[s] - 7) / (SlotCounts[s] / 2);
                 for (int i = 0; i < SlotCounts[s]; i++)
                 {
                     var p = Child(stageField.transform, "Point" + i);
-                    p.transform.position = new Vector3(i % 2 == 0 ? -2 : 2, 3 + step * i, 0);
+                    p.transform.position = new Vector3(i % 2 == 0 ? -2 : 2, -2 + step * (i / 2), 0);
                     slotLists[s].Add(p.transform);
                 }
             }
@@ -85,7 +87,7 @@ namespace Host
             MatchScene.Screen(manager, canvas,
                 new[] { "continueADS", "buttons", "sharePopup", "titleEndMatch", "title0", "title1", "title2", "backgroundVictory", "backgroundEndMatch", "reMatchPanel" },
                 new[] { "timeSlider", "playADS", "adLoading", "softCurrencyText", "adsRematchText" },
-                new[] { "backBtn", "backMenu", "shareBtn", "replayBtn" }, new[] { "goldenBallPopup", "backgroundVictory" });
+                new[] { "backBtn", "backMenu", "shareBtn", "replayBtn" }, new[] { "goldenBallPopup" });
 
             // The champion's animation, which leads to the same reward panel.
             var win = Get<CCWinAnimation>(manager, "winAnimation");

@@ -24,12 +24,12 @@ namespace Host
             Child(cam.transform, "Background");
             cam.AddComponent<CameraController>();
 
-            // Seven enemy slots, in rows up the field.
+            // Seven enemy slots, in rows of three up the field from below the centre line, where the kick-off passes.
             var points = Child(field, "Points");
             for (int i = 0; i < 7; i++)
             {
                 var p = Child(points.transform, "Point" + i);
-                p.transform.position = new Vector3(i % 2 == 0 ? -2 : 2, 3 + 2.5f * i, 0);
+                p.transform.position = new Vector3(2.5f * (i % 3 - 1), -2 + 6 * (i / 3), 0);
                 managers.listPoints.Add(p.transform);
             }
             Set(managers, "dynamicObjectContainer", Child(field, "DynamicObjects").transform);
@@ -39,6 +39,7 @@ namespace Host
             EndlessScene.Gate(field, "EnemyGate", 24, GateController.TypeGate.ENEMY);
             EndlessScene.Keeper(field, "PlayerGoalkeeper", -8, GoalkeeperBot.TypeGoalkeeper.PLAYER, 1);
             EndlessScene.Keeper(field, "EnemyGoalkeeper", 22, GoalkeeperBot.TypeGoalkeeper.ENEMY, -1);
+            KickOff(field);
 
             var team = EndlessScene.Team(field);
 
@@ -63,6 +64,16 @@ namespace Host
             return manager;
         }
 
+        // The enemy's kick-off player on the centre spot: after the player's goal it passes to an enemy below the
+        // centre line (EnemyStartPassBot), then runs up the field.
+        public static void KickOff(Transform field)
+        {
+            var bot = EndlessScene.Place(Child(field, "EnemyStartPassBot", false), 0, 1);
+            EndlessScene.Skeleton(bot, "Idle");
+            bot.AddComponent<EnemyStartPassBot>();
+            bot.SetActive(true);
+        }
+
         // The match's screen: the score and the flags in their bars (which the shoot-out hides), the end-of-match
         // popup with its rematch and buttons, the pause popup, and the countdown and goal texts, hidden at first.
         public static void Screen(Component manager, GameObject canvas, string[] endMatch, string[] continueAds, string[] buttons, IEnumerable<string> hidden)
@@ -78,7 +89,8 @@ namespace Host
             Under(manager, Get<GameObject>(manager, "continueADS"), continueAds);
             Under(manager, Get<GameObject>(manager, "buttons"), buttons);
             Under(manager, Get<GameObject>(manager, "pausePopup"), "resumeBtn", "backBtnPause", "soundBtn", "musicBtn");
-            foreach (var f in new[] { "pausePopup", "endMatchPopup", "sharePopup", "sharePanel", "shareChPanel", "backgroundStaticGoal", "adLoading" }.Concat(hidden))
+            Under(manager, Get<GameObject>(manager, "sharePanel"), "team1Txt", "team2Txt", "score1Txt", "score2Txt");
+            foreach (var f in new[] { "pausePopup", "endMatchPopup", "sharePopup", "sharePanel", "shareChPanel", "backgroundStaticGoal", "adLoading", "backgroundVictory" }.Concat(hidden))
                 Get<Object>(manager, f).GetTransform().gameObject.SetActive(false);
             foreach (var f in new[] { "timerText1", "timerText2", "timerText3", "goalCoinText", "goalStaticText0", "goalStaticText1", "goalStaticText2" })
                 Get<TextMeshProUGUI>(manager, f).gameObject.SetActive(false);

@@ -1,4 +1,5 @@
-// The "WorldCup" scene: a World Cup match (WCManager), built as MatchScene builds a match.
+// The "WorldCup" scene: a World Cup match (WCManager), built as MatchScene builds a match. Its rematch for coins
+// starts hidden: the game shows it only on the second chance after a defeat.
 using TMPro;
 using UnityEngine;
 using static Host.SceneKit;
@@ -15,7 +16,7 @@ namespace Host
                 var golden = Child(m.transform, "goldenBallPopup");
                 Child(Child(golden.transform, "Window").transform, "Title").AddComponent<TextMeshProUGUI>();
                 Set(m, "goldenBallPopup", golden);
-            }, "goldenBallPopup");
+            }, "goldenBallPopup", "playForCoins");
 
             // The winner's animation (and the legacy reward panel it names, kept hidden).
             var win = Get<WCWinAnimation>(manager, "winAnimation");

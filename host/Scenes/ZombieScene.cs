@@ -17,6 +17,7 @@ namespace Host
         {
             var managers = scene.Add<GameManagers>();
             var field = managers.transform;
+            managers.ballSpeed = 14; // the Zombie ball's speed, as BallController.SetDefaultSpeed sets it
             Set(managers, "ball", EndlessScene.Ball(field).GetComponent<BallController>());
 
             var cam = EndlessScene.MainCamera(field, managers);

@@ -1,8 +1,8 @@
 // Stand-in for the game's wrapper of the IronSource ads SDK (ServiceIronSource, a MonoBehaviour singleton kept
-// across scenes). No ads exist here: a rewarded video is always ready and is reported as watched to the end;
-// interstitials and banners show nothing. A test may set AdsAvailable = false to have no video ready (the
-// "loading" callbacks are told), and back to true (the "loaded" callbacks are told). Every show, display and
-// destroy request is recorded in Calls.
+// across scenes). No ads exist here: a rewarded video is ready (unless FOOTBALL_NO_VIDEO is set at start) and is
+// reported as watched to the end; interstitials and banners show nothing. A test may set AdsAvailable = false to have
+// no video ready (the "loading" callbacks are told), and back to true (the "loaded" callbacks are told). Every show,
+// display and destroy request is recorded in Calls.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -11,9 +11,9 @@ public class ServiceIronSource : MonoBehaviour
 {
     public static ServiceIronSource Instance { get; private set; }
 
-    private static bool adsAvailable = true;
+    private static bool adsAvailable = string.IsNullOrEmpty(Environment.GetEnvironmentVariable("FOOTBALL_NO_VIDEO"));
 
-    // Whether a rewarded video is ready to show (true unless a test says otherwise).
+    // Whether a rewarded video is ready to show (true unless the setting or a test says otherwise).
     public static bool AdsAvailable
     {
         get => adsAvailable;

@@ -385,12 +385,17 @@ namespace UnityEngine
         public static string SceneOf(GameObject go) => go.transform.Root.gameObject.scene;
 
         // Unity's physics sends OnTriggerEnter2D to both objects when two colliders touch; the host sends it here.
-        public static void Trigger(GameObject a, GameObject b)
+        // Nothing touches while an object is inactive or its collider is off: the answer says which, else null.
+        public static string Trigger(GameObject a, GameObject b)
         {
             var ca = a.GetComponent<Collider2D>();
             var cb = b.GetComponent<Collider2D>();
+            foreach (var (go, c) in new[] { (a, ca), (b, cb) })
+                if (!go.activeInHierarchy) return go.name + " is hidden";
+                else if (c == null || !c.enabled) return go.name + "'s collider is off";
             foreach (var c in a.components.ToList()) if (a.activeInHierarchy) Engine.Send(c, "OnTriggerEnter2D", cb);
             foreach (var c in b.components.ToList()) if (b.activeInHierarchy) Engine.Send(c, "OnTriggerEnter2D", ca);
+            return null;
         }
 
         public static void SendToAll(string message, params object[] args)

@@ -80,8 +80,12 @@ namespace Game.Tests
         public void C2_AWonStageMovesOnAndALostOneGoesBackToTheLevelsFirst()
         {
             var play = AtStage(0);
-            Assert.Contains("scoreGoalText: 1:0", play.Do("trigger Ball EnemyGate"));
-            Assert.Contains("titleEndMatch: Victory!", play.Do("wait 65"));
+            Assert.Contains("pausePopup", play.Do("key escape"));
+            Assert.Contains("scoreGoalText: 1:0", play.Do("key escape", "wait 2", "trigger Ball EnemyGate"));
+            // The enemy kicks off to a bot below the centre line.
+            play.Do("wait 4.5");
+            Assert.True(GM.ball.transform.position.y < 0);
+            Assert.Contains("titleEndMatch: Victory!", play.Do("wait 61"));
             var screen = play.Do("wait 3", "click CCManager.backMenu", "wait 1");
             Assert.Equal(1, Play.UC.levelStage);
             Assert.Contains("stageTxt: Stage 2", screen);
@@ -114,6 +118,8 @@ namespace Game.Tests
             var coins = Play.UC.softCurrency;
             var coin = Roll(play, "CoinsBuff", "coinsContainer");
             Assert.Contains("softCurrency: " + (coins + 3), play.Do("trigger Ball " + coin.name));
+            Assert.Contains("nothing touched: CoinsBuff(Clone)'s collider is off", play.Do("trigger Ball " + coin.name));
+            Assert.Equal(coins + 3, Play.UC.softCurrency);
 
             play.Do("trigger Ball " + Roll(play, "SpeedUpBuff").name);
             Assert.Equal(14.2f, GM.ballSpeed, 3);

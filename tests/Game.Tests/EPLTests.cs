@@ -106,10 +106,14 @@ namespace Game.Tests
             var play = ToTable();
             PlayMatch(play, 0, 1, back: false);
             Assert.Equal((0, 3), (Team("Liverpool").points, Team("Norwich").points));
-            play.Do("click EPLManager.playADS", "wait 3");
-            Assert.Contains("scoreGoalText: 0:0", play.Do("screen"));
-            play.Do("trigger Ball EnemyGate");
-            Assert.Contains("Victory", play.Do("wait 66"));
+            var screen = play.Do("click EPLManager.playADS", "wait 3");
+            Assert.Contains("scoreGoalText: 0:0", screen);
+            Assert.DoesNotContain("team1Txt", screen);
+            Assert.Contains("pausePopup", play.Do("key escape"));
+            play.Do("key escape", "wait 2", "trigger Ball EnemyGate", "wait 4.5");
+            // The enemy kicks off to a bot below the centre line.
+            Assert.True(GameManagers.instance.ball.transform.position.y < 0);
+            Assert.Contains("Victory", play.Do("wait 62"));
             play.Do("click EPLManager.backMenu");
             Assert.Equal((3, 0, 1), (Team("Liverpool").points, Team("Norwich").points, Team("Liverpool").games));
             Assert.Equal((1, 0), (Team("Liverpool").goalsScored, Team("Liverpool").goalsConceded));

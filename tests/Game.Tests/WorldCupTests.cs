@@ -101,9 +101,14 @@ namespace Game.Tests
             play.Do("wait 2.5");
             Assert.True(GameManagers.instance.IsStartGame);
             Assert.NotEmpty(GameManagers.instance.listBots);
+            Assert.Contains("pausePopup", play.Do("key escape"));
+            Assert.DoesNotContain("pausePopup", play.Do("key escape", "wait 2"));
             Assert.Contains("scoreGoalText: 1:0", play.Do("trigger Ball EnemyGate"));
             Assert.Equal(coins + 3, UC.softCurrency);
-            Assert.Contains("titleEndMatch: Victory!", play.Do("wait 65"));
+            // The enemy kicks off to a bot below the centre line.
+            play.Do("wait 4.5");
+            Assert.True(GameManagers.instance.ball.transform.position.y < 0);
+            Assert.Contains("titleEndMatch: Victory!", play.Do("wait 61"));
             Assert.Equal(1, Player.wins);
             Assert.True(UC.wcIsMatchFinished);
         }
@@ -146,10 +151,11 @@ namespace Game.Tests
             Assert.Equal((0, 1), (Player.draws, Player.loses));
             Assert.Contains("stageTxt: Group Stage, Matchday 2", screen);
 
+            Assert.Contains("titleEndMatch: Defeat", Match(play, 0, 1));
+            Assert.Contains("playForCoins is not shown", play.Do("click WCManager.playForCoins"));
             ServiceIronSource.AdsAvailable = false;
             try
             {
-                Assert.Contains("titleEndMatch: Defeat", Match(play, 0, 1));
                 var coins = UC.softCurrency;
                 screen = play.Do("wait 10", "click WCManager.playForCoins", "wait 1");
                 Assert.Equal(coins - 200, UC.softCurrency);

@@ -37,7 +37,14 @@ namespace Game.Tests
             return play;
         }
 
-        private static void Hit(Play play, EnemyMoveZombie z) => play.Do("trigger Ball " + GameHost.PathOf(z.gameObject));
+        // A zombie can be touched once it has dug out (its collider on).
+        private static string Touchable(Play play, EnemyMoveZombie z)
+        {
+            while (!z.GetComponent<Collider2D>().enabled) play.Do("wait 0.1");
+            return GameHost.PathOf(z.gameObject);
+        }
+
+        private static void Hit(Play play, EnemyMoveZombie z) => play.Do("trigger Ball " + Touchable(play, z));
 
         private static void KillWave(Play play)
         {
@@ -53,8 +60,7 @@ namespace Game.Tests
         // A zombie reaches the fans; the defeat title, then the end screen.
         private static string Defeat(Play play)
         {
-            var z = Alive().First();
-            play.Do("trigger " + GameHost.PathOf(z.gameObject) + " Fans");
+            play.Do("trigger " + Touchable(play, Alive().First()) + " Fans");
             return play.Do("wait 4");
         }
 
@@ -76,7 +82,7 @@ namespace Game.Tests
 
             play.Do("click ZMManager.tutorialOkBTN");
             Assert.True(GameManagers.instance.IsStartGame);
-            Assert.Equal(GameManagers.instance.ballSpeed, GameManagers.instance.ball.GetVelocity().magnitude, 3);
+            Assert.Equal(14f, GameManagers.instance.ball.GetVelocity().magnitude, 3);
             Assert.Equal(1, ZMManager.speedScale);
             play.Restart();
             Assert.True(Play.UC.isCompleteZombieTutorial);
@@ -153,6 +159,7 @@ namespace Game.Tests
         public void Z1_AZombieReachingTheFansEndsTheGame_TheEndScreenRewardsTheClearedWaves()
         {
             var play = Started();
+            Assert.Contains("nothing touched: Zombie0 is hidden", play.Do("trigger Pack01/Zombie0 Fans"));
             KillWave(play);
             var coins = Play.UC.softCurrency;
             var screen = Defeat(play);
