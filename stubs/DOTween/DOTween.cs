@@ -97,7 +97,6 @@ namespace DG.Tweening
         private static void Report(Exception e)
         {
             var text = $"Exception in a DOTween callback: {e.GetType().Name}: {e.Message}\n{e.StackTrace}";
-            Engine.errors.Add(text);
             EngineHost.Log?.Invoke(text);
         }
 

@@ -1,8 +1,7 @@
 // Stand-in for the game's wrapper of the IronSource ads SDK (ServiceIronSource, a MonoBehaviour singleton kept
 // across scenes). No ads exist here: a rewarded video is ready (unless FOOTBALL_NO_VIDEO is set at start) and is
 // reported as watched to the end; interstitials and banners show nothing. A test may set AdsAvailable = false to have
-// no video ready (the "loading" callbacks are told), and back to true (the "loaded" callbacks are told). Every show,
-// display and destroy request is recorded in Calls.
+// no video ready (the "loading" callbacks are told), and back to true (the "loaded" callbacks are told).
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -24,9 +23,6 @@ public class ServiceIronSource : MonoBehaviour
             if (Instance != null) Instance.Tell(value ? Instance.loadedCallbacks : Instance.loadingCallbacks);
         }
     }
-
-    // The requests made, by method name, in order.
-    public static readonly List<string> Calls = new List<string>();
 
     private readonly List<Action> loadedCallbacks = new List<Action>();
     private readonly List<Action> loadingCallbacks = new List<Action>();
@@ -58,17 +54,16 @@ public class ServiceIronSource : MonoBehaviour
     // one was shown.
     public bool CallShowRewardedVideo(Action<bool> callback)
     {
-        Calls.Add(nameof(CallShowRewardedVideo));
         if (!adsAvailable) return false;
         callback?.Invoke(true);
         return true;
     }
 
-    public void CallShowInterstitial() => Calls.Add(nameof(CallShowInterstitial));
+    public void CallShowInterstitial() { }
 
-    public void CallDisplayBanner() => Calls.Add(nameof(CallDisplayBanner));
+    public void CallDisplayBanner() { }
 
-    public void CallDestroyBanner() => Calls.Add(nameof(CallDestroyBanner));
+    public void CallDestroyBanner() { }
 
     private void Tell(List<Action> callbacks)
     {

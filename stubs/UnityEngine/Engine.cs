@@ -79,7 +79,6 @@ namespace UnityEngine
         internal static string activeScene = "";
         internal static readonly List<string> loadedScenes = new List<string>();
         internal static readonly List<(string name, bool additive)> pendingLoads = new List<(string, bool)>();
-        internal static readonly List<string> errors = new List<string>();
 
         internal static string SceneForNewObjects => buildingScene ?? activeScene;
 
@@ -127,7 +126,6 @@ namespace UnityEngine
         private static void Report(Object c, string where, Exception e)
         {
             var text = $"Exception in {c.GetType().Name}.{where} on '{SafeName(c)}': {e.GetType().Name}: {e.Message}\n{e.StackTrace}";
-            errors.Add(text);
             EngineHost.Log?.Invoke(text);
         }
 
@@ -300,7 +298,6 @@ namespace UnityEngine
                     EngineHost.SceneBuilder(name);
                 }
                 finally { buildingScene = null; }
-                EngineHost.SceneLoaded?.Invoke(name);
             }
         }
 
@@ -355,7 +352,6 @@ namespace UnityEngine
             coroutines.Clear();
             destroyQueue.Clear();
             loadedScenes.Clear();
-            errors.Clear();
             activeScene = "";
             Time.timeScale = 1f;
             Time.time = Time.unscaledTime = 0;
@@ -369,11 +365,9 @@ namespace UnityEngine
     public static class EngineHost
     {
         public static Action<string> SceneBuilder;
-        public static Action<string> SceneLoaded;
         public static Action<string> Log = Console.WriteLine;
         public static bool QuitRequested { get; internal set; }
         public static readonly List<string> OpenedUrls = new List<string>();
-        public static IReadOnlyList<string> Errors => Engine.errors;
 
         public static void Step(float dt) => Engine.Step(dt);
         public static void Reset() { Engine.Reset(); QuitRequested = false; OpenedUrls.Clear(); }
@@ -382,7 +376,6 @@ namespace UnityEngine
         public static IEnumerable<T> FindAll<T>() => Engine.components.Where(c => !c.isDestroyed).OfType<T>().ToList();
         public static IEnumerable<Component> Components(GameObject go) => go.components.Where(c => !c.isDestroyed).ToList();
         public static IEnumerable<Component> ComponentsInChildren(GameObject go) => Engine.Walk(go).SelectMany(Components).ToList();
-        public static string SceneOf(GameObject go) => go.transform.Root.gameObject.scene;
 
         // Unity's physics sends OnTriggerEnter2D to both objects when two colliders touch; the host sends it here.
         // Nothing touches while an object is inactive or its collider is off: the answer says which, else null.
