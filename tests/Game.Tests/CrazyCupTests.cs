@@ -100,6 +100,8 @@ namespace Game.Tests
         public void C2_TheBuffsAreTheLevelsSetForTheStage()
         {
             AtStage(7);
+            // The enemy passes more at this stage than at the earlier ones.
+            Assert.True(ServiceXML.Instance.CCGetCountPass(Play.UC.levelStage, 1) > ServiceXML.Instance.CCGetCountPass(5, 1));
             var layouts = ServiceXML.Instance.GetBuffMiddle(2).Select(c => c.typeBuff.Select(b => b.place + b.buff).OrderBy(s => s));
             var spawned = Container("buffContainer").Cast<Transform>().Select(t =>
                 GM.listPointsHard.FindIndex(p => Vector2.Distance(p.position + new Vector3(1.5f, 0.5f), t.position) < 0.01f) + t.name.Replace("(Clone)", ""));

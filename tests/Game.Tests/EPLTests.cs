@@ -113,6 +113,18 @@ namespace Game.Tests
             play.Do("click EPLManager.backMenu");
             Assert.Equal((3, 0, 1), (Team("Liverpool").points, Team("Norwich").points, Team("Liverpool").games));
             Assert.Equal((1, 0), (Team("Liverpool").goalsScored, Team("Liverpool").goalsConceded));
+
+            // A match left by the pause menu carries neither into the next matchday's match nor into a new season's.
+            PlayMatch(play, 0, 1, back: false);
+            play.Do("click EPLManager.playADS", "wait 3", "trigger Ball EnemyGate", "wait 4", "click EPLManager.pauseBtn", "click EPLManager.backBtnPause");
+            play.Do("click MainMenu.ePLBtn", "click MainMenu.continueBtn");
+            Assert.Equal(3, UC.eplCurrentDay);
+            Assert.Contains("scoreGoalText: 0:0", play.Do("click EPLTableManager.playBtn"));
+            play.Do("wait 2.5", "trigger Ball EnemyGate", "wait 4", "click EPLManager.pauseBtn", "click EPLManager.backBtnPause");
+            play.Do("click MainMenu.ePLBtn", "click MainMenu.newEPLGameBtn", "click PopUpUI.yesBtn");
+            for (int i = 0; i < 5 && Scene == "Menu"; i++) play.Do("click ChooseTeam.confirmChoiceBTN", "wait 0.1");
+            Assert.Equal(2, UC.eplSeasons.Count);
+            Assert.Contains("scoreGoalText: 0:0", play.Do("click EPLTableManager.playBtn"));
         }
 
         [Fact]

@@ -101,8 +101,10 @@ namespace Game.Tests
             play.Do("wait 2.5");
             Assert.True(GameManagers.instance.IsStartGame);
             Assert.NotEmpty(GameManagers.instance.listBots);
-            Assert.Contains("scoreGoalText: 1:0", play.Do("trigger Ball EnemyGate"));
+            Assert.Contains("scoreGoalText: 1:0", play.Do("wait 30", "trigger Ball EnemyGate"));
             Assert.Equal(coins + 3, UC.softCurrency);
+            // After the goal the clock goes on from the time left.
+            Assert.Contains("matchTimerText: 29", play.Do("wait 4"));
             Assert.Contains("titleEndMatch: Victory!", play.Do("wait 65"));
             Assert.Equal(1, Player.wins);
             Assert.True(UC.wcIsMatchFinished);
@@ -118,6 +120,10 @@ namespace Game.Tests
             Assert.Contains("continuePanel", play.Do("click MainMenu.worldCupBtn"));
             Assert.Contains("messageTxt: Win the World Cup on Amateur to unlock.", play.Do("click MainMenu.newNormalGameBtn"));
             play.Do("click PopUpUI.okBtn");
+            // Answering "no" to a new cup at another level keeps the running cup's level.
+            UC.isOpenNormalModeWC = true;
+            play.Do("click MainMenu.newNormalGameBtn", "click PopUpUI.noBtn");
+            Assert.Equal(0, UC.wcCurrentComplexity);
 
             var screen = play.Do("click MainMenu.continueBtn", "wait 1");
             Assert.Contains("stageTxt: Group Stage, Matchday 2", screen);
@@ -253,6 +259,15 @@ namespace Game.Tests
             var games = UC.wcPlayOffGames;
             Assert.Equal((games[12].GetWinner(), games[13].GetWinner()), (games[14].team1, games[14].team2));
             Assert.Equal(UC.wcPlayerTeamId, games[14].GetWinner().id);
+
+            // The Table's new cup after the finished one: a fresh table with the player's team, and its start.
+            var team = UC.wcPlayerTeamId;
+            play.Restart();
+            play.Do("click MainMenu.worldCupBtn", "click MainMenu.continueBtn", "wait 1");
+            AssertTableShowsGroupsAndNextMatch(play.Do("click TableWorldCupManager.btnNewWorldCup", "click PopUpUI.yesBtn"));
+            Assert.Equal((team, 0), (UC.wcPlayerTeamId, Player.wins));
+            play.Do("click TableWorldCupManager.btnStart");
+            Assert.Equal("WorldCup", SceneManager.GetActiveScene().name);
         }
 
         [Fact]

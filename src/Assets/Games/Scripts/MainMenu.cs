@@ -491,18 +491,20 @@ public class MainMenu : MonoBehaviour
 
     private void StartNewWCGame(WCComplexity com)
     {
-        wCComplexity = com;
-        MainRoot.Instance.userConfig.wcCurrentComplexity = (int)com;
         AkSoundEngine.PostEvent("ButtonUI", this.gameObject);
         if (MainRoot.Instance.userConfig.wcRewardIsReady || MainRoot.Instance.userConfig.isWorldCupInProgress)
         {
             popUp.OpenQuestion(LeanLocalization.GetTranslationText("WCProgress lost"), () =>
             {
+                wCComplexity = com;
+                MainRoot.Instance.userConfig.wcCurrentComplexity = (int)com;
                 StartNewWC();
             });
         }
         else
         {
+            wCComplexity = com;
+            MainRoot.Instance.userConfig.wcCurrentComplexity = (int)com;
             if (MainRoot.Instance.userConfig.wcPlayerTeamId == null)
             {
                 string ID = MainRoot.Instance.userConfig.currentPlayerTeam;

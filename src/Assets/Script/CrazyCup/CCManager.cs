@@ -135,6 +135,7 @@ public class CCManager : MonoBehaviour
     float timerMatch;
     GameObject enemyContainer;
     float timerMatchTick;
+    Coroutine matchTimerCoroutine;
     Sequence tweenDelay;
     bool isNoSave;
 
@@ -984,6 +985,8 @@ public class CCManager : MonoBehaviour
         GameManagers.instance.cam.transform.position = new Vector3(0, 0, -10);
         GameManagers.instance.ball.IsKinematic(true);
         DOTween.KillAll();
+        StopCoroutine(matchTimerCoroutine);
+        timerMatch = timerMatchTick;
         StartCoroutine(SetTimer());
         backgroundStaticGoal.SetActive(false);
         goalStaticText0.gameObject.SetActive(false);
@@ -1146,7 +1149,7 @@ public class CCManager : MonoBehaviour
 
         GameManagers.instance.ball.namePlayer = string.Empty;
         isTickTimer = true;
-        StartCoroutine(StartMatchTimer(timerMatch, EndMatch));
+        matchTimerCoroutine = StartCoroutine(StartMatchTimer(timerMatch, EndMatch));
         isStartGame = true;
         pauseBtn.gameObject.SetActive(true);
 

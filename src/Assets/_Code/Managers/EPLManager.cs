@@ -267,6 +267,7 @@ public class EPLManager : MonoBehaviour
     private bool dataWasSavedBefore;
 
     private float timerMatchTick;
+    private Coroutine matchTimerCoroutine;
 
     private Sequence tweenDelay;
 
@@ -675,6 +676,8 @@ public class EPLManager : MonoBehaviour
         matchTimerText.gameObject.SetActive(true);
         GameManagers.instance.ball.transform.position = Vector2.zero;
         GameManagers.instance.cam.transform.position = new Vector3(0, 0, -10);
+        StopCoroutine(matchTimerCoroutine);
+        timerMatch = timerMatchTick;
         StartCoroutine(SetTimer());
         backgroundStaticGoal.SetActive(false);
         goalStaticText0.gameObject.SetActive(false);
@@ -809,7 +812,7 @@ public class EPLManager : MonoBehaviour
         isTickTimer = true;
         GameManagers.instance.isMoveBall = true;
         GameManagers.instance.ball.AddVelocity(0);
-        StartCoroutine(StartMatchTimer(timerMatch, EndMatch));
+        matchTimerCoroutine = StartCoroutine(StartMatchTimer(timerMatch, EndMatch));
         isStartGame = true;
         pauseBtn.gameObject.SetActive(true);
 

@@ -143,6 +143,7 @@ public class WCManager : MonoBehaviour
     private int shootOutScorePlayer = 0;
     private int shootOutScoreEnemy = 0;
     private float timerMatchTick;
+    private Coroutine matchTimerCoroutine;
     private Sequence tweenDelay;
     private bool isNoSave;
     private bool secondChance;
@@ -706,6 +707,8 @@ public class WCManager : MonoBehaviour
         GameManagers.instance.ball.transform.position = Vector2.zero;
         GameManagers.instance.cam.transform.position = new Vector3(0, 0, -10);
 
+        StopCoroutine(matchTimerCoroutine);
+        timerMatch = timerMatchTick;
         StartCoroutine(SetTimer());
         backgroundStaticGoal.SetActive(false);
         goalStaticText0.gameObject.SetActive(false);
@@ -863,7 +866,7 @@ public class WCManager : MonoBehaviour
         isTickTimer = true;
         GameManagers.instance.isMoveBall = true;
         GameManagers.instance.ball.AddVelocity(0);
-        StartCoroutine(StartMatchTimer(timerMatch, EndMatch));
+        matchTimerCoroutine = StartCoroutine(StartMatchTimer(timerMatch, EndMatch));
         isStartGame = true;
         pauseBtn.gameObject.SetActive(true);
         if (GameManagers.instance != null && GameManagers.instance.ball != null)

@@ -243,10 +243,13 @@ public class TableWorldCupManager : MonoBehaviour
         AkSoundEngine.PostEvent("ButtonUI", gameObject);
         popUp.OpenQuestion(Lean.Localization.LeanLocalization.GetTranslationText("WCProgress lost"), () => 
         {
-            MainRoot.Instance.userConfig.wcPlayerTeamId = null;
             MainRoot.Instance.userConfig.isWorldCupInProgress = false;
             MainRoot.Instance.userConfig.wcRewardIsReady = false;
             Fabric.Crashlytics.Crashlytics.Log("start_wc");
+            if (stage >= 7)
+            {
+                btnStart.onClick.AddListener(StartGame);
+            }
             Start();
         });
     }

@@ -91,6 +91,7 @@ public class EPLTableManager : MonoBehaviour
         MainRoot.Instance.userConfig.eplCurrentDay = 1;
         MainRoot.Instance.userConfig.eplMatchIsFinished = false;
         MainRoot.Instance.userConfig.eplStartNew = false;
+        MainRoot.Instance.userConfig.saveTimeEPL = 60;
     }
 
     private EPLMatch PlayerMatch(EPLMatchday matchday)
@@ -112,6 +113,7 @@ public class EPLTableManager : MonoBehaviour
 
         MainRoot.Instance.userConfig.eplCurrentDay++;
         MainRoot.Instance.userConfig.eplMatchIsFinished = false;
+        MainRoot.Instance.userConfig.saveTimeEPL = 60;
     }
 
     // Sorted by points, then goal difference, then goals scored.
