@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using System.Text.RegularExpressions;
 using Host;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -10,6 +11,7 @@ namespace Game.Tests
     public class EndlessTests
     {
         private static GameManagers GM => GameManagers.instance;
+        private static int Clock(string screen) => int.Parse(Regex.Match(screen, @"matchTimerText: (\d+)").Groups[1].Value);
 
         [Fact]
         public void T1_WorldCupOnFirstStartLeadsThroughTheTutorialMatchToTheWorldCup()
@@ -58,12 +60,15 @@ namespace Game.Tests
             var v = ball.velocity.normalized; var d = toNext.normalized;
             Assert.True(v.x * d.x + v.y * d.y > 0.99f);
 
-            // A goal by the player: +1 goal, +3 coins; a new round follows.
+            // A goal by the player: +1 goal, +3 coins, +15 s on the running clock; a new round follows.
+            var clock = Clock(play.Do("screen"));
+            Assert.InRange(clock, 80, 89);
             var screen = play.Do("trigger Ball EnemyGate");
             Assert.Contains("_goalText: 1", screen);
+            Assert.Equal(clock + 15, Clock(screen));
             Assert.Equal(coins + 3, Play.UC.softCurrency);
             Assert.Equal(1, EndlessManager.instance.countGoal);
-            play.Do("wait 4");
+            Assert.True(Clock(play.Do("wait 5")) < clock + 15);
             Assert.True(GM.IsStartGame);
 
             // A goal against ends the tutorial, which leads on to the World Cup.

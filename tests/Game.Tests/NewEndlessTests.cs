@@ -22,6 +22,7 @@ namespace Game.Tests
                 {
                     c.coinsProb = 100;
                     c.freezeWeight = c.bombWeight = c.noBufWeight = 0;
+                    c.bots.ForEach(b => b.probability = b.id == 3 ? 1 : 0);
                 }
             play.Do(ToEndless[3], ToEndless[4]);
             return play;
@@ -52,12 +53,20 @@ namespace Game.Tests
             Assert.Equal(13f, GM.ball.GetVelocity().magnitude, 3);
         }
 
+        // Every runner of the part has left its first point.
+        private static bool Runs(Transform part) => part.Cast<Transform>().Where(s => s.Find("Point0") != null)
+            .All(s => s.GetComponentInChildren<EnemyMoveBot>().transform.position.x != s.Find("Point0").position.x);
+
         [Fact]
         public void E1_ScoringThroughThePartsOfALevelWithCoinsLeadsToTheNext()
         {
             var play = StartEndless(everyPickup: true);
             var coins = Play.UC.softCurrency;
             var parts = Parts.childCount;
+            // Only the part in play has its runners patrolling.
+            play.Do("wait 0.5");
+            Assert.True(Runs(Parts.GetChild(0)));
+            Assert.False(Runs(Parts.GetChild(1)));
 
             // The ball leaves the top of the first part: the camera climbs one part, carrying the player's gate.
             play.Do("trigger Ball Player1/Head", "wait 1.5");
@@ -66,6 +75,7 @@ namespace Game.Tests
             Assert.Equal(9.48f, GM.cam.transform.position.y, 3);
             Assert.Equal(-0.52f, GameObject.Find("PlayerGate").transform.position.y, 3);
             Assert.Equal(parts - 1, Parts.childCount);
+            Assert.True(Runs(Parts.GetChild(0)));
 
             Assert.Contains("softCurrencyText: " + (coins + 3), play.Do("trigger Ball Coin(Clone)"));
             Assert.Equal(coins + 3, Play.UC.softCurrency);
@@ -93,7 +103,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void E1_LosingOffersOneContinueByCoinsThenTheRecordIsKept()
+        public void E1_LosingOffersTheAdThenTheCoinsThenNothing_TheRecordIsKept()
         {
             var play = StartEndless();
             Play.UC.softCurrency = 250;
@@ -101,17 +111,26 @@ namespace Game.Tests
             var screen = play.Do("trigger Ball PlayerGate");
             Assert.Contains("continuePopup", screen);
             Assert.Contains("continuePanel", screen);
+            Assert.DoesNotContain("Text: 200", screen);
             Assert.Contains("bestText: New best: 1", screen);
             Assert.Equal(1, Play.UC.neRecord);
 
-            play.Do("click NEManager.continueCoinsBtn");
-            Assert.Equal(50, Play.UC.softCurrency);
-            Assert.True(Play.UC.neAreCoinsSpend);
+            play.Do("click NEManager.continueAdBtn");
+            Assert.True(Play.UC.neIsAdWatched);
             Assert.DoesNotContain("continuePopup", play.Do("wait 1.2"));
             Assert.True(GM.IsStartGame);
             Assert.Equal(1, Play.UC.nePartsPassed);
 
-            // The second loss: no more continue, only home.
+            // The second loss offers the coins only.
+            Assert.Contains("Text: 200", play.Do("trigger Ball PlayerGate"));
+            Assert.Contains("is not shown", play.Do("click NEManager.continueAdBtn"));
+            play.Do("click NEManager.continueCoinsBtn");
+            Assert.Equal(50, Play.UC.softCurrency);
+            Assert.True(Play.UC.neAreCoinsSpend);
+            play.Do("wait 1.2");
+            Assert.True(GM.IsStartGame);
+
+            // The third loss: no more continue, only home.
             screen = play.Do("trigger Ball PlayerGate");
             Assert.Contains("continuePopup", screen);
             Assert.DoesNotContain("continuePanel", screen);
@@ -127,22 +146,24 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void E1_ContinueByAdOrCoinsNeedsAVideoOrTheCoins()
+        public void E1_WithoutAVideoTheContinueCostsCoins_WithoutCoinsItSaysNoMoney()
         {
             var play = StartEndless();
             Play.UC.softCurrency = 100;
-            play.Do("trigger Ball PlayerGate");
             ServiceIronSource.AdsAvailable = false;
             try
             {
-                Assert.Contains("No video is available", play.Do("click NEManager.continueAdBtn"));
+                Assert.Contains("Text: 200", play.Do("trigger Ball PlayerGate"));
             }
             finally { ServiceIronSource.AdsAvailable = true; }
-            Assert.Contains("Not enough coins!", play.Do("click PopUp/okBtn", "click NEManager.continueCoinsBtn"));
+            Assert.Contains("is not shown", play.Do("click NEManager.continueAdBtn"));
+            Assert.Contains("Not enough coins!", play.Do("click NEManager.continueCoinsBtn"));
             Assert.Equal(100, Play.UC.softCurrency);
-            play.Do("click PopUp/okBtn", "click NEManager.continueAdBtn", "wait 1.2");
-            Assert.True(Play.UC.neIsAdWatched);
+            Play.UC.softCurrency = 200;
+            play.Do("click PopUp/okBtn", "click NEManager.continueCoinsBtn", "wait 1.2");
             Assert.True(GM.IsStartGame);
+            // The coins were the one continue: a video ready again is not offered.
+            Assert.DoesNotContain("continuePanel", play.Do("trigger Ball PlayerGate"));
         }
 
         [Fact]

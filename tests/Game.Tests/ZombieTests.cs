@@ -16,11 +16,9 @@ namespace Game.Tests
         private static string T(string key) => Lean.Localization.LeanLocalization.GetTranslationText(key);
 
         // From the menu after the first match: the chooser's team, then its ball, load the scene.
-        private static Play Enter(bool tutorialDone = true)
+        private static Play Enter(bool tutorialDone = true, Play play = null)
         {
-            Bot.isFreeze = false;
-            GameManagers.freezeTime = 0;
-            var play = new Play();
+            play = play ?? new Play();
             Play.UC.isTutorial = true;
             Play.UC.isCompleteZombieTutorial = tutorialDone;
             play.Do("click MainMenu.zombieBtn", "click ChooseTeam.confirmChoiceBTN", "click ChooseTeam.confirmChoiceBTN", "wait 0.1", "click ChooseTeam.confirmChoiceBTN");
@@ -61,7 +59,15 @@ namespace Game.Tests
         [Fact]
         public void Z1_FirstTimeTheIntroLeadsToTheTutorialWave_OkLaunchesTheBall_TheTutorialIsSaved()
         {
-            var play = Enter(tutorialDone: false);
+            // A freeze taken in Endless and left by losing and going home does not pass into this game.
+            var play = new Play();
+            Play.UC.isTutorial = true;
+            ServiceXML.Instance.GetAllNEConfig().ForEach(c => c.speedWeight = c.bombWeight = c.noBufWeight = 0);
+            play.Do("click MainMenu.endlessBtn", "click ChooseTeam.confirmChoiceBTN", "click ChooseTeam.confirmChoiceBTN", "click ChooseTeam.confirmChoiceBTN", "wait 1.2");
+            play.Do("trigger Ball FreezeBuff(Clone)", "trigger Ball PlayerGate", "click NEManager.homeBtn", "wait 1");
+            Assert.True(Bot.isFreeze);
+            Enter(tutorialDone: false, play);
+            Assert.False(Bot.isFreeze);
             Assert.Equal(GAMEMODE.ZOMBIE, MainRoot.Instance.gameMode);
             Assert.Contains("cutsceneText: " + T("Save your fans"), play.Do("wait 7.2"));
             Assert.Contains("cutsceneText: " + T("Stop the zombies"), play.Do("wait 2"));
@@ -78,6 +84,7 @@ namespace Game.Tests
             Assert.True(GameManagers.instance.IsStartGame);
             Assert.Equal(GameManagers.instance.ballSpeed, GameManagers.instance.ball.GetVelocity().magnitude, 3);
             Assert.Equal(1, ZMManager.speedScale);
+            KillWave(play);
             play.Restart();
             Assert.True(Play.UC.isCompleteZombieTutorial);
         }
@@ -85,12 +92,18 @@ namespace Game.Tests
         [Fact]
         public void Z1_KillingAWavesZombiesBringsTheNextWaveFromTheData()
         {
-            var play = Started();
+            var play = Enter();
+            var wave = ServiceXML.Instance.GetZombieWaves()[1];
+            wave.bombWeight = wave.speedWeight = wave.multiplierWeight = 0;
+            play.Do("wait 13");
             Assert.Equal(1, ZM.currentWaveIndex);
+            // The wave is cleared while a freeze holds it: the next one comes when the freeze ends.
+            play.Do("trigger Ball FreezeBuff(Clone)");
             KillWave(play);
             var screen = play.Do("wait 0.5");
             Assert.Contains("waveText: 2", screen);
             Assert.Contains("title0: " + T("Wave") + " 2", screen);
+            play.Do("wait 5");
             var packs = ServiceXML.Instance.GetZombieWaves()[2].zombiePacks.Select(p => p.packPrefabName + "(Clone)");
             Assert.Equal(packs, EngineHost.FindAll<EnemyMoveZombie>().Where(z => z.gameObject.activeInHierarchy).Select(z => z.transform.parent.name).Distinct());
         }
@@ -145,8 +158,6 @@ namespace Game.Tests
                     Assert.All(clones, b => Assert.True(b == null));
                     break;
             }
-            Bot.isFreeze = false;
-            GameManagers.freezeTime = 0;
         }
 
         [Fact]

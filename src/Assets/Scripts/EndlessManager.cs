@@ -196,7 +196,7 @@ public class EndlessManager : MonoBehaviour
         pauseBtn.gameObject.SetActive(false);
     }
 
-    void StartContinueGame()
+    public void StartContinueGame()
     {
         CreateTeam(0);
         ZeroScore();

@@ -21,8 +21,7 @@ public class EndlessTutorial : MonoBehaviour
     {
         yield return null;
         EndlessManager.instance.IsTutorial = false;
-        EndlessManager.instance.CreateTeam(0);
-        EndlessManager.instance.StartTimer();
+        EndlessManager.instance.StartContinueGame();
     }
 
     void EndTutorial()

@@ -50,6 +50,8 @@ public class GameManagers : MonoBehaviour
     void Awake()
     {
         instance = this;
+        Bot.isFreeze = false;
+        freezeTime = 0;
     }
 
     void Update()
@@ -59,6 +61,7 @@ public class GameManagers : MonoBehaviour
         if (freezeTime >= freezeDuration)
         {
             freezeTime = 0;
+            Bot.isFreeze = false;
             if (UnFreezed != null) UnFreezed();
         }
     }

@@ -209,8 +209,15 @@ public class NEManager : MonoBehaviour
         GameManagers.instance.ball.StartAnimation();
         GameManagers.instance.ball.EnableCollider(true);
         GameManagers.instance.ball.AddVelocity(0);
-        if (StartRoundGame != null)
-            StartRoundGame();
+        StartPartBots();
+    }
+
+    // The moving bots of the part the play has reached start their patrol.
+    void StartPartBots()
+    {
+        foreach (GameObject bot in GameManagers.instance.listBots)
+            if (bot.transform.parent.parent == parts[currentPart] && bot.GetComponent<EnemyMoveBot>() != null)
+                bot.GetComponent<EnemyMoveBot>().StartRoundFromNE();
     }
 
     // The ball left the top of the current part: the part is passed and the camera climbs to the next one.
@@ -222,6 +229,7 @@ public class NEManager : MonoBehaviour
         currentPart++;
         MainRoot.Instance.userConfig.nePartsPassed++;
         SetTexts();
+        StartPartBots();
         cameraController.MoveToNextPart();
     }
 
@@ -257,7 +265,10 @@ public class NEManager : MonoBehaviour
             bestText.text = LeanLocalization.GetTranslationText("Best") + " " + MainRoot.Instance.userConfig.neRecord;
         }
 
-        continuePanel.SetActive(!MainRoot.Instance.userConfig.neIsAdWatched && !MainRoot.Instance.userConfig.neAreCoinsSpend);
+        bool offerAd = !MainRoot.Instance.userConfig.neIsAdWatched && ServiceIronSource.Instance.CheckRewardBasedVideo();
+        continueAdBtn.gameObject.SetActive(offerAd);
+        continueCoinsBtn.gameObject.SetActive(!offerAd);
+        continuePanel.SetActive(offerAd || !MainRoot.Instance.userConfig.neAreCoinsSpend);
         continuePopup.SetActive(true);
     }
 
@@ -290,6 +301,7 @@ public class NEManager : MonoBehaviour
         if (MainRoot.Instance.userConfig.softCurrency >= continuePrice)
         {
             MainRoot.Instance.userConfig.softCurrency -= continuePrice;
+            MainRoot.Instance.userConfig.neIsAdWatched = true;
             MainRoot.Instance.userConfig.neAreCoinsSpend = true;
             Continue();
         }
