@@ -23,7 +23,6 @@ public abstract class Bot : MonoBehaviour
 
     protected void Start()
     {
-        if (anim == null) Awake();
         gatePlayer = GameObject.Find("PlayerGate");
     }
 

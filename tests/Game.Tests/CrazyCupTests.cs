@@ -7,15 +7,8 @@ using Xunit;
 
 namespace Game.Tests
 {
-    public class CrazyCupTests : System.IDisposable
+    public class CrazyCupTests
     {
-        // A freeze the ball took outlives the match in Bot's static state.
-        public void Dispose()
-        {
-            Bot.isFreeze = false;
-            GameManagers.freezeTime = 0;
-        }
-
         private static GameManagers GM => GameManagers.instance;
         private static CCManager CC => EngineHost.FindAll<CCManager>().First();
         private static Transform Container(string field) => SceneKit.Get<Transform>(CC, field);

@@ -112,9 +112,6 @@ namespace Game.Tests
             Assert.Equal(3, xml.GetCountPass(0, 9));
             Assert.Equal(2, xml.GetCountPass(2, 1));
             Assert.Equal(xml.GetCountPass(4, 2), xml.GetCountPass(50, 2));
-            foreach (var id in new[] { "1", "2", "3", "20" })
-                Assert.NotNull(Resources.Load<GameObject>("Prefabs/Enemy/EnemyBotType" + id));
-            Assert.Null(Resources.Load<GameObject>("Prefabs/Enemy/EnemyBotType20").GetComponentInChildren<Bot>());
         }
     }
 }

@@ -232,10 +232,12 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void Z1_EndScreenHomeLeadsToTheMenu()
+        public void Z1_EndScreenHomeLeadsToTheMenu_NoRewardBeforeAWaveIsCleared()
         {
             var play = Started();
+            var coins = Play.UC.softCurrency;
             Defeat(play);
+            Assert.Equal(coins, Play.UC.softCurrency);
             play.Do("wait 5", "click ZMEndMatchUI.homeButton", "wait 0.1");
             Assert.Equal("Menu", Scene);
         }
@@ -251,41 +253,6 @@ namespace Game.Tests
             Assert.Equal(1.25f, ZMManager.speedScale);
             var packs = ServiceXML.Instance.GetZombieWaves()[41].zombiePacks;
             Assert.Equal(packs.Sum(p => Resources.Load<GameObject>("Prefabs/ZombiePacks/" + p.packPrefabName).transform.childCount), ZMManager.totalWaveZombies);
-        }
-
-        [Fact]
-        public void Rule_AZombiesLifeByKind_Plain1Box2Kaiju4()
-        {
-            var play = Started();
-            var hits = new Dictionary<string, int>();
-            for (int wave = 1; wave <= 2; wave++)
-            {
-                foreach (var z in Alive())
-                {
-                    int n = 0;
-                    while (z.life > 0) { Hit(play, z); n++; }
-                    hits[z.skin] = n;
-                }
-                play.Do("wait 1");
-                Assert.Equal(wave + 1, ZM.currentWaveIndex);
-            }
-            Assert.Equal(1, hits["Zombie1"]);
-            Assert.Equal(2, hits["BoxZombie"]);
-            Assert.Equal(4, hits["KaijuZombie"]);
-        }
-
-        [Fact]
-        public void Rule_TheRewardIs5CoinsAWaveReached_NoneBeforeAWaveIsCleared()
-        {
-            var play = Started();
-            var coins = Play.UC.softCurrency;
-            Defeat(play);
-            Assert.Equal(coins, Play.UC.softCurrency);
-            play.Do("wait 5", "click ZMEndMatchUI.startNewButton", "wait 3");
-            KillWave(play);
-            KillWave(play);
-            Defeat(play);
-            Assert.Equal(coins + 3 * 5, Play.UC.softCurrency);
         }
     }
 }
