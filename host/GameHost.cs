@@ -72,7 +72,7 @@ namespace Host
             {
                 switch (parts[0])
                 {
-                    case "click": Click(parts[1]); Frames(1); break;
+                    case "click": Click(parts[1]); Wait(0.1f); break; // a player's next tap comes no sooner
                     case "wait": Wait(float.Parse(parts[1], CultureInfo.InvariantCulture)); break;
                     case "key":
                         if (parts[1] != "escape") return "unknown key " + parts[1];

@@ -13,12 +13,12 @@ namespace Game.Tests
         private static CCManager CC => EngineHost.FindAll<CCManager>().First();
         private static Transform Container(string field) => SceneKit.Get<Transform>(CC, field);
 
-        // A player past the first match buys the Pirates in the chooser and comes to the level selection.
+        // A player past the first match scrolls to the Pirates in the chooser, buys them and comes to the level selection.
         private static Play ToLevels()
         {
             var play = new Play();
             Play.UC.isTutorial = true;
-            play.Do("click MainMenu.crazyBtn", "click ChooseTeam.confirmChoiceBTN", "click ChooseTeam.confirmChoiceBTN", "wait 1");
+            play.Do("click MainMenu.crazyBtn", "drag ChooseTeam.teamCrazyPreviewScroll 200 0", "click ChooseTeam.confirmChoiceBTN", "click ChooseTeam.confirmChoiceBTN", "wait 1");
             Assert.Equal("CrazyCupMenu", SceneManager.GetActiveScene().name);
             return play;
         }
@@ -50,7 +50,9 @@ namespace Game.Tests
         {
             var play = new Play();
             Play.UC.isTutorial = true;
-            play.Do("click MainMenu.crazyBtn", "click ChooseTeam.confirmChoiceBTN");
+            // The chooser opens on the Astronauts; the Pirates are two to the left.
+            Assert.Contains("teamNameTXT: Astronauts", play.Do("click MainMenu.crazyBtn"));
+            play.Do("drag ChooseTeam.teamCrazyPreviewScroll 200 0", "click ChooseTeam.confirmChoiceBTN");
             Assert.Contains("Pirate", Play.UC.purchasedTeams);
             Assert.Equal(0, Play.UC.softCurrency);
             var screen = play.Do("click ChooseTeam.confirmChoiceBTN", "wait 1");
