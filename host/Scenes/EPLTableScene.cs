@@ -68,7 +68,7 @@ namespace Host
             Under(customize, Get<GameObject>(customize, "buttonForAdd"), "buttonForAddTxt");
             Get<GameObject>(customize, "randomPurchasePanel").SetActive(false);
             var randomParent = Get<Transform>(customize, "randomScrollParent");
-            var grey = new Material { name = "Grayscale" };
+            var grey = new Material(Shader.Find("UI/Grayscale")) { name = "Grayscale" };
             grey.SetFloat("_GrayscaleAmount", 1f);
             for (int i = 0; i < 5; i++) Child(randomParent, "Random" + i).AddComponent<Image>().material = grey;
             Scroll(Get<Transform>(customize, "ballPreviewScroll"), customize.OnBallScrollValueChanged);

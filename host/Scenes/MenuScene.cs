@@ -113,7 +113,7 @@ namespace Host
             Child(chooserPreview.transform, "Selected", false);
             foreach (var f in new[] { "teamPreviewPrefab", "ballPreviewPrefab", "fieldPreviewPrefab" }) Set(chooseTeam, f, chooserPreview);
             var eplPreview = scene.Template("EPLPreview", typeof(Image));
-            var grey = new Material { name = "Grayscale" };
+            var grey = new Material(Shader.Find("UI/Grayscale")) { name = "Grayscale" };
             grey.SetFloat("_GrayscaleAmount", 1f);
             eplPreview.GetComponent<Image>().material = grey;
             Set(chooseTeam, "eplPreviewPrefab", eplPreview);

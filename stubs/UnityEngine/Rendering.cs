@@ -1,4 +1,4 @@
-// Stand-in for Unity's assets and renderers (UnityEngine): Sprite, Texture2D, Material, the renderers,
+// Stand-in for Unity's assets and renderers (UnityEngine): Sprite, Texture2D, Material, Shader, the renderers,
 // Animator and ScriptableObject. They hold their state; nothing is drawn. EncodeToPNG gives a blank image.
 using System;
 using System.Collections.Generic;
@@ -37,7 +37,8 @@ namespace UnityEngine
     public class Material : Object
     {
         private readonly Dictionary<string, float> floats = new Dictionary<string, float>();
-        public Material() { }
+        internal Material() { }
+        public Material(Shader shader) { }
         public Material(Material source)
         {
             name = source?.name;
@@ -45,6 +46,11 @@ namespace UnityEngine
         }
         public void SetFloat(string name, float value) => floats[name] = value;
         internal float GetFloat(string name) => floats.TryGetValue(name, out var v) ? v : 0f;
+    }
+
+    public class Shader : Object
+    {
+        public static Shader Find(string name) => new Shader { name = name };
     }
 
     public class Renderer : Component
