@@ -50,6 +50,8 @@ public class ZMManager : MonoBehaviour
     private List<Vector3> buffPoints;
     private List<Vector3> freeBuffPoints;
     private int freezeWaveIndex;
+    private Coroutine spawnWave;
+    private Coroutine spawnBuffs;
     public CameraController cameraController;
 
     public static bool cutScene = true;
@@ -110,7 +112,7 @@ public class ZMManager : MonoBehaviour
                 cameraController.SetSwitchCam(false);
             });
         
-        StartCoroutine(SpawnWave());
+        spawnWave = StartCoroutine(SpawnWave());
     }
 
     private void GoToCenter()
@@ -169,7 +171,7 @@ public class ZMManager : MonoBehaviour
 
             if (!init)
             {
-                StartCoroutine(SpawnWave());
+                spawnWave = StartCoroutine(SpawnWave());
             }
             else
             {
@@ -266,7 +268,7 @@ public class ZMManager : MonoBehaviour
 
     private IEnumerator SpawnWave()
     {
-        StartCoroutine(SpawnBuffs());
+        spawnBuffs = StartCoroutine(SpawnBuffs());
         totalWaveZombies = 0;
         foreach (var pack in currentWave.zombiePacks)
         {
@@ -299,6 +301,13 @@ public class ZMManager : MonoBehaviour
 
     private void SpawnBuff()
     {
+        if (freeBuffPoints.Count == 0)
+        {
+            freeBuffPoints.AddRange(buffPoints);
+            foreach (Transform buff in buffContainer.transform)
+                freeBuffPoints.Remove(buff.position);
+        }
+
         var point = freeBuffPoints[Random.Range(0, freeBuffPoints.Count)];
         freeBuffPoints.Remove(point);
         int sum = currentWave.bombWeight + currentWave.freezeWeight + currentWave.speedWeight +
@@ -418,7 +427,9 @@ public class ZMManager : MonoBehaviour
                 Destroy(child.gameObject);
             }
 
-            StartCoroutine(SpawnWave());
+            StopCoroutine(spawnWave);
+            StopCoroutine(spawnBuffs);
+            spawnWave = StartCoroutine(SpawnWave());
 
             StartCoroutine(TextWaveAnimation(LeanLocalization.GetTranslationText("Wave") + " " + currentWaveIndex,
                 null));
@@ -464,6 +475,7 @@ public class ZMManager : MonoBehaviour
 
         currentWaveIndex = 1;
         speedScale = 1;
+        speedIncrement = 0.25f;
         SetSoftCurrency();
         waves = ServiceXML.Instance.GetZombieWaves();
         currentWave = waves[currentWaveIndex % waves.Count];

@@ -47,7 +47,13 @@ public class EnemyMoveZombie : Bot
     {
         if ((GameManagers.instance.isMoveBall || ZMManager.cutScene))
         {
-           
+            if (idle && !dead)
+            {
+                anim.state.SetAnimation(0, skin == "KaijuZombie" && life < 4 ? "KaijuWalk" + (4 - life) : speed > 2 ? "ZombieRun" : life == 2 ? "ZombieWalkBox" : "ZombieWalk", true);
+                if (!isFreezed)
+                    speedScale = 1;
+            }
+            idle = false;
             transform.Translate(Vector2.down * Time.deltaTime * speed * speedScale * ZMManager.speedScale);
         }
         else if (!idle)

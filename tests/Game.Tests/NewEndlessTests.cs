@@ -92,6 +92,25 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void E1_AFreezeTakenBeforeTheRunnersStartHoldsThemTillItEnds()
+        {
+            var play = new Play();
+            Play.UC.isTutorial = true;
+            play.Do(ToEndless[0], ToEndless[1], ToEndless[2]);
+            foreach (var c in ServiceXML.Instance.GetAllNEConfig())
+            {
+                c.freezeWeight = 1;
+                c.speedWeight = c.bombWeight = c.noBufWeight = 0;
+                c.bots.ForEach(b => b.probability = b.id == 3 ? 1 : 0);
+            }
+            play.Do(ToEndless[3], "wait 0.5", "trigger Ball FreezeBuff(Clone)", "wait 1.5");
+            Assert.True(Bot.isFreeze);
+            Assert.False(Runs(Parts.GetChild(0)));
+            play.Do("wait 4");
+            Assert.True(Runs(Parts.GetChild(0)));
+        }
+
+        [Fact]
         public void E1_PickingUpASpeedBuffSpeedsTheBallUpForAWhile()
         {
             var play = StartEndless(everyPickup: true);

@@ -183,6 +183,45 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void Z1_TheRewardIsPaidWhenThePlayerPausesDuringTheDefeat()
+        {
+            var play = Started();
+            KillWave(play);
+            var coins = Play.UC.softCurrency;
+            Assert.Contains("endMatchPanel", play.Do("trigger " + Touchable(play, Alive().First()) + " Fans", "click ZMManager.pauseBtn", "wait 4"));
+            Assert.Equal(0, Time.timeScale);
+            Assert.Equal(coins + 2 * 5, Play.UC.softCurrency);
+        }
+
+        [Fact]
+        public void Z1_AWaveClearedBeforeItsBuffCameLeavesNoBuffToTheNext()
+        {
+            var play = new Play();
+            var waves = ServiceXML.Instance.GetZombieWaves();
+            waves[1].buffCount = waves[3].buffCount = 0;
+            waves[2].buffCooldown = 6;
+            Enter(play: play).Do("wait 13");
+            KillWave(play);
+            KillWave(play);
+            play.Do("wait 6");
+            Assert.Equal(0, GameObject.Find("Buffs").transform.childCount);
+        }
+
+        [Fact]
+        public void Z1_BuffsKeepComingAfterEveryPointOfTheFieldHasHeldOne()
+        {
+            var play = new Play();
+            var wave = ServiceXML.Instance.GetZombieWaves()[1];
+            wave.buffCount = 300;
+            wave.buffCooldown = 0.02f;
+            wave.bombWeight = wave.freezeWeight = wave.multiplierWeight = 0;
+            Enter(play: play).Do("wait 13");
+            Defeat(play);
+            play.Do("wait 5", "click ZMEndMatchUI.startNewButton", "wait 15");
+            Assert.Equal(300, GameObject.Find("Buffs").transform.childCount);
+        }
+
+        [Fact]
         public void Z1_RematchFirstForAnAdThenFor200Coins_ThenNone()
         {
             var play = Started();

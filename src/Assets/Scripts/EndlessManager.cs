@@ -206,8 +206,8 @@ public class EndlessManager : MonoBehaviour
         DOTween.Kill(45);
         timer = GameManagers.instance.endlessTimeMatch;
         FormatTimeMatch(timer);
-        StopCoroutine(timerCor);
-        timerCor = StartMatchTimer(timerMatch, GameOver);
+        if (timerCor != null) StopCoroutine(timerCor);
+        timerCor = StartMatchTimer(GameManagers.instance.endlessTimeMatch, GameOver);
         StartCoroutine(timerCor);
         StartCoroutine(SetTimer());
 
@@ -296,7 +296,7 @@ public class EndlessManager : MonoBehaviour
             if (_teamNumber != -1)
                 _id = ServiceXML.Instance.teams[CSRandom.RandomNumber(0, ServiceXML.Instance.teams.Count - 1, _teamNumber)].id;
             else
-                _id = ServiceXML.Instance.teams[UnityEngine.Random.Range(0, ServiceXML.Instance.teams.Count - 1)].id;
+                _id = ServiceXML.Instance.teams[UnityEngine.Random.Range(0, ServiceXML.Instance.teams.Count)].id;
         }
         else //crazy
         {
@@ -305,7 +305,7 @@ public class EndlessManager : MonoBehaviour
             if (_teamNumber != -1)
                 _id = ServiceXML.Instance.crazyTeams[CSRandom.RandomNumber(0, ServiceXML.Instance.crazyTeams.Count - 1, _teamNumber)].id;
             else
-                _id = ServiceXML.Instance.crazyTeams[UnityEngine.Random.Range(0, ServiceXML.Instance.crazyTeams.Count - 1)].id;
+                _id = ServiceXML.Instance.crazyTeams[UnityEngine.Random.Range(0, ServiceXML.Instance.crazyTeams.Count)].id;
         }
 
         return _id;
@@ -644,9 +644,9 @@ public class EndlessManager : MonoBehaviour
             matchTimerText.transform.DOScale(1.4f, 0.4f).SetEase(Ease.Linear).SetLoops(-1, LoopType.Yoyo).SetId(45);
             isPulse = true;
         }
-        else if (t.Seconds != 10 && t.Minutes != 0) isPulse = false;
+        else if (t.Seconds != 10 || t.Minutes != 0) isPulse = false;
 
-        if (timerColor != 0 && t.Seconds > 10 && t.Minutes == 1)
+        if (timerColor != 0 && (t.Seconds > 10 || t.Minutes > 0))
         {
             matchTimerText.color = Color.white;
             timerColor = 0;
@@ -703,8 +703,8 @@ public class EndlessManager : MonoBehaviour
         matchTimerText.transform.localScale = Vector3.one;
         timer = GameManagers.instance.endlessTimeMatch;
         FormatTimeMatch(timer);
-        StopCoroutine(timerCor);
-        timerCor = StartMatchTimer(timerMatch, GameOver);
+        if (timerCor != null) StopCoroutine(timerCor);
+        timerCor = StartMatchTimer(GameManagers.instance.endlessTimeMatch, GameOver);
         StartCoroutine(timerCor);
         AkSoundEngine.PostEvent("GoalScoredByEnemy", gameObject);
         pauseBtn.gameObject.SetActive(false);
@@ -790,8 +790,8 @@ public class EndlessManager : MonoBehaviour
         matchTimerText.transform.localScale = Vector3.one;
         timer = GameManagers.instance.endlessTimeMatch;
         FormatTimeMatch(timer);
-        StopCoroutine(timerCor);
-        timerCor = StartMatchTimer(timerMatch, GameOver);
+        if (timerCor != null) StopCoroutine(timerCor);
+        timerCor = StartMatchTimer(GameManagers.instance.endlessTimeMatch, GameOver);
         matchTimerText.gameObject.SetActive(true);
         StartCoroutine(timerCor);
         GameManagers.instance.ball.transform.position = Vector2.zero;
@@ -964,7 +964,7 @@ public class EndlessManager : MonoBehaviour
     public void ShareScreenshotWithText(string text)
     {
         PrepareScreenshot();
-        StartCoroutine(TakeSSAndShare());
+        StartCoroutine(TakeSSAndShare(text));
         ServiceFirebaseAnalytics.Instance.LogShareScore();
         ServiceGameAnalytics.Instance.LogShareScore();
         Crashlytics.Log("shared_score");
@@ -975,6 +975,11 @@ public class EndlessManager : MonoBehaviour
         PrepareScreenshot();
         sharePanel.SetActive(true);
         yield return new WaitForEndOfFrame();
+        if (screenshot != null)
+        {
+            Destroy(sharePreviewSprite);
+            Destroy(screenshot);
+        }
         screenshot = new Texture2D(Screen.width, Screen.width, TextureFormat.RGB24, false);
         screenshot.ReadPixels(new Rect(0, Screen.height / 2 - Screen.width / 2, Screen.width, Screen.width), 0, 0);
         screenshot.Apply();
@@ -989,7 +994,7 @@ public class EndlessManager : MonoBehaviour
         });
     }
 
-    IEnumerator TakeSSAndShare()
+    IEnumerator TakeSSAndShare(string text)
     {
         yield return new WaitForEndOfFrame();
         if (screenshot == null)
@@ -1000,7 +1005,7 @@ public class EndlessManager : MonoBehaviour
         }
         string filePath = Path.Combine(Application.temporaryCachePath, "shared img.png");
         File.WriteAllBytes(filePath, screenshot.EncodeToPNG());
-        new NativeShare().AddFile(filePath).SetSubject("Scroll Soccer").SetText(LeanLocalization.GetTranslationText("ShareDefault")).Share();
+        new NativeShare().AddFile(filePath).SetSubject("Scroll Soccer").SetText(string.IsNullOrEmpty(text) ? LeanLocalization.GetTranslationText("ShareDefault") : text).Share();
     }
 
     public void ToAchievements()

@@ -206,7 +206,7 @@ public class ZMEndMatchUI : MonoBehaviour
     private IEnumerator DeactAndActRestart()
     {
         startNewButton.enabled = false;
-        yield return new WaitForSeconds(1.0f);
+        yield return new WaitForSecondsRealtime(1.0f);
         startNewButton.enabled = true;
     }
 
@@ -268,9 +268,9 @@ public class ZMEndMatchUI : MonoBehaviour
 
         goalCoinText.transform.localScale = Vector3.one * 0.3f;
         goalCoinText.alpha = 0.0f;
-        goalCoinText.DOFade(1.0f, 0.17f);
+        goalCoinText.DOFade(1.0f, 0.17f).SetUpdate(true);
 
-        Sequence mySequence = DOTween.Sequence();
+        Sequence mySequence = DOTween.Sequence().SetUpdate(true);
         mySequence.Append(goalCoinText.transform.DOScale(1.2f, 0.25f).SetEase(Ease.OutBack));
         mySequence.Append(goalCoinText.transform.DOScale(1.0f, 0.25f).SetEase(Ease.InBack));
         mySequence.AppendInterval(0.5f);
@@ -328,6 +328,11 @@ public class ZMEndMatchUI : MonoBehaviour
 
         yield return new WaitForEndOfFrame();
 
+        if (screenshot != null)
+        {
+            Destroy(sharePreviewSprite);
+            Destroy(screenshot);
+        }
         screenshot = new Texture2D(Screen.width, Screen.width, TextureFormat.RGB24, false);
         screenshot.ReadPixels(new Rect(0, Screen.height / 2 - Screen.width / 2, Screen.width, Screen.width), 0, 0);
         screenshot.Apply();

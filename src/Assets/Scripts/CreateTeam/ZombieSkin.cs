@@ -53,6 +53,8 @@ public class ZombieSkin
             Sprite box = ServiceSprites.Instance.GetZombieSkinByName(team + "_box" + i);
             if(box != null)
             {
+                while (boxSprites.Count < i - 1)
+                    boxSprites.Add(null);
                 boxSprites.Add(box);
             }
         }       
@@ -233,8 +235,10 @@ public class ZombieSkin
 
         if (boxSprites.Count > 0)
         {
-            for (int i = 1; i <= 10; i++)
+            for (int i = 1; i <= boxSprites.Count; i++)
             {
+                if (boxSprites[i - 1] == null)
+                    continue;
                 var slotIndex = skeleton.FindSlotIndex("box" + i);
                 var attachment = currentSkin.GetAttachment(slotIndex, "box" + i);
                 var box = attachment.GetRemappedClone(boxSprites[i - 1], runtimeMaterial);

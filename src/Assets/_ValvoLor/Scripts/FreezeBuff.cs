@@ -56,13 +56,15 @@ public class FreezeBuff : MonoBehaviour
 		{
 			AkSoundEngine.PostEvent("Play_FreezePickUp", gameObject);
 			
+			GetComponent<Collider2D>().enabled = false;
 			
-			skeleton.state.SetAnimation(0, "FlayingAway", false);
+			skeleton.state.SetAnimation(0, "FlayingAway", false).Complete += delegate 
+			{
+				Destroy(gameObject);
+			};
 			
 			if(freezeBuffCollision != null)
 				freezeBuffCollision();
-			
-			Destroy(gameObject);
 		}
 	}
 }

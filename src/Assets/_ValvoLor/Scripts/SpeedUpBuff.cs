@@ -56,6 +56,7 @@ public class SpeedUpBuff : MonoBehaviour
 		{
 			AkSoundEngine.PostEvent("Play_SpeedBuff", gameObject);
 			
+			GetComponent<Collider2D>().enabled = false;
 			
 			if(speedUpBuffCollision != null)
 				speedUpBuffCollision();

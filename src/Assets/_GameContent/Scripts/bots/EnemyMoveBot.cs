@@ -100,7 +100,7 @@ public class EnemyMoveBot : Bot
         anim.state.SetAnimation(0, "Appearance", false).Complete += delegate
         {
             anim.state.SetAnimation (0, "Idle", true);
-            isMove = true;
+            isMove = !isFreezed;
             isMoving = true;
         };
 
@@ -136,7 +136,7 @@ public class EnemyMoveBot : Bot
 
     public void StartRoundFromNE()
     {
-        isMove = true;
+        isMove = !isFreezed;
         isMoving = true;
         
         StartCoroutine(WaitForAnimAndStart());
