@@ -35,7 +35,7 @@ public class WCTableScroll : MonoBehaviour, IBeginDragHandler, IEndDragHandler
             DragDirection dragDirection = GetDragDirection(result);
             if (dragDirection == DragDirection.Left)
             {
-                if (targetValue + step <= 1.1f)
+                if (targetValue + step <= 1f + step / 2)
                 {
                     targetValue = targetValue + step;
                 }
@@ -71,7 +71,7 @@ public class WCTableScroll : MonoBehaviour, IBeginDragHandler, IEndDragHandler
 
     public void MoveTo(int groupIndex)
     {
-        step = 1.0f / (content.childCount - 1);
+        step = 1.0f / (content.childCount > 1 ? content.childCount - 1 : 1);
         targetValue = groupIndex * step;
         scroll.horizontalNormalizedPosition = targetValue;
     }

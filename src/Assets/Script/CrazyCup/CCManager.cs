@@ -217,6 +217,7 @@ public class CCManager : MonoBehaviour
             scoreGoalText.text = _scorePlayer + ":" + _scoreEnemy;
             FormatTimeMatch(timerMatch);
         }
+        timerMatchTick = timerMatch;
 
         if (isLastRound && timerMatch <= 0 && scorePlayer == scoreEnemy)
         {
@@ -581,6 +582,8 @@ public class CCManager : MonoBehaviour
 
         yield return new WaitForEndOfFrame();
 
+        Destroy(sharePreviewSprite);
+        Destroy(screenshot);
         screenshot = new Texture2D((int)Screen.width, (int)(Screen.width), TextureFormat.RGB24, false);
         screenshot.ReadPixels(new Rect(0, Screen.height / 2 - Screen.width / 2, Screen.width, Screen.width), 0, 0);
         screenshot.Apply();
@@ -719,11 +722,13 @@ public class CCManager : MonoBehaviour
 
         if (Input.GetKeyDown(KeyCode.Escape))
         {
-            if (isStartGame)
+            if (isStartGame && !endMatchPopup.activeSelf)
                 HardWareBtn();
 
             if(sharePopup.activeSelf && backgroundEndMatch.activeSelf)
             {
+                if (isDefeat)
+                    MainRoot.Instance.userConfig.levelStage = 3 * (MainRoot.Instance.userConfig.levelStage / 3);
                 Preloader.Instance.LoadNewScene("Menu");
             }
         }
@@ -1510,15 +1515,12 @@ public class CCManager : MonoBehaviour
         else
         {
             StartShootOut();
-
-            ServiceFirebaseAnalytics.Instance.LogMatchScore(_scorePlayer + "-" + _scoreEnemy);
-
-            ServiceGameAnalytics.Instance.LogMatchScore(_scorePlayer + "-" + _scoreEnemy);
         }
     }
 
     void Defeat()
     {
+        bool isOfferAgain = isDefeat;
         GameManagers.instance.ball.namePlayer = string.Empty;
 
         MainRoot.Instance.userConfig.saveTimeCC = startTimerMatch;
@@ -1541,7 +1543,8 @@ public class CCManager : MonoBehaviour
         titleEndMatch.gameObject.SetActive(true);
         buttons.SetActive(false);
         titleEndMatch.text = LeanLocalization.GetTranslationText("Lose");
-        StartCoroutine(TakeSS());
+        if (!isOfferAgain)
+            StartCoroutine(TakeSS());
         timeSlider.value = 10;
 
         if (!isSoftCurrency)
@@ -1631,6 +1634,9 @@ public class CCManager : MonoBehaviour
                 ServiceIronSource.Instance.CallShowInterstitial();
             }
         }
+
+        if (isOfferAgain)
+            return;
 
         ServiceFirebaseAnalytics.Instance.LogDefeatCC(MainRoot.Instance.userConfig.levelStage);
         ServiceGameAnalytics.Instance.LogDefeatCC(MainRoot.Instance.userConfig.levelStage);

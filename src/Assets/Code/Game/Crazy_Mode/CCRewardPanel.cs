@@ -141,13 +141,6 @@ public class CCRewardPanel : MonoBehaviour
         claimBtn.interactable = false;
         secondRollBtn.interactable = false;
 
-        if (ServiceFirebaseAnalytics.Instance.GetAdsRate() > 1)
-        {
-            claimBtn.transform.localPosition += BANNER_UP_VECTOR;
-            secondRollBtn.transform.localPosition += BANNER_UP_VECTOR;
-            adLoading.transform.localPosition += BANNER_UP_VECTOR;
-        }
-
         ServiceIronSource.Instance.AddRewardedVideoLoadedCallback(AdLoadedCallback);
         ServiceIronSource.Instance.AddRewardedVideoLoadingCallback(AdLoading);
     }
@@ -169,6 +162,13 @@ public class CCRewardPanel : MonoBehaviour
         if (MainRoot.Instance.userConfig.ccRewardisReady && Preloader.Instance.GetCurrentScene() == "CrazyCupMenu")
         {
             Init();
+        }
+
+        if (ServiceFirebaseAnalytics.Instance.GetAdsRate() > 1)
+        {
+            claimBtn.transform.localPosition += BANNER_UP_VECTOR;
+            secondRollBtn.transform.localPosition += BANNER_UP_VECTOR;
+            adLoading.transform.localPosition += BANNER_UP_VECTOR;
         }
 
         if (!ServiceIronSource.Instance.CheckRewardBasedVideo())
@@ -478,6 +478,7 @@ public class CCRewardPanel : MonoBehaviour
         if (secondRollBtn != null && !secondRolled)
         {
             secondRollBtn.gameObject.SetActive(true);
+            secondRollBtn.interactable = claimBtn.interactable;
         }
 
         if (adLoading != null)
@@ -605,7 +606,6 @@ public class CCRewardPanel : MonoBehaviour
         AkSoundEngine.PostEvent("ButtonUI", gameObject);
         settingsPanel.SetActive(true);
         Firebase.Analytics.FirebaseAnalytics.SetCurrentScreen("Settings", Preloader.Instance.GetCurrentScene());
-        AkSoundEngine.PostEvent("ButtonUI", gameObject);
 
         Fabric.Crashlytics.Crashlytics.Log("panel_settings_open");
     }

@@ -201,6 +201,7 @@ public class WCManager : MonoBehaviour
             ServiceFirebaseAnalytics.Instance.LogStartWCMatch(MainRoot.Instance.userConfig.wcCurrentComplexity * 7 + MainRoot.Instance.userConfig.wcStage);
             ServiceGameAnalytics.Instance.LogStartWCMatch(MainRoot.Instance.userConfig.wcCurrentComplexity * 7 + MainRoot.Instance.userConfig.wcStage);
         }
+        timerMatchTick = timerMatch;
 
         if (isLastRound && timerMatch <= 0 && scorePlayer == scoreEnemy)
         {
@@ -438,7 +439,7 @@ public class WCManager : MonoBehaviour
         matchTime += Time.deltaTime;
         if (Input.GetKeyDown(KeyCode.Escape))
         {
-            if (isStartGame)
+            if (isStartGame && !endMatchPopup.activeSelf)
             {
                 HardWareBtn();
             }
@@ -486,7 +487,7 @@ public class WCManager : MonoBehaviour
         List<int> numbers = new List<int>();
         if (countZeroBot == 3)
         {
-            for (int i = UnityEngine.Random.Range(0, 2); i < 7; i += 2)
+            for (int i = UnityEngine.Random.Range(0, 2); i < 6; i += 2)
             {
                 numbers.Add(i);
             }
@@ -1244,8 +1245,6 @@ public class WCManager : MonoBehaviour
             else
             {
                 StartShootOut();
-                ServiceFirebaseAnalytics.Instance.LogMatchScore(_scorePlayer + "-" + _scoreEnemy);
-                ServiceGameAnalytics.Instance.LogMatchScore(_scorePlayer + "-" + _scoreEnemy);
             }
         }
     }
@@ -1654,6 +1653,8 @@ public class WCManager : MonoBehaviour
         sharePanel.transform.localPosition = Vector3.zero;
         sharePanel.transform.localScale = Vector3.one;
         yield return new WaitForEndOfFrame();
+        Destroy(sharePreviewSprite);
+        Destroy(screenshot);
         screenshot = new Texture2D(Screen.width, Screen.width, TextureFormat.RGB24, false);
         screenshot.ReadPixels(new Rect(0, Screen.height / 2 - Screen.width / 2, Screen.width, Screen.width), 0, 0);
         screenshot.Apply();

@@ -248,6 +248,7 @@ public class TableWorldCupManager : MonoBehaviour
             Fabric.Crashlytics.Crashlytics.Log("start_wc");
             if (stage >= 7)
             {
+                btnStart.onClick.RemoveAllListeners();
                 btnStart.onClick.AddListener(StartGame);
             }
             Start();

@@ -214,12 +214,7 @@ public class RewardsManager : MonoBehaviour
     private void WatchAd()
     {
         AkSoundEngine.PostEvent("ClaimReward", gameObject);
-        if (ServiceIronSource.Instance.CallShowRewardedVideo(WatchAdCallback))
-        {
-            isDoubleClaim = true;
-            rewardText.text = (reward * 2) + " <sprite name=Coin>";
-        }
-        else
+        if (!ServiceIronSource.Instance.CallShowRewardedVideo(WatchAdCallback))
         {
             ShowPopUp(LeanLocalization.GetTranslationText("No Ads"));
         }
@@ -229,6 +224,8 @@ public class RewardsManager : MonoBehaviour
     {
         if (success)
         {
+            isDoubleClaim = true;
+            rewardText.text = (reward * 2) + " <sprite name=Coin>";
             DoubleClaim();
             ServiceFirebaseAnalytics.Instance.LogRewardedAdsWatched("double_wc_reward");
             ServiceGameAnalytics.Instance.LogRewardedAdsWatched("double_wc_reward");

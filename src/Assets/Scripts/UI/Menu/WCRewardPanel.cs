@@ -494,6 +494,7 @@ public class WCRewardPanel : MonoBehaviour
         if(secondRollBtn != null && !secondRolled)
         {
             secondRollBtn.gameObject.SetActive(true);
+            secondRollBtn.interactable = claimBtn.interactable;
         }
 
         if (adLoading != null)
@@ -607,7 +608,6 @@ public class WCRewardPanel : MonoBehaviour
         settingsPanel.SetActive(true);
 
         FirebaseAnalytics.SetCurrentScreen("Settings", Preloader.Instance.GetCurrentScene());
-        AkSoundEngine.PostEvent("ButtonUI", gameObject);
         Crashlytics.Log("panel_settings_open");
     }
 

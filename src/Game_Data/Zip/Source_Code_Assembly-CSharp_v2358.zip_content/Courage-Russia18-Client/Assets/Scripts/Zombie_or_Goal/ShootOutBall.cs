@@ -61,7 +61,7 @@ public class ShootOutBall : MonoBehaviour
             LookRotation2D(transform.position, ballMiddlePosition.position);
             transform.DOMove(ballMiddlePosition.position, 0.5f).SetEase(Ease.InQuad).OnComplete(() =>
             {
-                LookRotation2D(transform.position, ballMiddlePosition.position - Vector3.down);
+                LookRotation2D(transform.position, ballMiddlePosition.position + Vector3.down);
                 AkSoundEngine.PostEvent("Kick", gameObject);
                 transform.DOMove(ballMiddlePosition.position + Vector3.down, 1f).OnComplete(() =>
                 {
@@ -89,7 +89,7 @@ public class ShootOutBall : MonoBehaviour
             LookRotation2D(transform.position, ballLeftPosition.position);
             transform.DOMove(ballLeftPosition.position, 0.5f).SetEase(Ease.InQuad).OnComplete(() =>
             {
-                LookRotation2D(transform.position, ballLeftPosition.position - Vector3.down);
+                LookRotation2D(transform.position, ballLeftPosition.position + Vector3.down);
                 AkSoundEngine.PostEvent("Kick", gameObject);
                 transform.DOMove(ballLeftPosition.position + Vector3.down, 1f).OnComplete(() =>
                 {
@@ -117,7 +117,7 @@ public class ShootOutBall : MonoBehaviour
             LookRotation2D(transform.position, ballRightPosition.position);
             transform.DOMove(ballRightPosition.position, 0.5f).SetEase(Ease.InQuad).OnComplete(() =>
             {
-                LookRotation2D(transform.position, ballRightPosition.position - Vector3.down);
+                LookRotation2D(transform.position, ballRightPosition.position + Vector3.down);
                 AkSoundEngine.PostEvent("Kick", gameObject);
                 transform.DOMove(ballRightPosition.position + Vector3.down, 1f).OnComplete(() =>
                 {
