@@ -96,6 +96,17 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void C2_TheBackKeyOnADefeatGoesToTheMenuAndBackToTheLevelsFirstStage()
+        {
+            var play = AtStage(1);
+            play.Do("trigger Ball PlayerGate");
+            Assert.Contains("titleEndMatch: Defeat", play.Do("wait 65"));
+            play.Do("key escape", "wait 1");
+            Assert.Equal("Menu", SceneManager.GetActiveScene().name);
+            Assert.Equal(0, Play.UC.levelStage);
+        }
+
+        [Fact]
         public void C2_TheBuffsAreTheLevelsSetForTheStage()
         {
             AtStage(7);
@@ -172,9 +183,16 @@ namespace Game.Tests
             Assert.True(Play.UC.ccRewardisReady);
             int owned = Play.UC.purchasedTeams.Count + Play.UC.purchasedBalls.Count + Play.UC.purchasedFields.Count;
             var coins = Play.UC.softCurrency;
-            play.Do("wait 3", "click CCManager.backMenu", "wait 6");
+            // No video is ready while the roll turns; one that loads after it stopped offers the second roll.
+            ServiceIronSource.AdsAvailable = false;
+            try { play.Do("wait 3", "click CCManager.backMenu", "wait 6"); }
+            finally { ServiceIronSource.AdsAvailable = true; }
             Assert.False(Play.UC.ccRewardisReady);
             Assert.True(Play.UC.purchasedTeams.Count + Play.UC.purchasedBalls.Count + Play.UC.purchasedFields.Count == owned + 1 || Play.UC.softCurrency > coins);
+            var wealth = (Play.UC.softCurrency, Play.UC.purchasedTeams.Count + Play.UC.purchasedBalls.Count + Play.UC.purchasedFields.Count);
+            Assert.DoesNotContain("not interactable", play.Do("click CCRewardPanel.secondRollBtn"));
+            play.Do("wait 6");
+            Assert.NotEqual(wealth, (Play.UC.softCurrency, Play.UC.purchasedTeams.Count + Play.UC.purchasedBalls.Count + Play.UC.purchasedFields.Count));
             Assert.Contains("rateUsPanel", play.Do("click CCRewardPanel.claimBtn"));
             play.Do("click RateUs.closeBtn", "click CCManager.backMenu", "wait 1");
             Assert.Equal("CrazyCupMenu", SceneManager.GetActiveScene().name);

@@ -211,6 +211,19 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void W4_AnEliminatedPlayersCupIsPlayedToTheEndAndANewOneStartsItsMatchOnce()
+        {
+            var play = ToPlayOff();
+            Assert.Contains("titleEndMatch: Defeat", Match(play, 0, 1));
+            play.Do("wait 10", "click WCManager.backMenu", "wait 1");
+            Assert.Equal(7, UC.wcStage);
+            play.Do("click TableWorldCupManager.btnNewWorldCup", "click PopUpUI.yesBtn");
+            var posted = AkSoundEngine.Posted.Count;
+            play.Do("click TableWorldCupManager.btnStart");
+            Assert.Single(AkSoundEngine.Posted.Skip(posted), p => p.eventName == "ButtonUI");
+        }
+
+        [Fact]
         public void W5_ADrawnPlayOffGoesToGoldenBallThenTheShootOutWhichThePlayerWins()
         {
             var play = ToPlayOff();
