@@ -167,6 +167,15 @@ namespace Game.Tests
             var prize = Assert.Single(Play.UC.purchasedTeams.Except(owned));
             Assert.Contains("teamNameTXT: " + ServiceXML.Instance.teams.Find(t => t.id == prize).name, screen);
             Assert.DoesNotContain("randomPurchasePanel", screen);
+
+            // Its object hidden and shown again (as with a parent panel), its buttons still answer.
+            var coins = Play.UC.softCurrency;
+            play.Do("click MainMenu.customizationCloseBtn");
+            customization.gameObject.SetActive(false);
+            customization.gameObject.SetActive(true);
+            Assert.Contains("ballSkinsPanel", play.Do("click MainMenu.customizationBtn", "click CustomizationUI.ballsBTN"));
+            play.Do("click CustomizationUI.adBTN");
+            Assert.Equal(coins + 150, Play.UC.softCurrency);
         }
 
         [Fact]
@@ -185,6 +194,13 @@ namespace Game.Tests
             play.Restart();
             Assert.Equal((false, false), (Play.UC.isSound, Play.UC.isMusic));
             Assert.Equal(new[] { "StopSFX", "StopMusic" }, PostedSince(posted).Where(e => e.StartsWith("Stop")));
+
+            // Its object hidden and shown again (as with a parent panel), its buttons still answer.
+            var settings = EngineHost.FindAll<SettingsUI>().First().gameObject;
+            settings.SetActive(false);
+            settings.SetActive(true);
+            play.Do("click MainMenu.settingsBtn", "click SettingsUI.soundBTN");
+            Assert.True(Play.UC.isSound);
         }
 
         [Fact]

@@ -236,6 +236,27 @@ public class CustomizationUI : MonoBehaviour
     //methods
     void Start()
     {
+        ActivateTeamsPanel();
+
+        FillWorldCupTeamsScroll();
+        FillCrazyTeamsScroll();
+		FillBallScroll();
+		FillFieldScroll();
+
+		RenderSoftCurrency();
+
+		SetBackgroundImage();
+
+        this.shareBTN.gameObject.SetActive(!PlayerPrefs.HasKey("shared"));
+
+        if (!ServiceIronSource.Instance.CheckRewardBasedVideo())
+        {
+            AdLoading();
+        }
+
+    }
+    void OnEnable()
+    {
         #region ButtonListeners
         this.teamsBTN.onClick.AddListener(() => {
 			ActivateTeamsPanel();
@@ -268,29 +289,8 @@ public class CustomizationUI : MonoBehaviour
         this.shareBTN.onClick.AddListener(ShareScreenshotWithText);
         #endregion
 
-        ActivateTeamsPanel();
-
-        FillWorldCupTeamsScroll();
-        FillCrazyTeamsScroll();
-		FillBallScroll();
-		FillFieldScroll();
-
-		RenderSoftCurrency();
-
-		SetBackgroundImage();
-
-        this.shareBTN.gameObject.SetActive(!PlayerPrefs.HasKey("shared"));
-
         InitPacks();
 
-        if (!ServiceIronSource.Instance.CheckRewardBasedVideo())
-        {
-            AdLoading();
-        }
-
-    }
-    void OnEnable()
-    {
         UserConfig.OnSoftCurrencyAmountChanged += RenderSoftCurrency;
         ServiceIronSource.Instance.AddRewardedVideoLoadedCallback(AdLoadedCallback);
         ServiceIronSource.Instance.AddRewardedVideoLoadingCallback(AdLoading);
@@ -302,12 +302,15 @@ public class CustomizationUI : MonoBehaviour
     {
         this.teamsBTN.onClick.RemoveAllListeners();
         this.ballsBTN.onClick.RemoveAllListeners();
+        this.fieldsBTN.onClick.RemoveAllListeners();
         this.worldCupBTN.onClick.RemoveAllListeners();
         this.crazyBTN.onClick.RemoveAllListeners();
         this.confirmChoiceBTN.onClick.RemoveAllListeners();
         this.adBTN.onClick.RemoveAllListeners();
         this.randomBTN.onClick.RemoveAllListeners();
         this.backBTN.onClick.RemoveAllListeners();
+        this.settingsBTN.onClick.RemoveAllListeners();
+        this.shareBTN.onClick.RemoveAllListeners();
 
         UserConfig.OnSoftCurrencyAmountChanged -= RenderSoftCurrency;
         ServiceIronSource.Instance.RemoveRewardedVideoLoadedCallback(AdLoadedCallback);

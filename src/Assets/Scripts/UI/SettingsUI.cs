@@ -28,17 +28,6 @@ public class SettingsUI : MonoBehaviour
 
 	void Start()
 	{
-		ServiceGooglePlay.OnGooglePlayConnected += UnfadeGoogleBtn;
-		IAPManager.NoAdsPurch += RemoveNoAdsBtn;
-		IAPManager.PurchErr += RemoveAddsErr;
-
-		soundBTN.onClick.AddListener(ToggleSound);
-		musicBTN.onClick.AddListener(ToggleMusic);
-		playGamesBTN.onClick.AddListener(TogglePlayGames);
-		okBTN.onClick.AddListener(ConfirmButtonPressed);
-		pickLanguageBTN.onClick.AddListener(ShowLanguagesPanel);
-		removeAdsBTN.onClick.AddListener(RemoveAdds);
-
 		
 		if (Social.localUser.authenticated)
 		{
@@ -94,6 +83,17 @@ public class SettingsUI : MonoBehaviour
 
 	void OnEnable()
 	{
+		ServiceGooglePlay.OnGooglePlayConnected += UnfadeGoogleBtn;
+		IAPManager.NoAdsPurch += RemoveNoAdsBtn;
+		IAPManager.PurchErr += RemoveAddsErr;
+
+		soundBTN.onClick.AddListener(ToggleSound);
+		musicBTN.onClick.AddListener(ToggleMusic);
+		playGamesBTN.onClick.AddListener(TogglePlayGames);
+		okBTN.onClick.AddListener(ConfirmButtonPressed);
+		pickLanguageBTN.onClick.AddListener(ShowLanguagesPanel);
+		removeAdsBTN.onClick.AddListener(RemoveAdds);
+
 		achievementBtm.onClick.AddListener(ToAchievements);
 		leaderboadrBtn.onClick.AddListener(ToLeaderboard);
 	}
