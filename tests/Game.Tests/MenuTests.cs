@@ -62,11 +62,13 @@ namespace Game.Tests
             Play.UC.isTutorial = true;
             play.Restart();
             Assert.Contains("bottomPanel", play.Do("screen"));
-            // The first World Cup chooser (its team is free): Escape leaves it, and the World Cup then offers to continue.
+            // The first World Cup chooser (its team is free) hides its back button, and Escape keeps it open; left by
+            // quitting, the World Cup then offers to continue.
             play.Do("click MainMenu.worldCupBtn");
             Assert.Equal((true, Mode.WorldCup), (Chooser.IsActive(), Chooser.choosenMode));
             play.Do("key escape");
-            Assert.False(Chooser.IsActive());
+            Assert.True(Chooser.IsActive());
+            play.Restart();
             Assert.Contains("continuePanel", play.Do("click MainMenu.worldCupBtn"));
             Assert.DoesNotContain("continuePanel", play.Do("click MainMenu.continueBackBtn"));
             var modes = new[] { ("endlessBtn", Mode.Endless), ("zombieBtn", Mode.Zombie), ("crazyBtn", Mode.CrazyCup), ("ePLBtn", Mode.EPL) };
@@ -75,7 +77,7 @@ namespace Game.Tests
                 Assert.DoesNotContain("PopUp", play.Do("click MainMenu." + button));
                 Assert.Equal((true, mode), (Chooser.IsActive(), Chooser.choosenMode));
                 play.Do("key escape");
-                Assert.False(Chooser.IsActive());
+                Assert.Equal(mode == Mode.EPL, Chooser.IsActive()); // the first league chooser's team is free too
             }
         }
 

@@ -59,9 +59,8 @@ public class LanguagesUI : MonoBehaviour
             LeanLocalization.CurrentLanguage = selectedLanguage;
             ServiceXML.Instance.LocalizeNames();
             Preloader.Instance.LoadNewScene("Menu",-1);
+            AkSoundEngine.PostEvent("ButtonUI",gameObject);
         }
-
-        AkSoundEngine.PostEvent("ButtonUI",gameObject);
     }
 
     private void HighlightSelected()

@@ -34,6 +34,10 @@ public class ScrollSnapHelper : MonoBehaviour,IEndDragHandler
         {
             posToMove = -1f*elementWidth*(transform.childCount-1);
         }
+        if (posToMove > 0f)
+        {
+            posToMove = 0f;
+        }
         CSRectTransform.SetAnchoredX(rectTransform, posToMove);
     }
     public void DirectionScroll()

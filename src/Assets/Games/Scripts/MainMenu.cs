@@ -282,6 +282,7 @@ public class MainMenu : MonoBehaviour
         continueBtn.onClick.RemoveAllListeners();
         newEasyGameBtn.onClick.RemoveAllListeners();
         endlessBtn.onClick.RemoveAllListeners();
+        zombieBtn.onClick.RemoveAllListeners();
         crazyBtn.onClick.RemoveAllListeners();
         ePLBtn.onClick.RemoveAllListeners();
         UserConfig.OnSoftCurrencyAmountChanged -= RenderSoftCurrency;

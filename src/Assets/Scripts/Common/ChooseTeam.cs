@@ -566,7 +566,7 @@ public class ChooseTeam : MonoBehaviour {
 		
 	private void Back(){
 		if (currentPage == ChooseTeamPage.team) {
-			if (Preloader.Instance.GetCurrentScene () == "Menu") {
+			if (Preloader.Instance.GetCurrentScene () == "Menu" && !isFirstTimeInMode) {
 				TooglePanel (false);
 			}
 		} else {
@@ -1966,7 +1966,7 @@ public class ChooseTeam : MonoBehaviour {
 			previews [previewIndex].GetComponent<Image> ().sprite = candidateSprites [spriteIndex];
 			if (section == "EPLteam") {
 				Image img = previews [previewIndex].GetComponent<Image> ();
-				img.material = new Material (bwMaterial);
+				img.material = bwMaterial;
 			}
 			previews [previewIndex].DOAnchorPosX (-500f, 2f * (t0 + d * i), false).OnComplete (() => {
 				previews [previewIndex].anchoredPosition = 510f * Vector2.right;
@@ -2056,6 +2056,7 @@ public class ChooseTeam : MonoBehaviour {
 		yield return new WaitForSeconds (2f);
 		randomBtn.enabled = true;
 		randomPurchasePanel.SetActive (false);
+		Destroy (priceImage.material);
 	}
 
 
@@ -2100,7 +2101,6 @@ public class ChooseTeam : MonoBehaviour {
 		AkSoundEngine.PostEvent("ButtonUI", gameObject);
 		settingsPanel.SetActive(true);
 		FirebaseAnalytics.SetCurrentScreen ("Settings", Preloader.Instance.GetCurrentScene());
-		AkSoundEngine.PostEvent("ButtonUI", gameObject);
 		Fabric.Crashlytics.Crashlytics.Log ("panel_settings_open");
 	}
 

@@ -50,6 +50,8 @@ public class Team
         rating = _team.rating;
         price = _team.price;
         complexity = _team.complexity;
+        complexity_normal = _team.complexity_normal;
+        complexity_hard = _team.complexity_hard;
         priceType = _team.priceType;
     }
 

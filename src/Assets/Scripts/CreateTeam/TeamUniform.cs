@@ -19,9 +19,9 @@ public class TeamUniform
     }
 
 
-    public static bool CheckIfPooled(string team)
+    public static bool CheckIfPooled(string team, string skinName)
     {
-        return teamSkins.ContainsKey(team);
+        return teamSkins.ContainsKey(team + skinName);
     }
 
     #endregion
