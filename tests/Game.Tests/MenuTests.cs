@@ -62,11 +62,13 @@ namespace Game.Tests
             Play.UC.isTutorial = true;
             play.Restart();
             Assert.Contains("bottomPanel", play.Do("screen"));
-            // The first World Cup chooser (its team is free): Escape leaves it, and the World Cup then offers to continue.
+            // The first World Cup chooser (its team is free) hides its back button, and Escape keeps it open; left by
+            // quitting, the World Cup then offers to continue.
             play.Do("click MainMenu.worldCupBtn");
             Assert.Equal((true, Mode.WorldCup), (Chooser.IsActive(), Chooser.choosenMode));
             play.Do("key escape");
-            Assert.False(Chooser.IsActive());
+            Assert.True(Chooser.IsActive());
+            play.Restart();
             Assert.Contains("continuePanel", play.Do("click MainMenu.worldCupBtn"));
             Assert.DoesNotContain("continuePanel", play.Do("click MainMenu.continueBackBtn"));
             var modes = new[] { ("endlessBtn", Mode.Endless), ("zombieBtn", Mode.Zombie), ("crazyBtn", Mode.CrazyCup), ("ePLBtn", Mode.EPL) };
@@ -75,7 +77,7 @@ namespace Game.Tests
                 Assert.DoesNotContain("PopUp", play.Do("click MainMenu." + button));
                 Assert.Equal((true, mode), (Chooser.IsActive(), Chooser.choosenMode));
                 play.Do("key escape");
-                Assert.False(Chooser.IsActive());
+                Assert.Equal(mode == Mode.EPL, Chooser.IsActive()); // the first league chooser's team is free too
             }
         }
 
@@ -167,6 +169,15 @@ namespace Game.Tests
             var prize = Assert.Single(Play.UC.purchasedTeams.Except(owned));
             Assert.Contains("teamNameTXT: " + ServiceXML.Instance.teams.Find(t => t.id == prize).name, screen);
             Assert.DoesNotContain("randomPurchasePanel", screen);
+
+            // Its object hidden and shown again (as with a parent panel), its buttons still answer.
+            var coins = Play.UC.softCurrency;
+            play.Do("click MainMenu.customizationCloseBtn");
+            customization.gameObject.SetActive(false);
+            customization.gameObject.SetActive(true);
+            Assert.Contains("ballSkinsPanel", play.Do("click MainMenu.customizationBtn", "click CustomizationUI.ballsBTN"));
+            play.Do("click CustomizationUI.adBTN");
+            Assert.Equal(coins + 150, Play.UC.softCurrency);
         }
 
         [Fact]
@@ -185,6 +196,13 @@ namespace Game.Tests
             play.Restart();
             Assert.Equal((false, false), (Play.UC.isSound, Play.UC.isMusic));
             Assert.Equal(new[] { "StopSFX", "StopMusic" }, PostedSince(posted).Where(e => e.StartsWith("Stop")));
+
+            // Its object hidden and shown again (as with a parent panel), its buttons still answer.
+            var settings = EngineHost.FindAll<SettingsUI>().First().gameObject;
+            settings.SetActive(false);
+            settings.SetActive(true);
+            play.Do("click MainMenu.settingsBtn", "click SettingsUI.soundBTN");
+            Assert.True(Play.UC.isSound);
         }
 
         [Fact]
