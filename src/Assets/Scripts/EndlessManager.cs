@@ -571,7 +571,6 @@ public class EndlessManager : MonoBehaviour
     IEnumerator NextRound()
     {
         yield return new WaitForSecondsRealtime(2);
-        if (NextRoundGame != null) NextRoundGame();
         GameManagers.instance.ball.transform.position = Vector2.zero;
         GameManagers.instance.cam.transform.position = new Vector3(0, 0, -10);
         StartCoroutine(SetTimer());
