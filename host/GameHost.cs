@@ -135,17 +135,26 @@ namespace Host
             catch (Exception e) { log.AppendLine($"Exception in {spec}'s click handler: {e.GetType().Name}: {e.Message}\n{e.StackTrace}"); }
         }
 
+        // As Unity's input module: the drag goes to the first object, from the pressed one up through its parents,
+        // with an active IDragHandler; that object's handlers get the begin, the drag and the end.
         public void Drag(string spec, float dx, float dy)
         {
-            var go = ResolveObject(spec);
-            var rt = (RectTransform)go.transform;
+            var pressed = ResolveObject(spec);
+            var rt = (RectTransform)pressed.transform;
+            var target = pressed.transform;
+            while (target != null && !Handlers<IDragHandler>(target.gameObject).Any()) target = target.parent;
+            if (target == null) throw new HostException($"drag: nothing takes a drag on {spec}");
+            var go = target.gameObject;
             var data = new PointerEventData { pressPosition = new Vector2(UnityEngine.Screen.width / 2f, UnityEngine.Screen.height / 2f) };
             data.position = data.pressPosition + new Vector2(dx, dy);
-            foreach (var h in EngineHost.Components(go).OfType<IBeginDragHandler>()) h.OnBeginDrag(data);
+            foreach (var h in Handlers<IBeginDragHandler>(go)) h.OnBeginDrag(data);
             rt.anchoredPosition += new Vector2(dx, dy);
+            foreach (var h in Handlers<IDragHandler>(go)) h.OnDrag(data);
             Frames(1); // a drag spans frames: its scroll tells the new position before the drag ends
-            foreach (var h in EngineHost.Components(go).OfType<IEndDragHandler>()) h.OnEndDrag(data);
+            foreach (var h in Handlers<IEndDragHandler>(go)) h.OnEndDrag(data);
         }
+
+        private static List<T> Handlers<T>(GameObject go) => EngineHost.Components(go).OfType<T>().Where(h => ((Behaviour)(object)h).isActiveAndEnabled).ToList();
 
         // ---- naming things: `Type.field[.field][i]` or a GameObject path ----
         public GameObject ResolveObject(string spec)

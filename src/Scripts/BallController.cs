@@ -354,7 +354,7 @@ public class BallController : MonoBehaviour
                 {
                     DetectionBody(other);
                 }
-                if (other.name.Contains("Leg"))
+                if (other.name.Contains("Leg") && !other.name.Contains("BottomLeg"))
                 {
                     DetectionLeg(other);
                 }

@@ -2,7 +2,7 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 
 // The player's drag area: dragging moves the player's team sideways while GameManagers.isScrollPlayerController.
-public class PlayerController : MonoBehaviour, IBeginDragHandler, IEndDragHandler
+public class PlayerController : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDragHandler
 {
     [SerializeField] private Transform team;
     [SerializeField] private float unitsPerPixel = 0.01f;
@@ -12,6 +12,12 @@ public class PlayerController : MonoBehaviour, IBeginDragHandler, IEndDragHandle
     public void OnBeginDrag(PointerEventData eventData)
     {
         startX = team.position.x;
+    }
+
+    // The team follows the finger during the drag, to where the release leaves it.
+    public void OnDrag(PointerEventData eventData)
+    {
+        OnEndDrag(eventData);
     }
 
     public void OnEndDrag(PointerEventData eventData)

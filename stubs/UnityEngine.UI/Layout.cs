@@ -7,7 +7,7 @@ using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
 {
-    public class ScrollRect : UIBehaviour, IBeginDragHandler, IEndDragHandler
+    public class ScrollRect : UIBehaviour, IBeginDragHandler, IDragHandler, IEndDragHandler
     {
         public class ScrollRectEvent : UnityEvent<Vector2> { }
 
@@ -36,6 +36,8 @@ namespace UnityEngine.UI
         // A drag takes over from any movement; there is no inertia after it here (the content moves only
         // when the game or the host moves it).
         public void OnBeginDrag(PointerEventData eventData) => velocity = Vector2.zero;
+
+        public void OnDrag(PointerEventData eventData) { }
 
         public void OnEndDrag(PointerEventData eventData) { }
 

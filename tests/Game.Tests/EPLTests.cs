@@ -132,6 +132,21 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void L2_TheTeamFollowsTheDrag_AndABottomLegKicksTheBallOnce()
+        {
+            var play = ToTable();
+            play.Do("click EPLTableManager.playBtn", "wait 2.5");
+            var team = GameObject.Find("PlayerTeam").transform;
+            var x = team.position.x;
+            play.Do("drag DragArea 100 0");
+            Assert.Equal(x + 1, team.position.x, 3);
+
+            var posted = AkSoundEngine.Posted.Count;
+            play.Do("trigger Ball Player1/BottomLeg");
+            Assert.Single(AkSoundEngine.Posted.Skip(posted), p => p.eventName == "Kick");
+        }
+
+        [Fact]
         public void L3_TheSeasonEndsWithTheRewardForFirstPlace_ThenANewSeason()
         {
             var play = ToTable();
