@@ -22,6 +22,10 @@ namespace Game.Tests
             play.Restart();
 
             Assert.Equal(coins + 123, Play.UC.softCurrency);
+
+            // A save file holding a type that is not the game's is not read back.
+            ServiceGameSave.Instance.Save("user_config", new System.Version(1, 2));
+            Assert.Throws<System.Runtime.Serialization.SerializationException>(() => ServiceGameSave.Instance.Load("user_config"));
         }
     }
 }
