@@ -133,6 +133,8 @@ public class EPLCustomize : MonoBehaviour
     private Color whiteColor;
     private Vector3 oneVector;
 
+    private Material prizeMaterial;
+
     private readonly Dictionary<string, int> RandomPurchasePrice = new Dictionary<string, int>()
     {
         {"ball", 500},
@@ -852,9 +854,6 @@ public class EPLCustomize : MonoBehaviour
 
                 ServiceGooglePlay.Instance.IncrementAchievement("CgkIq-LZ2fwaEAIQCg", 1);
 
-                ServiceFirebaseAnalytics.Instance.LogSpendSoftCurrency("ball_" + ServiceXML.Instance.balls[currentBallIndex].id, ServiceXML.Instance.balls[currentBallIndex].price);
-                ServiceGameAnalytics.Instance.LogSpendSoftCurrency("ball_" + ServiceXML.Instance.balls[currentBallIndex].id, ServiceXML.Instance.balls[currentBallIndex].price);
-
                 Crashlytics.Log("bought_ball_" + ServiceXML.Instance.balls[currentBallIndex].id);
             }
             else
@@ -939,9 +938,6 @@ public class EPLCustomize : MonoBehaviour
                 ServiceGooglePlay.Instance.IncrementAchievement("CgkIq-LZ2fwaEAIQDw", 1);
 
                 ServiceGooglePlay.Instance.IncrementAchievement("CgkIq-LZ2fwaEAIQEA", 1);
-
-                ServiceFirebaseAnalytics.Instance.LogSpendSoftCurrency("field_" + ServiceXML.Instance.fields[currentFieldIndex].id, ServiceXML.Instance.fields[currentFieldIndex].price);
-                ServiceGameAnalytics.Instance.LogSpendSoftCurrency("field_" + ServiceXML.Instance.fields[currentFieldIndex].id, ServiceXML.Instance.fields[currentFieldIndex].price);
 
                 Crashlytics.Log("bought_field_" + ServiceXML.Instance.fields[currentFieldIndex].id);
             }
@@ -1280,7 +1276,7 @@ public class EPLCustomize : MonoBehaviour
             }
             else if (candidateSprites.Count > 1)
             {
-                spriteIndex = i % (candidateSprites.Count - 1);
+                spriteIndex = i % candidateSprites.Count;
             }
 
             previews[previewIndex].GetComponent<Image>().sprite = candidateSprites[spriteIndex];
@@ -1355,7 +1351,11 @@ public class EPLCustomize : MonoBehaviour
 
         Image priceImage = previews[coloredPreviewIndex].GetComponent<Image>();
         priceImage.sprite = prizeSprite;
-        priceImage.material = new Material(priceImage.material);
+        if (prizeMaterial == null)
+        {
+            prizeMaterial = new Material(priceImage.material);
+        }
+        priceImage.material = prizeMaterial;
         priceImage.material.SetFloat("_GrayscaleAmount", 0f);
         previews[coloredPreviewIndex].DOAnchorPosX(0, t0 + d * count).OnComplete(delegate ()
         {
@@ -1421,8 +1421,6 @@ public class EPLCustomize : MonoBehaviour
         settingsPanel.SetActive(true);
 
         FirebaseAnalytics.SetCurrentScreen("Settings", Preloader.Instance.GetCurrentScene());
-
-        AkSoundEngine.PostEvent("ButtonUI", gameObject);
 
         Crashlytics.Log("panel_settings_open");
     }
