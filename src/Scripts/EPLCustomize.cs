@@ -854,6 +854,9 @@ public class EPLCustomize : MonoBehaviour
 
                 ServiceGooglePlay.Instance.IncrementAchievement("CgkIq-LZ2fwaEAIQCg", 1);
 
+                ServiceFirebaseAnalytics.Instance.LogSpendSoftCurrency("ball_" + ServiceXML.Instance.balls[currentBallIndex].id, ServiceXML.Instance.balls[currentBallIndex].price);
+                ServiceGameAnalytics.Instance.LogSpendSoftCurrency("ball_" + ServiceXML.Instance.balls[currentBallIndex].id, ServiceXML.Instance.balls[currentBallIndex].price);
+
                 Crashlytics.Log("bought_ball_" + ServiceXML.Instance.balls[currentBallIndex].id);
             }
             else
@@ -938,6 +941,9 @@ public class EPLCustomize : MonoBehaviour
                 ServiceGooglePlay.Instance.IncrementAchievement("CgkIq-LZ2fwaEAIQDw", 1);
 
                 ServiceGooglePlay.Instance.IncrementAchievement("CgkIq-LZ2fwaEAIQEA", 1);
+
+                ServiceFirebaseAnalytics.Instance.LogSpendSoftCurrency("field_" + ServiceXML.Instance.fields[currentFieldIndex].id, ServiceXML.Instance.fields[currentFieldIndex].price);
+                ServiceGameAnalytics.Instance.LogSpendSoftCurrency("field_" + ServiceXML.Instance.fields[currentFieldIndex].id, ServiceXML.Instance.fields[currentFieldIndex].price);
 
                 Crashlytics.Log("bought_field_" + ServiceXML.Instance.fields[currentFieldIndex].id);
             }

@@ -1651,7 +1651,7 @@ public class CustomizationUI : MonoBehaviour
                 spriteIndex = i;
             } else if (candidateSprites.Count > 1)
             {
-                spriteIndex = i % (candidateSprites.Count-1);
+                spriteIndex = i % candidateSprites.Count;
             }
 
             previews[previewIndex].GetComponent<Image>().sprite = candidateSprites[spriteIndex];

@@ -1961,7 +1961,7 @@ public class ChooseTeam : MonoBehaviour {
 			if (i <= candidateSprites.Count - 1) {
 				spriteIndex = i;
 			} else if (candidateSprites.Count > 1) {
-				spriteIndex = i % (candidateSprites.Count - 1);
+				spriteIndex = i % candidateSprites.Count;
 			}
 			previews [previewIndex].GetComponent<Image> ().sprite = candidateSprites [spriteIndex];
 			if (section == "EPLteam") {

@@ -356,6 +356,7 @@ public class EPLRewardPanel : MonoBehaviour
         if (secondRollBtn != null && !secondRolled)
         {
             secondRollBtn.gameObject.SetActive(true);
+            secondRollBtn.interactable = claimBtn.interactable;
         }
 
         if (adLoading != null)
