@@ -175,7 +175,10 @@ namespace Game.Tests
             play.Do("click MainMenu.customizationCloseBtn");
             customization.gameObject.SetActive(false);
             customization.gameObject.SetActive(true);
-            Assert.Contains("ballSkinsPanel", play.Do("click MainMenu.customizationBtn", "click CustomizationUI.ballsBTN"));
+            Assert.NotEqual(prize, Play.UC.currentPlayerTeam);
+            play.Do("click MainMenu.customizationBtn", "click CustomizationUI.confirmChoiceBTN");
+            Assert.Equal(prize, Play.UC.currentPlayerTeam);
+            Assert.Contains("ballSkinsPanel", play.Do("click CustomizationUI.ballsBTN"));
             play.Do("click CustomizationUI.adBTN");
             Assert.Equal(coins + 150, Play.UC.softCurrency);
         }

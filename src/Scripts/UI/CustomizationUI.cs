@@ -287,6 +287,10 @@ public class CustomizationUI : MonoBehaviour
         this.backBTN.onClick.AddListener(CloseCustomizationPanel);
         this.settingsBTN.onClick.AddListener(ShowSettings);
         this.shareBTN.onClick.AddListener(ShareScreenshotWithText);
+        if (ballSkinsPanel.activeSelf) this.confirmChoiceBTN.onClick.AddListener(ConfirmBallChoice);
+        else if (fieldsPanel.activeSelf) this.confirmChoiceBTN.onClick.AddListener(ConfirmFieldChoice);
+        else if (worldCupPanel.activeSelf) this.confirmChoiceBTN.onClick.AddListener(ConfirmTeamChoice);
+        else this.confirmChoiceBTN.onClick.AddListener(ConfirmCrazyTeamChoice);
         #endregion
 
         InitPacks();
