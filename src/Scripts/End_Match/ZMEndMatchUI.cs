@@ -328,11 +328,8 @@ public class ZMEndMatchUI : MonoBehaviour
 
         yield return new WaitForEndOfFrame();
 
-        if (screenshot != null)
-        {
-            Destroy(sharePreviewSprite);
-            Destroy(screenshot);
-        }
+        Destroy(sharePreviewSprite);
+        Destroy(screenshot);
         screenshot = new Texture2D(Screen.width, Screen.width, TextureFormat.RGB24, false);
         screenshot.ReadPixels(new Rect(0, Screen.height / 2 - Screen.width / 2, Screen.width, Screen.width), 0, 0);
         screenshot.Apply();

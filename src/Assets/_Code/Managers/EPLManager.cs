@@ -1415,8 +1415,8 @@ public class EPLManager : MonoBehaviour
         sharePanel.transform.localPosition = Vector3.zero;
         sharePanel.transform.localScale = Vector3.one;
         yield return new WaitForEndOfFrame();
-        Destroy(screenshot);
         Destroy(sharePreviewSprite);
+        Destroy(screenshot);
         screenshot = new Texture2D(Screen.width, Screen.width, TextureFormat.RGB24, false);
         screenshot.ReadPixels(new Rect(0, Screen.height / 2 - Screen.width / 2, Screen.width, Screen.width), 0, 0);
         screenshot.Apply();
