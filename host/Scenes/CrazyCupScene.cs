@@ -55,7 +55,7 @@ namespace Host
 
             var team = EndlessScene.Team(field);
 
-            var customize = EndlessScene.BallSprites(scene.Add<EndlessCustomizeManager>());
+            EndlessScene.BallSprites(scene.Add<EndlessCustomizeManager>());
 
             // The coins, buffs and obstacles by the enemy slots.
             Set(scene.Add<CoinsCCController>(), "coinPrefab", PrefabsCrazyCup.Coin);

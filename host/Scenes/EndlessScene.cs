@@ -41,7 +41,7 @@ namespace Host
             var team = Team(field);
 
             // The sprites and coins of the match.
-            var customize = BallSprites(scene.Add<EndlessCustomizeManager>());
+            BallSprites(scene.Add<EndlessCustomizeManager>());
             var coins = scene.Add<CoinsEndlessController>();
             var coin = scene.Template("Coin");
             coin.AddComponent<MeshRenderer>();

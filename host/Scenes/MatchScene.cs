@@ -43,7 +43,7 @@ namespace Host
 
             var team = EndlessScene.Team(field);
 
-            var customize = EndlessScene.BallSprites(scene.Add<EndlessCustomizeManager>());
+            EndlessScene.BallSprites(scene.Add<EndlessCustomizeManager>());
 
             // The screen: the match's texts, buttons and popups, and the drag area over the field.
             var canvas = scene.Root("Canvas");

@@ -38,7 +38,7 @@ namespace Host
 
             var team = EndlessScene.Team(cam.transform);
 
-            var customize = EndlessScene.BallSprites(scene.Add<NewEndlessCustomizeManager>());
+            EndlessScene.BallSprites(scene.Add<NewEndlessCustomizeManager>());
 
             // The screen: level, parts passed, coins, the continue popup, and the drag area over the field.
             var canvas = scene.Root("Canvas");

@@ -53,7 +53,7 @@ namespace Host
             detector.head = Child(detector.notification.transform, "head").AddComponent<RectTransform>();
             detectorGo.SetActive(true);
 
-            var customize = EndlessScene.BallSprites(scene.Add<EndlessCustomizeManager>());
+            EndlessScene.BallSprites(scene.Add<EndlessCustomizeManager>());
 
             var canvas = scene.Root("Canvas");
             var drag = Child(canvas.transform, "DragArea");
