@@ -98,11 +98,11 @@ namespace UnityEngine
             go.tag = src.tag;
             go.layer = src.layer;
             map[src] = go;
-            var st = src.transform; var dt = go.transform;
-            dt.localPos = st.localPos; dt.localScl = st.localScl; dt.rotation = st.rotation;
-            ((RectTransform)dt).sizeDelta = ((RectTransform)st).sizeDelta;
-            map[st] = dt;
-            if (parent != null) dt.SetParent(parent, false);
+            var srcTransform = src.transform; var dstTransform = go.transform;
+            dstTransform.localPos = srcTransform.localPos; dstTransform.localScl = srcTransform.localScl; dstTransform.rotation = srcTransform.rotation;
+            ((RectTransform)dstTransform).sizeDelta = ((RectTransform)srcTransform).sizeDelta;
+            map[srcTransform] = dstTransform;
+            if (parent != null) dstTransform.SetParent(parent, false);
             foreach (var c in src.components)
             {
                 if (c is Transform) continue;
@@ -110,9 +110,9 @@ namespace UnityEngine
                 map[c] = copy;
                 pairs.Add((c, copy));
             }
-            foreach (var child in st.children.ToList())
+            foreach (var child in srcTransform.children.ToList())
             {
-                var childCopy = CopyTree(child.gameObject, dt, map, pairs);
+                var childCopy = CopyTree(child.gameObject, dstTransform, map, pairs);
                 childCopy.activeSelfFlag = child.gameObject.activeSelf;
             }
             return go;
