@@ -73,7 +73,7 @@ namespace Host
                 switch (parts[0])
                 {
                     case "click": Click(parts[1]); Wait(0.1f); break; // a player's next tap comes no sooner
-                    case "wait": Wait(float.Parse(parts[1], CultureInfo.InvariantCulture)); break;
+                    case "wait": Wait(Parse(parts[1])); break;
                     case "key":
                         if (parts[1] != "escape") return "unknown key " + parts[1];
                         EngineHost.PressKey(KeyCode.Escape); Frames(1); break;
@@ -197,8 +197,7 @@ namespace Host
 
         private static GameObject FindPath(string path)
         {
-            var all = EngineHost.AllGameObjects().ToList();
-            return all.Where(g => PathOf(g) == path || PathOf(g).EndsWith("/" + path) || g.name == path)
+            return EngineHost.AllGameObjects().Where(g => PathOf(g) == path || PathOf(g).EndsWith("/" + path) || g.name == path)
                       .OrderByDescending(g => g.activeInHierarchy).FirstOrDefault();
         }
 
