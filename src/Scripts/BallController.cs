@@ -63,7 +63,7 @@ public class BallController : MonoBehaviour
         if (preset != null)
             preset.SetActive(true);
         anim.enabled = true;
-        if ((int)MainRoot.Instance.gameMode == 0)
+        if (MainRoot.Instance.gameMode == GAMEMODE.ENDLESS)
         {
             anim.Play(MainRoot.Instance.userConfig.currentBall);
         }
@@ -93,7 +93,7 @@ public class BallController : MonoBehaviour
     {
         try
         {
-            if ((int)MainRoot.Instance.gameMode == 0)
+            if (MainRoot.Instance.gameMode == GAMEMODE.ENDLESS)
             {
                 var combinedString = MainRoot.Instance.userConfig.currentBall.Substring(0, MainRoot.Instance.userConfig.currentBall.Length - 4) + "Trail";
                 preset = presetsBalls.Find(x => x.name == combinedString);
@@ -138,7 +138,7 @@ public class BallController : MonoBehaviour
         SetTrailPreset();
         if (MainRoot.Instance != null)
         {
-            if ((int)MainRoot.Instance.gameMode == 0)
+            if (MainRoot.Instance.gameMode == GAMEMODE.ENDLESS)
             {
                 sp.sprite = EndlessCustomizeManager.instance.GetSpriteBall(MainRoot.Instance.userConfig.currentBall);
             }
@@ -185,7 +185,7 @@ public class BallController : MonoBehaviour
             anim.enabled = false;
         if (MainRoot.Instance != null && sp != null)
         {
-            if ((int)MainRoot.Instance.gameMode == 0)
+            if (MainRoot.Instance.gameMode == GAMEMODE.ENDLESS)
             {
                 sp.sprite = EndlessCustomizeManager.instance.GetSpriteBall(MainRoot.Instance.userConfig.currentBall);
             }
