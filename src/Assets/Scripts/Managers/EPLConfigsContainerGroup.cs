@@ -18,7 +18,7 @@ public class EPLConfigsContainerGroup
     public static EPLConfigsContainerGroup Load(string path)
     {
         XmlSerializer serializer = new XmlSerializer(typeof(EPLConfigsContainerGroup));
-        TextAsset xml = ServiceResources.Load(path) as TextAsset;
+        TextAsset xml = ServiceResources.Load(path);
         return serializer.Deserialize(new StringReader(xml.text)) as EPLConfigsContainerGroup;
     }
 }

@@ -19,7 +19,7 @@ public class EPLEnemyPassContainerGroup
     public static EPLEnemyPassContainerGroup Load(string path)
     {
         XmlSerializer serializer = new XmlSerializer(typeof(EPLEnemyPassContainerGroup));
-        TextAsset xml = ServiceResources.Load(path) as TextAsset;
+        TextAsset xml = ServiceResources.Load(path);
         return serializer.Deserialize(new StringReader(xml.text)) as EPLEnemyPassContainerGroup;
     }
 

@@ -18,7 +18,7 @@ public class EPLGamesContainer
     public static EPLGamesContainer Load(string path)
     {
         XmlSerializer serializer = new XmlSerializer(typeof(EPLGamesContainer));
-        TextAsset xml = ServiceResources.Load(path) as TextAsset;
+        TextAsset xml = ServiceResources.Load(path);
         return serializer.Deserialize(new StringReader(xml.text)) as EPLGamesContainer;
     }
 }

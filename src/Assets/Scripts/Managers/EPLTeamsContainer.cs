@@ -38,7 +38,7 @@ public class EPLTeamsContainer
     public static EPLTeamsContainer Load(string path)
     {
         XmlSerializer serializer = new XmlSerializer(typeof(EPLTeamsContainer));
-        TextAsset xml = ServiceResources.Load(path) as TextAsset;
+        TextAsset xml = ServiceResources.Load(path);
         return serializer.Deserialize(new StringReader(xml.text)) as EPLTeamsContainer;
     }
 }

@@ -36,8 +36,8 @@ public class EPLMatch
 
     public void PlayRandom()
     {
-        int isWeightedResult = UnityEngine.Random.Range(0, 5);
-        if (isWeightedResult == 0)
+        int drawRoll = UnityEngine.Random.Range(0, 5);
+        if (drawRoll == 0)
         {
             Score randomResult = ServiceXML.Instance.GetRandomScore(true);
             SetResult(randomResult.team1, randomResult.team2);

@@ -12,7 +12,7 @@ public class EPLScoresContainer
     public static EPLScoresContainer Load(string path)
     {
         var serializer = new XmlSerializer(typeof(EPLScoresContainer));
-        TextAsset asset = (TextAsset)ServiceResources.Load(path);
+        TextAsset asset = ServiceResources.Load(path);
         return serializer.Deserialize(new System.IO.StringReader(asset.text)) as EPLScoresContainer;
     }
 }
