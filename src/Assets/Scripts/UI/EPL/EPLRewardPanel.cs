@@ -113,14 +113,14 @@ public class EPLRewardPanel : MonoBehaviour
     }
 
 
-    public void Init(int _position)
+    public void Init(int place)
     {
         RIGHT_PLUS = new Vector3(PREFAB_WIDTH, 0, 0);
-        if (_position == 1)
+        if (place == 1)
             COINS = new int[4] { 400, 500, 600, 700 };
-        else if (_position == 2)
+        else if (place == 2)
             COINS = new int[4] { 300, 350, 400, 450 };
-        else if (_position == 3)
+        else if (place == 3)
             COINS = new int[4] { 250, 300, 350, 400 };
 
         position = new Vector3(-750, 0, 0);
