@@ -275,10 +275,6 @@ public class EPLCustomize : MonoBehaviour
             }
             else if (MainRoot.Instance.userConfig.purchasedBalls.Contains(ServiceXML.Instance.balls[currentBallIndex].id))
             {
-                string currentPurchasedBall = null;
-
-                currentPurchasedBall = MainRoot.Instance.userConfig.currentBall;
-
                 // Set state to select
                 confirmChoiceBTN.transform.GetComponent<Image>().sprite = confirmBtnPurchasedState;
 
@@ -374,10 +370,6 @@ public class EPLCustomize : MonoBehaviour
             }
             else if (MainRoot.Instance.userConfig.purchasedFields.Contains(ServiceXML.Instance.fields[currentFieldIndex].id))
             {
-                string currentPurchasedField = null;
-
-                currentPurchasedField = MainRoot.Instance.userConfig.currentField;
-
                 // Set state to select
                 confirmChoiceBTN.transform.GetComponent<Image>().sprite = confirmBtnPurchasedState;
 
@@ -629,10 +621,6 @@ public class EPLCustomize : MonoBehaviour
         }
         else if (MainRoot.Instance.userConfig.purchasedBalls.Contains(ServiceXML.Instance.balls[currentBallIndex].id))
         {
-            string currentPurchasedBall = null;
-
-            currentPurchasedBall = MainRoot.Instance.userConfig.currentBall;
-
             // Set state to select
             confirmChoiceBTN.transform.GetComponent<Image>().sprite = confirmBtnPurchasedState;
 
@@ -727,10 +715,6 @@ public class EPLCustomize : MonoBehaviour
         }
         else if (MainRoot.Instance.userConfig.purchasedFields.Contains(ServiceXML.Instance.fields[currentFieldIndex].id))
         {
-            string currentPurchasedField = null;
-
-            currentPurchasedField = MainRoot.Instance.userConfig.currentField;
-
             // Set state to select
             confirmChoiceBTN.transform.GetComponent<Image>().sprite = confirmBtnPurchasedState;
 
@@ -1262,7 +1246,7 @@ public class EPLCustomize : MonoBehaviour
             previews[i].anchoredPosition = 2 * 255 * Vector2.right;
         }
 
-        for (int i = 0; i < 20; i++)
+        for (int i = 0; i < count; i++)
         {
 
             int previewIndex = 0;
@@ -1318,7 +1302,7 @@ public class EPLCustomize : MonoBehaviour
             }
         }
 
-        int current;
+        int currentIndex;
 
         if (section == "ball")
         {
@@ -1329,12 +1313,12 @@ public class EPLCustomize : MonoBehaviour
             RectTransform scrollRT;
             scrollRT = ballPreviewScroll.GetComponent<RectTransform>();
 
-            current = currentBallIndex;
+            currentIndex = currentBallIndex;
 
             ballPreviewScroll.Find(ServiceXML.Instance.balls[number].id).GetComponent<Image>().sprite = ballColoredPreviewList.Find(q => q.name == ServiceXML.Instance.balls[number].id);
 
-            float one = 10 * Mathf.Round(scrollRT.rect.width / (10 * scrollRT.transform.childCount));
-            scrollRT.SetAnchoredX(-1 * number * one);
+            float valuePerItem = 10 * Mathf.Round(scrollRT.rect.width / (10 * scrollRT.transform.childCount));
+            scrollRT.SetAnchoredX(-1 * number * valuePerItem);
         }
         else
         {
@@ -1345,12 +1329,12 @@ public class EPLCustomize : MonoBehaviour
             RectTransform scrollRT;
             scrollRT = fieldPreviewScroll.GetComponent<RectTransform>();
 
-            current = currentFieldIndex;
+            currentIndex = currentFieldIndex;
 
             fieldPreviewScroll.Find(ServiceXML.Instance.fields[number].id).GetComponent<Image>().sprite = fieldColoredPreviewList.Find(q => q.name == ServiceXML.Instance.fields[number].id);
 
-            float one = 10 * Mathf.Round(scrollRT.rect.width / (10 * scrollRT.transform.childCount));
-            scrollRT.SetAnchoredX(-1 * number * one);
+            float valuePerItem = 10 * Mathf.Round(scrollRT.rect.width / (10 * scrollRT.transform.childCount));
+            scrollRT.SetAnchoredX(-1 * number * valuePerItem);
         }
 
        
@@ -1368,7 +1352,7 @@ public class EPLCustomize : MonoBehaviour
             AkSoundEngine.PostEvent("ItemPick", gameObject);
         });
 
-        if(number == current)
+        if(number == currentIndex)
         {
             // Set state to select
             confirmChoiceBTN.transform.GetComponent<Image>().sprite = confirmBtnPurchasedState;
