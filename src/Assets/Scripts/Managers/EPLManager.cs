@@ -331,7 +331,7 @@ public class EPLManager : MonoBehaviour
         softCurrency.text = MainRoot.Instance.userConfig.softCurrency.ToString();
         FormatTimeMatch(timerMatch);
 
-        #region <--- Button --->OK ----
+        #region Buttons
 
         pauseBtn.onClick.AddListener(() =>
         {
@@ -537,10 +537,10 @@ public class EPLManager : MonoBehaviour
     {
         DestroyTeam();
 
-        var complexity = ServiceXML.Instance.EPLCountZeroBot(config, "20");
+        var countZeroBot = ServiceXML.Instance.EPLCountZeroBot(config, "20");
         List<int> pos = new List<int>();
 
-        if (complexity == 3)
+        if (countZeroBot == 3)
         {
             for (int i = UnityEngine.Random.Range(0, 2); i < 7; i += 2)
             {
@@ -549,7 +549,7 @@ public class EPLManager : MonoBehaviour
         }
         else
         {
-            pos = CSRandom.GetRandomNumbers(complexity, 7);
+            pos = CSRandom.GetRandomNumbers(countZeroBot, 7);
         }
 
         enemyContainer = new GameObject("EnemyContrainer");
@@ -572,7 +572,7 @@ public class EPLManager : MonoBehaviour
                 objenemy = ServiceResources.Load<GameObject>("Prefabs/Enemy/EnemyBotType20");
             }
 
-            GameObject enemy = Instantiate(objenemy, GameManagers.instance.listPoints[i].position, Quaternion.identity) as GameObject;
+            GameObject enemy = Instantiate(objenemy, GameManagers.instance.listPoints[i].position, Quaternion.identity);
             for (int j = 0; j < enemy.transform.childCount; j++)
             {
                 if (enemy.transform.GetChild(j).GetComponent<Bot>() != null)
