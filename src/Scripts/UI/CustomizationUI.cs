@@ -2095,18 +2095,18 @@ public class CustomizationUI : MonoBehaviour
     {
         if (ServiceXML.Instance.packs[0] != null)
         {
-            bool showPack = true;
+            bool isPackOwned = true;
 
             foreach (string item in ServiceXML.Instance.packs[0].items)
             {
                 if(!MainRoot.Instance.userConfig.purchasedTeams.Contains(item))
                 {
-                    showPack = false;
+                    isPackOwned = false;
                 }
             }
 
 
-            if(!showPack)
+            if(!isPackOwned)
             {
                 packBTN.gameObject.SetActive(true);
                 StartCoroutine(SetPriceView());

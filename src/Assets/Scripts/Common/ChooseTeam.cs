@@ -723,19 +723,19 @@ public class ChooseTeam : MonoBehaviour {
 	}
 
 	public void OnNormalTeamScrollValueChanged(Vector2 value) {
-		int num = Mathf.FloorToInt(value.x / scrollValuePerTeam);
+		int index = Mathf.FloorToInt(value.x / scrollValuePerTeam);
 
-		if (num < 0) {
-			num = 0;
+		if (index < 0) {
+			index = 0;
 		}
-		if (num > ServiceXML.Instance.teams.Count - 1) {
-			num = ServiceXML.Instance.teams.Count - 1;
+		if (index > ServiceXML.Instance.teams.Count - 1) {
+			index = ServiceXML.Instance.teams.Count - 1;
 		}
 
 		teamWCPreviewScroll.GetChild (currentTeamIndex).localScale = oneVector;
-		currentTeamIndex = num;
+		currentTeamIndex = index;
 		teamWCPreviewScroll.GetChild (currentTeamIndex).localScale = 1.3f * oneVector;
-		teamNameTXT.text = ServiceXML.Instance.teams [num].name;
+		teamNameTXT.text = ServiceXML.Instance.teams [index].name;
 
 		if (MainRoot.Instance.userConfig.purchasedTeams.Contains (ServiceXML.Instance.teams [currentTeamIndex].id)) {
 			confirmChoiceBTN.transform.GetComponent<Image> ().sprite = confirmBtnPurchasedState;
@@ -799,19 +799,19 @@ public class ChooseTeam : MonoBehaviour {
 	}
 
 	public void OnCrazyTeamScrollValueChanged(Vector2 value) {
-		int num = Mathf.FloorToInt(value.x / scrollValuePerCrazyTeam);
+		int index = Mathf.FloorToInt(value.x / scrollValuePerCrazyTeam);
 
-		if (num < 0) {
-			num = 0;
+		if (index < 0) {
+			index = 0;
 		}
-		if (num > ServiceXML.Instance.crazyTeams.Count - 1) {
-			num = ServiceXML.Instance.crazyTeams.Count - 1;
+		if (index > ServiceXML.Instance.crazyTeams.Count - 1) {
+			index = ServiceXML.Instance.crazyTeams.Count - 1;
 		}
 
 		teamCrazyPreviewScroll.GetChild (currentCrazyTeamIndex).localScale = oneVector;
-		currentCrazyTeamIndex = num;
+		currentCrazyTeamIndex = index;
 		teamCrazyPreviewScroll.GetChild (currentCrazyTeamIndex).localScale = 1.3f * oneVector;
-		teamNameTXT.text = ServiceXML.Instance.crazyTeams[num].name;
+		teamNameTXT.text = ServiceXML.Instance.crazyTeams[index].name;
 
 		if (MainRoot.Instance.userConfig.purchasedTeams.Contains (ServiceXML.Instance.crazyTeams [currentCrazyTeamIndex].id)) {
 			confirmChoiceBTN.transform.GetComponent<Image> ().sprite = confirmBtnPurchasedState;
@@ -867,19 +867,19 @@ public class ChooseTeam : MonoBehaviour {
 	}
 
 	public void OnEPLTeamScrollValueChanged(Vector2 value) {
-		int num = Mathf.FloorToInt(value.x / scrollValuePerEPLTeam);
+		int index = Mathf.FloorToInt(value.x / scrollValuePerEPLTeam);
 
-		if (num < 0) {
-			num = 0;
+		if (index < 0) {
+			index = 0;
 		}
-		if (num > ServiceXML.Instance.eplTeams.Count - 1) {
-			num = ServiceXML.Instance.eplTeams.Count - 1;
+		if (index > ServiceXML.Instance.eplTeams.Count - 1) {
+			index = ServiceXML.Instance.eplTeams.Count - 1;
 		}
 
 		eplPreviewScroll.GetChild (currentEPLTeamIndex).localScale = oneVector;
-		currentEPLTeamIndex = num;
+		currentEPLTeamIndex = index;
 		eplPreviewScroll.GetChild (currentEPLTeamIndex).localScale = 1.3f * oneVector;
-		teamNameTXT.text = ServiceXML.Instance.eplTeams[num].name;
+		teamNameTXT.text = ServiceXML.Instance.eplTeams[index].name;
 
 		if (MainRoot.Instance.userConfig.purchasedTeams.Contains (ServiceXML.Instance.eplTeams [currentEPLTeamIndex].id)) {
 			confirmChoiceBTN.transform.GetComponent<Image> ().sprite = confirmBtnPurchasedState;
@@ -943,19 +943,19 @@ public class ChooseTeam : MonoBehaviour {
 	}
 
 	public void OnBallScrollValueChanged(Vector2 value) {
-		int num = Mathf.FloorToInt(value.x / scrollValuePerBall);
+		int index = Mathf.FloorToInt(value.x / scrollValuePerBall);
 
-		if (num < 0) {
-			num = 0;
+		if (index < 0) {
+			index = 0;
 		}
-		if (num > ServiceXML.Instance.balls.Count - 1) {
-			num = ServiceXML.Instance.balls.Count - 1;
+		if (index > ServiceXML.Instance.balls.Count - 1) {
+			index = ServiceXML.Instance.balls.Count - 1;
 		}
 
 		ballPreviewScroll.GetChild (currentBallIndex).localScale = oneVector;
-		currentBallIndex = num;
+		currentBallIndex = index;
 		ballPreviewScroll.GetChild (currentBallIndex).localScale = 1.3f * oneVector;
-		ballNameTXT.text = ServiceXML.Instance.balls [num].name;
+		ballNameTXT.text = ServiceXML.Instance.balls [index].name;
 
 		if (MainRoot.Instance.userConfig.purchasedBalls.Contains (ServiceXML.Instance.balls [currentBallIndex].id)) {
 			confirmChoiceBTN.transform.GetComponent<Image> ().sprite = confirmBtnPurchasedState;
@@ -1011,19 +1011,19 @@ public class ChooseTeam : MonoBehaviour {
 	}
 
 	public void OnFieldScrollValueChanged(Vector2 value) {
-		int num = Mathf.FloorToInt(value.x / scrollValuePerField);
+		int index = Mathf.FloorToInt(value.x / scrollValuePerField);
 
-		if (num < 0) {
-			num = 0;
+		if (index < 0) {
+			index = 0;
 		}
-		if (num > ServiceXML.Instance.fields.Count - 1) {
-			num = ServiceXML.Instance.fields.Count - 1;
+		if (index > ServiceXML.Instance.fields.Count - 1) {
+			index = ServiceXML.Instance.fields.Count - 1;
 		}
 
 		fieldPreviewScroll.GetChild (currentFieldIndex).localScale = oneVector;
-		currentFieldIndex = num;
+		currentFieldIndex = index;
 		fieldPreviewScroll.GetChild (currentFieldIndex).localScale = 1.3f * oneVector;
-		fieldNameTXT.text = ServiceXML.Instance.fields[num].name;
+		fieldNameTXT.text = ServiceXML.Instance.fields[index].name;
 
 		if (MainRoot.Instance.userConfig.purchasedFields.Contains (ServiceXML.Instance.fields [currentFieldIndex].id)) {
 			confirmChoiceBTN.transform.GetComponent<Image> ().sprite = confirmBtnPurchasedState;
@@ -1998,46 +1998,46 @@ public class ChooseTeam : MonoBehaviour {
 			}
 		}
 
-		int number;
+		int prizeIndex;
 		RectTransform rect;
 		int currentIndex;
 		if (section == "WCteam") {
 			teamNameTXT.text = ServiceXML.Instance.teams.Find (q => q.id == prizeId).name;
-			number = ServiceXML.Instance.teams.FindIndex (q => q.id == prizeId);
+			prizeIndex = ServiceXML.Instance.teams.FindIndex (q => q.id == prizeId);
 			rect = teamWCPreviewScroll.GetComponent<RectTransform>();
 			currentIndex = currentTeamIndex;
-			teamWCPreviewScroll.Find (ServiceXML.Instance.teams [number].id).GetComponent<Image> ().sprite = teamColoredPreviewList.Find (q => q.name == ServiceXML.Instance.teams [number].id);
+			teamWCPreviewScroll.Find (ServiceXML.Instance.teams [prizeIndex].id).GetComponent<Image> ().sprite = teamColoredPreviewList.Find (q => q.name == ServiceXML.Instance.teams [prizeIndex].id);
 		} else if (section == "crazyteam") {
 			teamNameTXT.text = ServiceXML.Instance.crazyTeams.Find (q => q.id == prizeId).name;
-			number = ServiceXML.Instance.crazyTeams.FindIndex (q => q.id == prizeId);
+			prizeIndex = ServiceXML.Instance.crazyTeams.FindIndex (q => q.id == prizeId);
 			rect = teamCrazyPreviewScroll.GetComponent<RectTransform>();
 			currentIndex = currentCrazyTeamIndex;
-			teamCrazyPreviewScroll.Find (ServiceXML.Instance.crazyTeams[number].id).GetComponent<Image> ().sprite = teamCrazyColoredPreviewList.Find (q => q.name == ServiceXML.Instance.crazyTeams [number].id);
+			teamCrazyPreviewScroll.Find (ServiceXML.Instance.crazyTeams[prizeIndex].id).GetComponent<Image> ().sprite = teamCrazyColoredPreviewList.Find (q => q.name == ServiceXML.Instance.crazyTeams [prizeIndex].id);
 		} else if (section == "ball") {
 			ballNameTXT.text = ServiceXML.Instance.balls.Find (q => q.id == prizeId).name;
-			number = ServiceXML.Instance.balls.FindIndex (q => q.id == prizeId);
+			prizeIndex = ServiceXML.Instance.balls.FindIndex (q => q.id == prizeId);
 			rect = ballPreviewScroll.GetComponent<RectTransform>();
 			currentIndex = currentBallIndex;
-			ballPreviewScroll.Find (ServiceXML.Instance.balls [number].id).GetComponent<Image> ().sprite = ballColoredPreviewList.Find (q => q.name == ServiceXML.Instance.balls [number].id);
+			ballPreviewScroll.Find (ServiceXML.Instance.balls [prizeIndex].id).GetComponent<Image> ().sprite = ballColoredPreviewList.Find (q => q.name == ServiceXML.Instance.balls [prizeIndex].id);
 		} else if (section == "field") {
 			fieldNameTXT.text = ServiceXML.Instance.fields.Find (q => q.id == prizeId).name;
-			number = ServiceXML.Instance.fields.FindIndex (q => q.id == prizeId);
+			prizeIndex = ServiceXML.Instance.fields.FindIndex (q => q.id == prizeId);
 			rect = fieldPreviewScroll.GetComponent<RectTransform>();
 			currentIndex = currentFieldIndex;
-			fieldPreviewScroll.Find (ServiceXML.Instance.fields [number].id).GetComponent<Image> ().sprite = fieldColoredPreviewList.Find (q => q.name == ServiceXML.Instance.fields [number].id);
+			fieldPreviewScroll.Find (ServiceXML.Instance.fields [prizeIndex].id).GetComponent<Image> ().sprite = fieldColoredPreviewList.Find (q => q.name == ServiceXML.Instance.fields [prizeIndex].id);
 		} else {
 			teamNameTXT.text = ServiceXML.Instance.eplTeams.Find (q => q.id == prizeId).name;
-			number = ServiceXML.Instance.eplTeams.FindIndex (q => q.id == prizeId);
+			prizeIndex = ServiceXML.Instance.eplTeams.FindIndex (q => q.id == prizeId);
 			rect = eplPreviewScroll.GetComponent<RectTransform>();
 			currentIndex = currentEPLTeamIndex;
-			Image img = eplPreviewScroll.Find (ServiceXML.Instance.eplTeams [number].id).GetComponent<Image> ();
-			img.sprite = eplPreviewList.Find (q => q.name == ServiceXML.Instance.eplTeams [number].id);
+			Image img = eplPreviewScroll.Find (ServiceXML.Instance.eplTeams [prizeIndex].id).GetComponent<Image> ();
+			img.sprite = eplPreviewList.Find (q => q.name == ServiceXML.Instance.eplTeams [prizeIndex].id);
 			img.material = new Material (img.material);
 			img.material.SetFloat ("_GrayscaleAmount", 0f);
 		}
 		float valueperitem = 10f*Mathf.Round(rect.rect.width / (10f*rect.transform.childCount));
 
-		rect.SetAnchoredX (-1* number * valueperitem);
+		rect.SetAnchoredX (-1* prizeIndex * valueperitem);
 		
 		Image priceImage = previews [coloredPreviewIndex].GetComponent<Image> ();
 		priceImage.sprite = prizeSprite;
@@ -2046,7 +2046,7 @@ public class ChooseTeam : MonoBehaviour {
 		previews [coloredPreviewIndex].DOAnchorPosX (0f, (t0 + d * 20), false).OnComplete (() => {
 			AkSoundEngine.PostEvent("ItemPick", gameObject);
 		});
-		if (number == currentIndex) {
+		if (prizeIndex == currentIndex) {
 			confirmChoiceBTN.transform.GetComponent<Image> ().sprite = confirmBtnPurchasedState;
 			buttonForAdd.SetActive (false);
 			buttonForCoins.SetActive (false);
@@ -2110,13 +2110,13 @@ public class ChooseTeam : MonoBehaviour {
 
 	private void InitPacks(){
 		if (ServiceXML.Instance.packs [0] != null) {
-			bool staus = true;
+			bool isPackOwned = true;
 			foreach (string item in ServiceXML.Instance.packs [0].items) {
 				if (!MainRoot.Instance.userConfig.purchasedTeams.Contains (item)) {
-					staus = false;
+					isPackOwned = false;
 				}
 			}
-			if (!staus) {
+			if (!isPackOwned) {
 				packBTN.gameObject.SetActive (true);
 				StartCoroutine (SetPriceView ());
 
@@ -2170,20 +2170,20 @@ public class ChooseTeam : MonoBehaviour {
 
 	void RefreshScorlls(string id){
 		Transform item = null;
-		int n = 0;
+		int index = 0;
 		if (teamWCPreviewScroll.Find (id) != null) {
 			item = teamWCPreviewScroll.Find (id);
 			item.GetComponent<Image> ().sprite = teamColoredPreviewList.Find (q => q.name == id);
 			if (currentPage == ChooseTeamPage.team && worldCupPanel.activeSelf) {
-				n = ServiceXML.Instance.teams.FindIndex (q => q.id == id);
-				if(n == currentTeamIndex) PurchaisedButton();
+				index = ServiceXML.Instance.teams.FindIndex (q => q.id == id);
+				if(index == currentTeamIndex) PurchaisedButton();
 			}
 		} else if (teamCrazyPreviewScroll.Find (id) != null) {
 			item = teamCrazyPreviewScroll.Find (id);
 			item.GetComponent<Image> ().sprite = teamCrazyColoredPreviewList.Find (q => q.name == id);
 			if (currentPage == ChooseTeamPage.team && crazyPanel.activeSelf) {
-				n = ServiceXML.Instance.crazyTeams.FindIndex (q => q.id == id);
-				if(n == currentCrazyTeamIndex) PurchaisedButton();
+				index = ServiceXML.Instance.crazyTeams.FindIndex (q => q.id == id);
+				if(index == currentCrazyTeamIndex) PurchaisedButton();
 			}
 		} else if (eplPreviewScroll.Find (id) != null) {
 			item = eplPreviewScroll.Find (id);
@@ -2192,22 +2192,22 @@ public class ChooseTeam : MonoBehaviour {
 			img.material = new Material (img.material);
 			img.material.SetFloat ("_GrayscaleAmount", 0f);
 			if (currentPage == ChooseTeamPage.team && eplPanel.activeSelf) {
-				n = ServiceXML.Instance.eplTeams.FindIndex (q => q.id == id);
-				if(n == currentEPLTeamIndex) PurchaisedButton();
+				index = ServiceXML.Instance.eplTeams.FindIndex (q => q.id == id);
+				if(index == currentEPLTeamIndex) PurchaisedButton();
 			}
 		} else if (ballPreviewScroll.Find (id) != null) {
 			item = ballPreviewScroll.Find (id);
 			item.GetComponent<Image> ().sprite = ballColoredPreviewList.Find (q => q.name == id);
 			if (currentPage == ChooseTeamPage.ball) {
-				n = ServiceXML.Instance.balls.FindIndex (q => q.id == id);
-				if(n == currentBallIndex) PurchaisedButton();
+				index = ServiceXML.Instance.balls.FindIndex (q => q.id == id);
+				if(index == currentBallIndex) PurchaisedButton();
 			}
 		} else if (fieldPreviewScroll.Find (id) != null) {
 			item = fieldPreviewScroll.Find (id);
 			item.GetComponent<Image> ().sprite = fieldColoredPreviewList.Find (q => q.name == id);
 			if (currentPage == ChooseTeamPage.field) {
-				n = ServiceXML.Instance.fields.FindIndex (q => q.id == id);
-				if(n == currentFieldIndex) PurchaisedButton();
+				index = ServiceXML.Instance.fields.FindIndex (q => q.id == id);
+				if(index == currentFieldIndex) PurchaisedButton();
 			}
 		}
 	}
