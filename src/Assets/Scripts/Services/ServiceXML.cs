@@ -582,19 +582,19 @@ public class ServiceXML : MonoBehaviour
     
     public Dictionary<string, int> GetCCCongfig(int level)
     {
-        int number = level % 3;
+        int stage = level % 3;
         level /= 3;
         if (level > ccConfigs.Count - 1)
         {
             level = ccConfigs.Count - 1;
         }
         
-        return ccConfigs.Find(config => config.level == level).stages[number].bots.ToDictionary(x => x.id, w => w.probability);
+        return ccConfigs.Find(config => config.level == level).stages[stage].bots.ToDictionary(x => x.id, w => w.probability);
     }
 
     public CCConfig GetCCConfigInfo(int level)
     {
-        int number = level % 3;
+        int stage = level % 3;
         level /= 3;
         if (level > ccConfigs.Count - 1)
         {
@@ -682,14 +682,14 @@ public class ServiceXML : MonoBehaviour
     
     public int CCCountZeroBot(int level, string ID)
     {
-        int number = level % 3;
+        int stage = level % 3;
         level /= 3;
         if (level > ccConfigs.Count - 1)
         {
             level = ccConfigs.Count - 1;
         }
         
-        return ccConfigs.Find(config => config.level == level).stages[number].bots.Find(zero => zero.id == ID).count;
+        return ccConfigs.Find(config => config.level == level).stages[stage].bots.Find(zero => zero.id == ID).count;
     }
     
     public int GetCountPass(int level, int numberCollision)
@@ -983,15 +983,15 @@ public class ServiceXML : MonoBehaviour
             }
         }
         
-        int num = UnityEngine.Random.Range(0, maxWeight);
+        int pick = UnityEngine.Random.Range(0, maxWeight);
         for (int i = 0; i < tempScores.Count; i++)
         {
-            if (num < tempScores[i].weight)
+            if (pick < tempScores[i].weight)
             {
                 return tempScores[i];
             }
             
-            num -= tempScores[i].weight;
+            pick -= tempScores[i].weight;
         }
         
         return null;
@@ -1079,15 +1079,15 @@ public class ServiceXML : MonoBehaviour
             }
         }
         
-        int num = UnityEngine.Random.Range(0, maxWeight);
+        int pick = UnityEngine.Random.Range(0, maxWeight);
         for (int i = 0; i < tempScores.Count; i++)
         {
-            if (num < tempScores[i].weight)
+            if (pick < tempScores[i].weight)
             {
                 return tempScores[i];
             }
             
-            num -= tempScores[i].weight;
+            pick -= tempScores[i].weight;
         }
         
         return null;
