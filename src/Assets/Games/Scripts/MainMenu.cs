@@ -383,8 +383,7 @@ public class MainMenu : MonoBehaviour
         {
             if (MainRoot.Instance.userConfig.wcPlayerTeamId == null)
             {
-                string ID = MainRoot.Instance.userConfig.currentPlayerTeam;
-                MainRoot.Instance.userConfig.wcPlayerTeamId = ID;
+                MainRoot.Instance.userConfig.wcPlayerTeamId = MainRoot.Instance.userConfig.currentPlayerTeam;
             }
 
             StartNewWC();
@@ -490,26 +489,25 @@ public class MainMenu : MonoBehaviour
         Crashlytics.Log("start_wc");
     }
 
-    private void StartNewWCGame(WCComplexity com)
+    private void StartNewWCGame(WCComplexity complexity)
     {
         AkSoundEngine.PostEvent("ButtonUI", this.gameObject);
         if (MainRoot.Instance.userConfig.wcRewardIsReady || MainRoot.Instance.userConfig.isWorldCupInProgress)
         {
             popUp.OpenQuestion(LeanLocalization.GetTranslationText("WCProgress lost"), () =>
             {
-                wCComplexity = com;
-                MainRoot.Instance.userConfig.wcCurrentComplexity = (int)com;
+                wCComplexity = complexity;
+                MainRoot.Instance.userConfig.wcCurrentComplexity = (int)complexity;
                 StartNewWC();
             });
         }
         else
         {
-            wCComplexity = com;
-            MainRoot.Instance.userConfig.wcCurrentComplexity = (int)com;
+            wCComplexity = complexity;
+            MainRoot.Instance.userConfig.wcCurrentComplexity = (int)complexity;
             if (MainRoot.Instance.userConfig.wcPlayerTeamId == null)
             {
-                string ID = MainRoot.Instance.userConfig.currentPlayerTeam;
-                MainRoot.Instance.userConfig.wcPlayerTeamId = ID;
+                MainRoot.Instance.userConfig.wcPlayerTeamId = MainRoot.Instance.userConfig.currentPlayerTeam;
             }
 
             MainRoot.Instance.userConfig.isWorldCupInProgress = false;
