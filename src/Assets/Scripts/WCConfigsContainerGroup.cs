@@ -13,7 +13,7 @@ public class WCConfigsContainerGroup
 	{
 		XmlSerializer serializer = new XmlSerializer(typeof(WCConfigsContainerGroup));
 
-		var text = (UnityEngine.TextAsset)ServiceResources.Load(path);
+		var text = ServiceResources.Load(path);
 
 		return serializer.Deserialize(new StringReader(text.text)) as WCConfigsContainerGroup;
 	}
@@ -29,7 +29,7 @@ public class WCConfigsContainerGroupHard
 	{
 		XmlSerializer serializer = new XmlSerializer(typeof(WCConfigsContainerGroupHard));
 
-		var text = (UnityEngine.TextAsset)ServiceResources.Load(path);
+		var text = ServiceResources.Load(path);
 
 		return serializer.Deserialize(new StringReader(text.text)) as WCConfigsContainerGroupHard;
 	}
@@ -45,7 +45,7 @@ public class WCConfigsContainerGroupNormal
 	{
 		XmlSerializer serializer = new XmlSerializer(typeof(WCConfigsContainerGroupNormal));
 
-		var text = (UnityEngine.TextAsset)ServiceResources.Load(path);
+		var text = ServiceResources.Load(path);
 
 		return serializer.Deserialize(new StringReader(text.text)) as WCConfigsContainerGroupNormal;
 	}
@@ -61,7 +61,7 @@ public class WCConfigsContainerHard
 	{
 		XmlSerializer serializer = new XmlSerializer(typeof(WCConfigsContainerHard));
 
-		var text = (UnityEngine.TextAsset)ServiceResources.Load(path);
+		var text = ServiceResources.Load(path);
 
 		return serializer.Deserialize(new StringReader(text.text)) as WCConfigsContainerHard;
 	}
@@ -77,7 +77,7 @@ public class WCConfigsContainerNormal
 	{
 		XmlSerializer serializer = new XmlSerializer(typeof(WCConfigsContainerNormal));
 
-		var text = (UnityEngine.TextAsset)ServiceResources.Load(path);
+		var text = ServiceResources.Load(path);
 
 		return serializer.Deserialize(new StringReader(text.text)) as WCConfigsContainerNormal;
 	}

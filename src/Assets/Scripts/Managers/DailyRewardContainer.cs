@@ -28,7 +28,7 @@ public class DailyRewardContainer
     public static DailyRewardContainer Load(string path)
     {
         var serializer = new XmlSerializer(typeof(DailyRewardContainer));
-        var text = (TextAsset)ServiceResources.Load(path);
+        var text = ServiceResources.Load(path);
         return serializer.Deserialize(new StringReader(text.text)) as DailyRewardContainer;
     }
 }

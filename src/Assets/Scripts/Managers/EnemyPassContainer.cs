@@ -23,7 +23,7 @@ public class EnemyPassContainer
     public static EnemyPassContainer Load(string path)
     {
         var serializer = new XmlSerializer(typeof(EnemyPassContainer));
-        var text = (TextAsset)ServiceResources.Load(path);
+        var text = ServiceResources.Load(path);
         return serializer.Deserialize(new StringReader(text.text)) as EnemyPassContainer;
     }
 

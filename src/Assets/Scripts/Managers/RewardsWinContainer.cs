@@ -21,7 +21,7 @@ public class RewardsWinContainer
     public static RewardsWinContainer Load(string path)
     {
         var serializer = new XmlSerializer(typeof(RewardsWinContainer));
-        var text = (TextAsset)ServiceResources.Load(path);
+        var text = ServiceResources.Load(path);
         return serializer.Deserialize(new StringReader(text.text)) as RewardsWinContainer;
     }
 }

@@ -13,7 +13,7 @@ public class ScoresContainer {
 	public static ScoresContainer Load(string path)
 	{
 		XmlSerializer serializer = new XmlSerializer(typeof(ScoresContainer));
-		TextAsset _xml = (TextAsset)ServiceResources.Load(path);
+		TextAsset _xml = ServiceResources.Load(path);
 
 		StringReader reader = new StringReader(_xml.text);
 

@@ -13,7 +13,7 @@ public class TeamsContainer {
     public static TeamsContainer Load(string path)
     {
         XmlSerializer serializer = new XmlSerializer(typeof(TeamsContainer));
-        TextAsset _xml = (TextAsset)ServiceResources.Load(path);
+        TextAsset _xml = ServiceResources.Load(path);
 
         StringReader reader = new StringReader(_xml.text);
 
