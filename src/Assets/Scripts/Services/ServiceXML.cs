@@ -757,10 +757,10 @@ public class ServiceXML : MonoBehaviour
                     level = wcEnemyPassesHard.Max(t => t.level);
                 }
                 
-                int count3 = wcEnemyPassesHard.FindAll(x => x.level == level).Count;
-                if (numberCollision > count3)
+                int hardCount = wcEnemyPassesHard.FindAll(x => x.level == level).Count;
+                if (numberCollision > hardCount)
                 {
-                    numberCollision = count3;
+                    numberCollision = hardCount;
                 }
                 
                 return wcEnemyPassesHard.FindAll(x => x.level == level).Find(x => x.collisionNumber == numberCollision).pass;
@@ -801,10 +801,10 @@ public class ServiceXML : MonoBehaviour
                 level = wcEnemyPassesGroupHard.Max(t => t.level);
             }
                 
-            int count2 = wcEnemyPassesGroupHard.FindAll(x => x.level == level).Count;
-            if (numberCollision > count2)
+            int groupHardCount = wcEnemyPassesGroupHard.FindAll(x => x.level == level).Count;
+            if (numberCollision > groupHardCount)
             {
-                numberCollision = count2;
+                numberCollision = groupHardCount;
             }
                 
             return wcEnemyPassesGroupHard.FindAll(x => x.level == level).Find(x => x.collisionNumber == numberCollision).pass;
