@@ -1846,8 +1846,8 @@ public class ChooseTeam : MonoBehaviour {
 		AkSoundEngine.PostEvent("ButtonUI", gameObject);
 
 		List<Sprite> allSprites;
-		Sprite priceSprite;
-		List<Sprite> teamBW = null, teamColored = null;
+		Sprite prizeSprite;
+		List<Sprite> bwList = null, coloredList = null;
 		List<string> purchasedList = null, candidates = null;
 
 		string section = null;
@@ -1856,31 +1856,31 @@ public class ChooseTeam : MonoBehaviour {
 			purchasedList = MainRoot.Instance.userConfig.purchasedTeams;
 			if (worldCupPanel.activeSelf) {
 				candidates = ServiceXML.Instance.teams.FindAll (q => !purchasedList.Contains (q.id) && q.priceType == "coins").Select (q => q.id).ToList ();
-				teamBW = teamBWPreviewList;
-				teamColored = teamColoredPreviewList;
+				bwList = teamBWPreviewList;
+				coloredList = teamColoredPreviewList;
 				section = "WCteam";
 			} else if (crazyPanel.activeSelf) {
 				candidates = ServiceXML.Instance.crazyTeams.FindAll (q => !purchasedList.Contains (q.id) && q.priceType == "coins").Select (q => q.id).ToList ();
-				teamBW = teamCrazyBWPreviewList;
-				teamColored = teamCrazyColoredPreviewList;
+				bwList = teamCrazyBWPreviewList;
+				coloredList = teamCrazyColoredPreviewList;
 				section = "crazyteam";
 			}else if (eplPanel.activeSelf) {
 				candidates = ServiceXML.Instance.eplTeams.FindAll (q => !purchasedList.Contains (q.id) && q.priceType == "coins").Select (q => q.id).ToList ();
-				teamBW = eplPreviewList;
-				teamColored = eplPreviewList;
+				bwList = eplPreviewList;
+				coloredList = eplPreviewList;
 				section = "EPLteam";
 			}
 		} else if (currentPage == ChooseTeamPage.ball) {
 			purchasedList = MainRoot.Instance.userConfig.purchasedBalls;
 			candidates = ServiceXML.Instance.balls.FindAll (q => !purchasedList.Contains (q.id) && q.priceType == "coins").Select (q => q.id).ToList ();
-			teamBW = ballBWPreviewList;
-			teamColored = ballColoredPreviewList;
+			bwList = ballBWPreviewList;
+			coloredList = ballColoredPreviewList;
 			section = "ball";
 		} else if (currentPage == ChooseTeamPage.field) {
 			purchasedList = MainRoot.Instance.userConfig.purchasedFields;
 			candidates = ServiceXML.Instance.fields.FindAll (q => !purchasedList.Contains (q.id) && q.priceType == "coins").Select (q => q.id).ToList ();
-			teamBW = fieldBWPreviewList;
-			teamColored = fieldColoredPreviewList;
+			bwList = fieldBWPreviewList;
+			coloredList = fieldColoredPreviewList;
 			section = "field";
 		}
 
@@ -1897,14 +1897,14 @@ public class ChooseTeam : MonoBehaviour {
 		MainRoot.Instance.userConfig.softCurrency -= RandomPurchasePrice [section];
 		AkSoundEngine.PostEvent ("CoinSpend", gameObject);
 
-		allSprites = teamBW.FindAll (q => candidates.Contains (q.name));
+		allSprites = bwList.FindAll (q => candidates.Contains (q.name));
 
 		string prizeId = candidates [Random.Range (0, candidates.Count)];
 
-		priceSprite = teamColored.Find (q => q.name == prizeId);
+		prizeSprite = coloredList.Find (q => q.name == prizeId);
 		purchasedList.Add (prizeId);
 
-		StartCoroutine (RandomPurchaseCoroutine (priceSprite, allSprites, section, prizeId));
+		StartCoroutine (RandomPurchaseCoroutine (prizeSprite, allSprites, section, prizeId));
 		if (section == "WCteam" || section == "crazyteam" || section == "EPLteam") {
 			ServiceGooglePlay.Instance.IncrementAchievement ("CgkIq-LZ2fwaEAIQCw", 1);
 			ServiceGooglePlay.Instance.IncrementAchievement ("CgkIq-LZ2fwaEAIQDA", 1);
