@@ -582,19 +582,19 @@ public class ServiceXML : MonoBehaviour
     
     public Dictionary<string, int> GetCCCongfig(int level)
     {
-        int number = level % 3;
+        int stage = level % 3;
         level /= 3;
         if (level > ccConfigs.Count - 1)
         {
             level = ccConfigs.Count - 1;
         }
         
-        return ccConfigs.Find(config => config.level == level).stages[number].bots.ToDictionary(x => x.id, w => w.probability);
+        return ccConfigs.Find(config => config.level == level).stages[stage].bots.ToDictionary(x => x.id, w => w.probability);
     }
 
     public CCConfig GetCCConfigInfo(int level)
     {
-        int number = level % 3;
+        int stage = level % 3;
         level /= 3;
         if (level > ccConfigs.Count - 1)
         {
@@ -682,14 +682,14 @@ public class ServiceXML : MonoBehaviour
     
     public int CCCountZeroBot(int level, string ID)
     {
-        int number = level % 3;
+        int stage = level % 3;
         level /= 3;
         if (level > ccConfigs.Count - 1)
         {
             level = ccConfigs.Count - 1;
         }
         
-        return ccConfigs.Find(config => config.level == level).stages[number].bots.Find(zero => zero.id == ID).count;
+        return ccConfigs.Find(config => config.level == level).stages[stage].bots.Find(zero => zero.id == ID).count;
     }
     
     public int GetCountPass(int level, int numberCollision)
@@ -757,10 +757,10 @@ public class ServiceXML : MonoBehaviour
                     level = wcEnemyPassesHard.Max(t => t.level);
                 }
                 
-                int count3 = wcEnemyPassesHard.FindAll(x => x.level == level).Count;
-                if (numberCollision > count3)
+                int hardCount = wcEnemyPassesHard.FindAll(x => x.level == level).Count;
+                if (numberCollision > hardCount)
                 {
-                    numberCollision = count3;
+                    numberCollision = hardCount;
                 }
                 
                 return wcEnemyPassesHard.FindAll(x => x.level == level).Find(x => x.collisionNumber == numberCollision).pass;
@@ -801,10 +801,10 @@ public class ServiceXML : MonoBehaviour
                 level = wcEnemyPassesGroupHard.Max(t => t.level);
             }
                 
-            int count2 = wcEnemyPassesGroupHard.FindAll(x => x.level == level).Count;
-            if (numberCollision > count2)
+            int groupHardCount = wcEnemyPassesGroupHard.FindAll(x => x.level == level).Count;
+            if (numberCollision > groupHardCount)
             {
-                numberCollision = count2;
+                numberCollision = groupHardCount;
             }
                 
             return wcEnemyPassesGroupHard.FindAll(x => x.level == level).Find(x => x.collisionNumber == numberCollision).pass;
@@ -983,15 +983,15 @@ public class ServiceXML : MonoBehaviour
             }
         }
         
-        int num = UnityEngine.Random.Range(0, maxWeight);
+        int pick = UnityEngine.Random.Range(0, maxWeight);
         for (int i = 0; i < tempScores.Count; i++)
         {
-            if (num < tempScores[i].weight)
+            if (pick < tempScores[i].weight)
             {
                 return tempScores[i];
             }
             
-            num -= tempScores[i].weight;
+            pick -= tempScores[i].weight;
         }
         
         return null;
@@ -1079,15 +1079,15 @@ public class ServiceXML : MonoBehaviour
             }
         }
         
-        int num = UnityEngine.Random.Range(0, maxWeight);
+        int pick = UnityEngine.Random.Range(0, maxWeight);
         for (int i = 0; i < tempScores.Count; i++)
         {
-            if (num < tempScores[i].weight)
+            if (pick < tempScores[i].weight)
             {
                 return tempScores[i];
             }
             
-            num -= tempScores[i].weight;
+            pick -= tempScores[i].weight;
         }
         
         return null;
