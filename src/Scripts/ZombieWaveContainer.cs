@@ -43,7 +43,7 @@ public class ZombieWaveContainer
     public static ZombieWaveContainer Load(string path)
     {
         XmlSerializer serializer = new XmlSerializer(typeof(ZombieWaveContainer));
-        TextAsset _xml = (TextAsset)ServiceResources.Load(path);
+        TextAsset _xml = ServiceResources.Load(path);
         return serializer.Deserialize(new System.IO.StringReader(_xml.text)) as ZombieWaveContainer;
     }
 }

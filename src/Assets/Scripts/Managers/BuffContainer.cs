@@ -96,7 +96,7 @@ public class BuffContainer
 	public static BuffContainer Load(string path)
 	{
 		var serializer = new XmlSerializer(typeof(BuffContainer));
-		var resUnityTextAsset = (UnityEngine.TextAsset)ServiceResources.Load(path);
-		return serializer.Deserialize(new StringReader(resUnityTextAsset.text)) as BuffContainer;
+		var textAsset = ServiceResources.Load(path);
+		return serializer.Deserialize(new StringReader(textAsset.text)) as BuffContainer;
 	}
 }

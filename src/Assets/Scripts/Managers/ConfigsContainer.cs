@@ -38,7 +38,7 @@ public class ConfigsContainer
 	public static ConfigsContainer Load(string path)
 	{
 		var serializer = new XmlSerializer(typeof(ConfigsContainer));
-		var resUnityTextAsset = (UnityEngine.TextAsset)ServiceResources.Load(path);
-		return serializer.Deserialize(new StringReader(resUnityTextAsset.text)) as ConfigsContainer;		
+		var textAsset = ServiceResources.Load(path);
+		return serializer.Deserialize(new StringReader(textAsset.text)) as ConfigsContainer;		
 	}
 }

@@ -91,7 +91,7 @@ public class NEConfigsContainer
 	public static NEConfigsContainer Load(string path)
 	{
 		var serializer = new XmlSerializer(typeof(NEConfigsContainer));
-		var resUnityTextAsset = (UnityEngine.TextAsset)ServiceResources.Load(path);
-		return serializer.Deserialize(new StringReader(resUnityTextAsset.text)) as NEConfigsContainer;		
+		var textAsset = ServiceResources.Load(path);
+		return serializer.Deserialize(new StringReader(textAsset.text)) as NEConfigsContainer;		
 	}
 }

@@ -95,7 +95,7 @@ public class ObstacleContainer
 	public static ObstacleContainer Load(string path)
 	{
 		var serializer = new XmlSerializer(typeof(ObstacleContainer));
-		var resUnityTextAsset = (UnityEngine.TextAsset)ServiceResources.Load(path);
-		return serializer.Deserialize(new StringReader(resUnityTextAsset.text)) as ObstacleContainer;
+		var textAsset = ServiceResources.Load(path);
+		return serializer.Deserialize(new StringReader(textAsset.text)) as ObstacleContainer;
 	}
 }
