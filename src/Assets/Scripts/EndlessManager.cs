@@ -220,53 +220,53 @@ public class EndlessManager : MonoBehaviour
         GameManagers.instance.enemyTeam = RandomIDEnemyTeam();
         timeSlider.value = 0;
         int count = ServiceXML.Instance.CountZeroBot(_countGoal, "20");
-        List<int> contZero = new List<int>();
+        List<int> emptySlots = new List<int>();
         if (count == 3)
         {
             for (int k = UnityEngine.Random.Range(0, 2); k < 6; k += 2)
             {
-                contZero.Add(k);
+                emptySlots.Add(k);
             }
         }
         else
         {
-            contZero = CSRandom.GetRandomNumbers(count, 6);
+            emptySlots = CSRandom.GetRandomNumbers(count, 6);
         }
         enemyContainer = new GameObject("EnemyContrainer");
         int j = 0;
         for (int i = 0; i < GameManagers.instance.listPoints.Count; i++)
         {
             Dictionary<string, int> currentConfig = ServiceXML.Instance.GetCongfig(config);
-            int tmpResult = contZero.FindIndex(t => t == i);
-            string tmp = string.Empty;
-            GameObject enem = null;
-            if (tmpResult == -1)
+            int emptyIndex = emptySlots.FindIndex(t => t == i);
+            string botType = string.Empty;
+            GameObject enemyPrefab = null;
+            if (emptyIndex == -1)
             {
-                tmp = currentConfig.From().TakeOne("20");
-                enem = ServiceResources.Load<GameObject>("Prefabs/Enemy/EnemyBotType" + tmp);
+                botType = currentConfig.From().TakeOne("20");
+                enemyPrefab = ServiceResources.Load<GameObject>("Prefabs/Enemy/EnemyBotType" + botType);
             }
             else
             {
-                enem = ServiceResources.Load<GameObject>("Prefabs/Enemy/EnemyBotType20");
+                enemyPrefab = ServiceResources.Load<GameObject>("Prefabs/Enemy/EnemyBotType20");
             }
-            GameObject _tmpEnemy = Instantiate(enem, GameManagers.instance.listPoints[i].position, Quaternion.identity);
-            for (int qw = 0; qw < _tmpEnemy.transform.childCount; qw++)
+            GameObject enemySlot = Instantiate(enemyPrefab, GameManagers.instance.listPoints[i].position, Quaternion.identity);
+            for (int c = 0; c < enemySlot.transform.childCount; c++)
             {
-                if (_tmpEnemy.transform.GetChild(qw).GetComponent<Bot>() != null)
+                if (enemySlot.transform.GetChild(c).GetComponent<Bot>() != null)
                 {
-                    _tmpEnemy.transform.GetChild(qw).gameObject.name = "Enemy" + (j);
-                    GameManagers.instance.listBots.Add(_tmpEnemy.transform.GetChild(qw).gameObject);
+                    enemySlot.transform.GetChild(c).gameObject.name = "Enemy" + (j);
+                    GameManagers.instance.listBots.Add(enemySlot.transform.GetChild(c).gameObject);
                     j++;
                 }
             }
             var coin = CoinsEndlessController.instance.GetCoins();
             if (coin != null)
             {
-                coin.transform.position = _tmpEnemy.transform.Find("CoinPoint").position;
+                coin.transform.position = enemySlot.transform.Find("CoinPoint").position;
                 coin.transform.SetParent(coinsContainer);
             }
             enemyContainer.transform.SetParent(GameManagers.instance.dynamicObjectContainer);
-            _tmpEnemy.transform.SetParent(enemyContainer.transform);
+            enemySlot.transform.SetParent(enemyContainer.transform);
         }
         GameManagers.instance.listBots.Reverse();
         GameManagers.numberPass = 0;
@@ -286,29 +286,29 @@ public class EndlessManager : MonoBehaviour
 
     string RandomIDEnemyTeam()
     {
-        var _generator = UnityEngine.Random.Range((int)0, (int)2);
-        var _id = string.Empty;
+        int teamKind = UnityEngine.Random.Range(0, 2);
+        var id = string.Empty;
 
-        if (_generator == 0) //team
+        if (teamKind == 0) //team
         {
-            var _teamNumber = ServiceXML.Instance.teams.FindIndex(x => x.id == MainRoot.Instance.userConfig.currentPlayerTeam);
+            var playerTeam = ServiceXML.Instance.teams.FindIndex(x => x.id == MainRoot.Instance.userConfig.currentPlayerTeam);
 
-            if (_teamNumber != -1)
-                _id = ServiceXML.Instance.teams[CSRandom.RandomNumber(0, ServiceXML.Instance.teams.Count - 1, _teamNumber)].id;
+            if (playerTeam != -1)
+                id = ServiceXML.Instance.teams[CSRandom.RandomNumber(0, ServiceXML.Instance.teams.Count - 1, playerTeam)].id;
             else
-                _id = ServiceXML.Instance.teams[UnityEngine.Random.Range(0, ServiceXML.Instance.teams.Count)].id;
+                id = ServiceXML.Instance.teams[UnityEngine.Random.Range(0, ServiceXML.Instance.teams.Count)].id;
         }
         else //crazy
         {
-            var _teamNumber = ServiceXML.Instance.crazyTeams.FindIndex(x => x.id == MainRoot.Instance.userConfig.currentPlayerTeam);
+            var playerTeam = ServiceXML.Instance.crazyTeams.FindIndex(x => x.id == MainRoot.Instance.userConfig.currentPlayerTeam);
 
-            if (_teamNumber != -1)
-                _id = ServiceXML.Instance.crazyTeams[CSRandom.RandomNumber(0, ServiceXML.Instance.crazyTeams.Count - 1, _teamNumber)].id;
+            if (playerTeam != -1)
+                id = ServiceXML.Instance.crazyTeams[CSRandom.RandomNumber(0, ServiceXML.Instance.crazyTeams.Count - 1, playerTeam)].id;
             else
-                _id = ServiceXML.Instance.crazyTeams[UnityEngine.Random.Range(0, ServiceXML.Instance.crazyTeams.Count)].id;
+                id = ServiceXML.Instance.crazyTeams[UnityEngine.Random.Range(0, ServiceXML.Instance.crazyTeams.Count)].id;
         }
 
-        return _id;
+        return id;
     }
 
     public void StartTimer()
