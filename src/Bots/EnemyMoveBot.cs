@@ -116,8 +116,7 @@ public class EnemyMoveBot : Bot
 
                     freezeBuffAnim.gameObject.SetActive(true);
 
-                    Spine.TrackEntry trackEntry = freezeBuffAnim.state.GetCurrent(0);
-                    trackEntry.TrackTime = 0.7f;
+                    freezeBuffAnim.state.GetCurrent(0).TrackTime = 0.7f;
 
                     coll.size = new Vector2(5.4f, 6.4f);
                     isFreezed = true;
@@ -297,9 +296,9 @@ public class EnemyMoveBot : Bot
             }
             else if (MainRoot.Instance.gameMode == GAMEMODE.NEWENDLESS)
             {
-                var pas = NewCameraController.configPasses.Find(p => p.collisionNumber == GameManagers.instance.countCollisionBots);
-                if(pas != null)
-                    countPass = pas.pass;
+                var pass = NewCameraController.configPasses.Find(p => p.collisionNumber == GameManagers.instance.countCollisionBots);
+                if(pass != null)
+                    countPass = pass.pass;
                 else
                 {
                     countPass = NewCameraController.configPasses[NewCameraController.configPasses.Count - 1].pass;

@@ -255,10 +255,10 @@ public class GoalkeeperBot : Bot
             {
                 Vector2 direction = GameManagers.instance.ball.GetVelocity();
                 RaycastHit2D[] hit = Physics2D.RaycastAll(GameManagers.instance.ball.transform.position, direction, 5f);
-                foreach (RaycastHit2D arg in hit)
+                foreach (RaycastHit2D raycastHit in hit)
                 {
-                    if (arg.collider.gameObject.layer == 10)
-                        GameManagers.instance.ball.SetVelocity(Vector2.Reflect(direction, arg.normal));
+                    if (raycastHit.collider.gameObject.layer == 10)
+                        GameManagers.instance.ball.SetVelocity(Vector2.Reflect(direction, raycastHit.normal));
                 }
             }
         }

@@ -86,13 +86,13 @@ public class Bomb : MonoBehaviour
 									
 							GameManagers.instance.listBots[botRemove].GetComponent<SkeletonAnimation>().state.SetAnimation(0, "Disappearing", false);
 
-							var temp = GameManagers.instance.listBots[botRemove].transform.Find("FreezeBuff");
+							var freezeBuff = GameManagers.instance.listBots[botRemove].transform.Find("FreezeBuff");
 
-							if (temp != null && temp.GetComponent<SkeletonAnimation>() != null && temp.GetComponent<SkeletonAnimation>().state != null)
+							if (freezeBuff != null && freezeBuff.GetComponent<SkeletonAnimation>() != null && freezeBuff.GetComponent<SkeletonAnimation>().state != null)
 							{
-								temp.GetComponent<SkeletonAnimation>().state.SetAnimation(0, "Boom", false);
+								freezeBuff.GetComponent<SkeletonAnimation>().state.SetAnimation(0, "Boom", false);
 							}
-							Debug.Log(temp);
+							Debug.Log(freezeBuff);
 							
 							Destroy(GameManagers.instance.listBots[botRemove], 0.533f);
 
