@@ -60,11 +60,11 @@ public class MultiplierBuff : MonoBehaviour
 		{
 			used = true;
 			
-			var new1 = Instantiate(ballPrefab, collision.transform.position, Quaternion.identity);
-			var new2 = Instantiate(ballPrefab, collision.transform.position, Quaternion.identity);
+			var clone1 = Instantiate(ballPrefab, collision.transform.position, Quaternion.identity);
+			var clone2 = Instantiate(ballPrefab, collision.transform.position, Quaternion.identity);
 			
-			var ball1 = new1.GetComponent<BallController>();
-			var ball2 = new2.GetComponent<BallController>();
+			var ball1 = clone1.GetComponent<BallController>();
+			var ball2 = clone2.GetComponent<BallController>();
 			var main = collision.GetComponent<BallController>();
 			
 			ball1.SetDestroyTimer();
