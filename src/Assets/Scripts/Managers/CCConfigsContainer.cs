@@ -58,7 +58,7 @@ public class CCConfigsContainer
 	public static CCConfigsContainer Load(string path)
 	{
 		var serializer = new XmlSerializer(typeof(CCConfigsContainer));
-		var resUnityTextAsset = (UnityEngine.TextAsset)ServiceResources.Load(path);
-		return serializer.Deserialize(new StringReader(resUnityTextAsset.text)) as CCConfigsContainer;		
+		var textAsset = ServiceResources.Load(path);
+		return serializer.Deserialize(new StringReader(textAsset.text)) as CCConfigsContainer;		
 	}
 }

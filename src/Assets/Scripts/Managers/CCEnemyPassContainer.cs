@@ -23,7 +23,7 @@ public class CCEnemyPassContainer
     public static CCEnemyPassContainer Load(string path)
     {
         var serializer = new XmlSerializer(typeof(CCEnemyPassContainer));
-        var text = (TextAsset)ServiceResources.Load(path);
+        var text = ServiceResources.Load(path);
         return serializer.Deserialize(new StringReader(text.text)) as CCEnemyPassContainer;
     }
 }

@@ -159,7 +159,7 @@ public class WCConfigsContainer
 	public static WCConfigsContainer Load(string path)
 	{
 		var serializer = new XmlSerializer(typeof(WCConfigsContainer));
-		var resUnityTextAsset = (UnityEngine.TextAsset)ServiceResources.Load(path);
-		return serializer.Deserialize(new StringReader(resUnityTextAsset.text)) as WCConfigsContainer;		
+		var textAsset = ServiceResources.Load(path);
+		return serializer.Deserialize(new StringReader(textAsset.text)) as WCConfigsContainer;		
 	}
 }

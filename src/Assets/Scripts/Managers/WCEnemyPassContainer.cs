@@ -12,7 +12,7 @@ public class WCEnemyPassContainerGroup
     public static WCEnemyPassContainerGroup Load(string path)
     {
         var serializer = new XmlSerializer(typeof(WCEnemyPassContainerGroup));
-        var text = (TextAsset)ServiceResources.Load(path);
+        var text = ServiceResources.Load(path);
         return serializer.Deserialize(new StringReader(text.text)) as WCEnemyPassContainerGroup;
     }
 
@@ -31,7 +31,7 @@ public class WCEnemyPassContainerGroupHard
     public static WCEnemyPassContainerGroupHard Load(string path)
     {
         var serializer = new XmlSerializer(typeof(WCEnemyPassContainerGroupHard));
-        var text = (TextAsset)ServiceResources.Load(path);
+        var text = ServiceResources.Load(path);
         return serializer.Deserialize(new StringReader(text.text)) as WCEnemyPassContainerGroupHard;
     }
 
@@ -50,7 +50,7 @@ public class WCEnemyPassContainerGroupNormal
     public static WCEnemyPassContainerGroupNormal Load(string path)
     {
         var serializer = new XmlSerializer(typeof(WCEnemyPassContainerGroupNormal));
-        var text = (TextAsset)ServiceResources.Load(path);
+        var text = ServiceResources.Load(path);
         return serializer.Deserialize(new StringReader(text.text)) as WCEnemyPassContainerGroupNormal;
     }
 
@@ -69,7 +69,7 @@ public class WCEnemyPassContainerHard
     public static WCEnemyPassContainerHard Load(string path)
     {
         var serializer = new XmlSerializer(typeof(WCEnemyPassContainerHard));
-        var text = (TextAsset)ServiceResources.Load(path);
+        var text = ServiceResources.Load(path);
         return serializer.Deserialize(new StringReader(text.text)) as WCEnemyPassContainerHard;
     }
 
@@ -88,7 +88,7 @@ public class WCEnemyPassContainer
     public static WCEnemyPassContainer Load(string path)
     {
         var serializer = new XmlSerializer(typeof(WCEnemyPassContainer));
-        var text = (TextAsset)ServiceResources.Load(path);
+        var text = ServiceResources.Load(path);
         return serializer.Deserialize(new StringReader(text.text)) as WCEnemyPassContainer;
     }
 }

@@ -11,8 +11,8 @@ public class WCEnemyPassContainerNormal
     public static WCEnemyPassContainerNormal Load(string path)
     {
         var serializer = new XmlSerializer(typeof(WCEnemyPassContainerNormal));
-        TextAsset t = (TextAsset)ServiceResources.Load(path);
-        return serializer.Deserialize(new System.IO.StringReader(t.text)) as WCEnemyPassContainerNormal;
+        var text = ServiceResources.Load(path);
+        return serializer.Deserialize(new System.IO.StringReader(text.text)) as WCEnemyPassContainerNormal;
     }
 
     public static WCEnemyPassContainerNormal LoadFromText(string text)
