@@ -209,10 +209,10 @@ public class WCManager : MonoBehaviour
         }
         else
         {          
-            int num = ServiceXML.Instance.GetWCComplexity(MainRoot.Instance.userConfig.wcEnemyTeamId);
+            int complexity = ServiceXML.Instance.GetWCComplexity(MainRoot.Instance.userConfig.wcEnemyTeamId);
             if (MainRoot.Instance.userConfig.wcStage < 3)
             {                
-                CreateTeam(num);
+                CreateTeam(complexity);
             }
             else
             {
@@ -246,10 +246,10 @@ public class WCManager : MonoBehaviour
             {
                 shootOutScoreEnemy = 0;
                 shootOutScorePlayer = 0;
-                int num = ServiceXML.Instance.GetWCComplexity(MainRoot.Instance.userConfig.wcEnemyTeamId);
+                int complexity = ServiceXML.Instance.GetWCComplexity(MainRoot.Instance.userConfig.wcEnemyTeamId);
                 if (MainRoot.Instance.userConfig.wcStage < 3)
                 {
-                    CreateTeam(num);
+                    CreateTeam(complexity);
                 }
                 else
                 {
@@ -325,12 +325,12 @@ public class WCManager : MonoBehaviour
         playForCoins.onClick.AddListener(() => {
             if (SceneManager.GetSceneByName("ShootOut").isLoaded)
             {
-                int num = ServiceXML.Instance.GetWCComplexity(MainRoot.Instance.userConfig.wcEnemyTeamId);
+                int complexity = ServiceXML.Instance.GetWCComplexity(MainRoot.Instance.userConfig.wcEnemyTeamId);
                 shootOutScoreEnemy = 0;
                 shootOutScorePlayer = 0;
                 if (MainRoot.Instance.userConfig.wcStage < 3)
                 {
-                    CreateTeam(num);
+                    CreateTeam(complexity);
                 }
                 else
                 {
@@ -503,28 +503,28 @@ public class WCManager : MonoBehaviour
             var dic = ServiceXML.Instance.WCGetCongfig(config);
             var idx = numbers.FindIndex(t => t == i);
             string key = string.Empty;
-            GameObject botObj = null;
+            GameObject prefab = null;
             if (idx == -1)
             {
                 key = dic.From().TakeOne("20");
-                botObj = ServiceResources.Load<GameObject>("Prefabs/Enemy/EnemyBotType" + key);
+                prefab = ServiceResources.Load<GameObject>("Prefabs/Enemy/EnemyBotType" + key);
             }
             else
             {
-                botObj = ServiceResources.Load<GameObject>("Prefabs/Enemy/EnemyBotType20");
+                prefab = ServiceResources.Load<GameObject>("Prefabs/Enemy/EnemyBotType20");
             }
-            GameObject tempObj = Instantiate(botObj, GameManagers.instance.listPoints[i].position, Quaternion.identity);
-            for (int j = 0; j < tempObj.transform.childCount; j++)
+            GameObject bot = Instantiate(prefab, GameManagers.instance.listPoints[i].position, Quaternion.identity);
+            for (int j = 0; j < bot.transform.childCount; j++)
             {
-                if (tempObj.transform.GetChild(j).GetComponent<Bot>() != null)
+                if (bot.transform.GetChild(j).GetComponent<Bot>() != null)
                 {
-                    tempObj.transform.GetChild(j).gameObject.name = "Enemy" + EnemyID;
-                    GameManagers.instance.listBots.Add(tempObj.transform.GetChild(j).gameObject);
+                    bot.transform.GetChild(j).gameObject.name = "Enemy" + EnemyID;
+                    GameManagers.instance.listBots.Add(bot.transform.GetChild(j).gameObject);
                     EnemyID++;
                 }
             }
             enemyContainer.transform.SetParent(GameManagers.instance.dynamicObjectContainer);
-            tempObj.transform.SetParent(enemyContainer.transform);
+            bot.transform.SetParent(enemyContainer.transform);
         }
         GameManagers.instance.listBots.Reverse();
         GameManagers.numberPass = 0;
@@ -618,10 +618,10 @@ public class WCManager : MonoBehaviour
 
         StartCoroutine(NextRound());
         StartCoroutine(TextAnimationStaticGoal(LeanLocalization.GetTranslationText("GoalEnemy")));
-        int num = ServiceXML.Instance.GetWCComplexity(MainRoot.Instance.userConfig.wcEnemyTeamId);
+        int complexity = ServiceXML.Instance.GetWCComplexity(MainRoot.Instance.userConfig.wcEnemyTeamId);
         if (MainRoot.Instance.userConfig.wcStage < 3)
         {
-            CreateTeam(num);
+            CreateTeam(complexity);
         }
         else
         {
@@ -665,10 +665,10 @@ public class WCManager : MonoBehaviour
         StartCoroutine(TextAnimationStaticGoal(LeanLocalization.GetTranslationText("Goal")));
         ServiceFirebaseAnalytics.Instance.LogEarnSoftCurrency("wc_goals", 3);
         ServiceGameAnalytics.Instance.LogEarnSoftCurrency("wc_goals", 3);
-        int num = ServiceXML.Instance.GetWCComplexity(MainRoot.Instance.userConfig.wcEnemyTeamId);
+        int complexity = ServiceXML.Instance.GetWCComplexity(MainRoot.Instance.userConfig.wcEnemyTeamId);
         if (MainRoot.Instance.userConfig.wcStage < 3)
         {
-            CreateTeam(num);
+            CreateTeam(complexity);
         }
         else
         {
