@@ -584,11 +584,11 @@ public class CCManager : MonoBehaviour
 
         Destroy(sharePreviewSprite);
         Destroy(screenshot);
-        screenshot = new Texture2D((int)Screen.width, (int)(Screen.width), TextureFormat.RGB24, false);
+        screenshot = new Texture2D(Screen.width, Screen.width, TextureFormat.RGB24, false);
         screenshot.ReadPixels(new Rect(0, Screen.height / 2 - Screen.width / 2, Screen.width, Screen.width), 0, 0);
         screenshot.Apply();
 
-        sharePreviewSprite = Sprite.Create(screenshot, new Rect(0f, 0f, screenshot.width, (screenshot.width)), new Vector2(0.5f, 0.5f), 100f);
+        sharePreviewSprite = Sprite.Create(screenshot, new Rect(0f, 0f, screenshot.width, screenshot.width), new Vector2(0.5f, 0.5f), 100f);
         sharePreviewImg.sprite = sharePreviewSprite;
 
         sharePreviewImg.gameObject.SetActive(true);
@@ -632,7 +632,7 @@ public class CCManager : MonoBehaviour
 
         yield return new WaitForEndOfFrame();
 
-        screenshot = new Texture2D((int)Screen.width, (int)(Screen.width), TextureFormat.RGB24, false);
+        screenshot = new Texture2D(Screen.width, Screen.width, TextureFormat.RGB24, false);
         screenshot.ReadPixels(new Rect(0, Screen.height / 2 - Screen.width / 2, Screen.width, Screen.width), 0, 0);
         screenshot.Apply();
 
@@ -656,7 +656,7 @@ public class CCManager : MonoBehaviour
 
         if (screenshot == null)
         {
-            screenshot = new Texture2D((int)Screen.width, (int)(Screen.width), TextureFormat.RGB24, false);
+            screenshot = new Texture2D(Screen.width, Screen.width, TextureFormat.RGB24, false);
             screenshot.ReadPixels(new Rect(0, Screen.height / 2 - Screen.width / 2, Screen.width, Screen.width), 0, 0);
             screenshot.Apply();
         }
@@ -679,7 +679,7 @@ public class CCManager : MonoBehaviour
 
         if (screenshot == null)
         {
-            screenshot = new Texture2D((int)Screen.width, (int)(Screen.width), TextureFormat.RGB24, false);
+            screenshot = new Texture2D(Screen.width, Screen.width, TextureFormat.RGB24, false);
             screenshot.ReadPixels(new Rect(0, Screen.height / 2 - Screen.width / 2, Screen.width, Screen.width), 0, 0);
             screenshot.Apply();
         }
@@ -818,19 +818,19 @@ public class CCManager : MonoBehaviour
             }
 
             // Buff
-            GameObject cloneBuff = buffManager.GetBuff(i);
+            GameObject buffPrefab = buffManager.GetBuff(i);
 
-            if (cloneBuff != null)
+            if (buffPrefab != null)
             {
-                GameObject buff = Instantiate(cloneBuff, bot.transform.Find("BuffPoint").position, Quaternion.identity);
+                GameObject buff = Instantiate(buffPrefab, bot.transform.Find("BuffPoint").position, Quaternion.identity);
 
                 buff.transform.SetParent(buffContainer);
             }
 
-            GameObject cloneObstacle = obstacleManager.GetObstacle(i);
+            GameObject obstaclePrefab = obstacleManager.GetObstacle(i);
 
-            if (cloneObstacle != null)
-                Instantiate(cloneObstacle, bot.transform.Find("ObstaclePoint").position, Quaternion.identity).transform.SetParent(obstacleContainer);
+            if (obstaclePrefab != null)
+                Instantiate(obstaclePrefab, bot.transform.Find("ObstaclePoint").position, Quaternion.identity).transform.SetParent(obstacleContainer);
 
             enemyContainer.transform.SetParent(GameManagers.instance.dynamicObjectContainer);
             bot.transform.SetParent(enemyContainer.transform);
