@@ -365,7 +365,7 @@ public class WCRewardPanel : MonoBehaviour
         newReward.transform.localPosition = NewPosition();
         spawnedRewardsTrans.Add(newReward.transform);
 
-        var sprite = newReward.GetComponentInChildren<Image>();
+        var image = newReward.GetComponentInChildren<Image>();
         Sprite thisSprite = sprites.Find((s) => s.name == _reward.id);
 
         if(thisSprite == null && _reward.rewardType == RewardType.team)
@@ -373,7 +373,7 @@ public class WCRewardPanel : MonoBehaviour
             thisSprite = crazyTeamsPreviews.Find((s) => s.name == _reward.id);
         }
 
-        sprite.sprite = thisSprite;
+        image.sprite = thisSprite;
     }
 
     private void SpawnCoin(bool isDummy = false)
@@ -423,7 +423,7 @@ public class WCRewardPanel : MonoBehaviour
             var chance = UnityEngine.Random.Range(0, coinsAmount + 1);
             if (chance != 0)
             {
-                endX += (chance * 300f);
+                endX += (chance * PREFAB_WIDTH);
                 reward = coinRewards[chance - 1];
             }
         }
