@@ -212,7 +212,7 @@ public class WCTable : MonoBehaviour
         } else if (stage > 6)
         {
             var final = wcPlayOffGames[wcPlayOffGames.Count - 2];
-            var third2 = wcPlayOffGames[wcPlayOffGames.Count - 1];
+            var thirdPlaceGame = wcPlayOffGames[wcPlayOffGames.Count - 1];
             this.stageTxt.gameObject.SetActive(false);
             this.nextMatchTxt.gameObject.SetActive(false);
             this.champOverTxt.gameObject.SetActive(true);
@@ -227,16 +227,16 @@ public class WCTable : MonoBehaviour
                 champion = final.team2;
                 second = final.team1;
             }
-            Team winnerThird = third2.GetWinner();
-            if (winnerThird.id == third2.team1.id)
+            Team winnerThird = thirdPlaceGame.GetWinner();
+            if (winnerThird.id == thirdPlaceGame.team1.id)
             {
-                third = third2.team1;
-                fourth = third2.team2;
+                third = thirdPlaceGame.team1;
+                fourth = thirdPlaceGame.team2;
             }
             else
             {
-                third = third2.team2;
-                fourth = third2.team1;
+                third = thirdPlaceGame.team2;
+                fourth = thirdPlaceGame.team1;
             }
             if (playerTeamId == champion.id)
             {
@@ -263,19 +263,19 @@ public class WCTable : MonoBehaviour
 
             for (int j = 0; j < this.groupViews.Count; j++)
             {
-                List<Team> tempTeam = teams.FindAll(t => t.group == this.groupLetters[j].ToString());
-                tempTeam = tempTeam.OrderByDescending(t => t.CalculatePoints()).ThenByDescending(t => t.goalsDiff).ThenByDescending(t => t.rating).ToList();
+                List<Team> groupTeams = teams.FindAll(t => t.group == this.groupLetters[j].ToString());
+                groupTeams = groupTeams.OrderByDescending(t => t.CalculatePoints()).ThenByDescending(t => t.goalsDiff).ThenByDescending(t => t.rating).ToList();
 
                 for (int i=0; i<4; i++)
                 {
-                    this.groupViews[j].teamViews[i].teamName.text = tempTeam[i].name;
-                    this.groupViews[j].teamViews[i].won.text = tempTeam[i].wins.ToString();
-                    this.groupViews[j].teamViews[i].draw.text = tempTeam[i].draws.ToString();
-                    this.groupViews[j].teamViews[i].lost.text = tempTeam[i].loses.ToString();
-                    this.groupViews[j].teamViews[i].goalDifference.text = tempTeam[i].goalsDiff.ToString();
-                    this.groupViews[j].teamViews[i].points.text = tempTeam[i].CalculatePoints().ToString();
-                    this.groupViews[j].teamViews[i].image.enabled = tempTeam[i].id == playerTeamId;
-                    this.groupViews[j].teamViews[i].flag.sprite = ServiceSprites.Instance.GetFlag(tempTeam[i].id);
+                    this.groupViews[j].teamViews[i].teamName.text = groupTeams[i].name;
+                    this.groupViews[j].teamViews[i].won.text = groupTeams[i].wins.ToString();
+                    this.groupViews[j].teamViews[i].draw.text = groupTeams[i].draws.ToString();
+                    this.groupViews[j].teamViews[i].lost.text = groupTeams[i].loses.ToString();
+                    this.groupViews[j].teamViews[i].goalDifference.text = groupTeams[i].goalsDiff.ToString();
+                    this.groupViews[j].teamViews[i].points.text = groupTeams[i].CalculatePoints().ToString();
+                    this.groupViews[j].teamViews[i].image.enabled = groupTeams[i].id == playerTeamId;
+                    this.groupViews[j].teamViews[i].flag.sprite = ServiceSprites.Instance.GetFlag(groupTeams[i].id);
                     if (i > 1)
                     {
                         if (stage > 2)
@@ -451,7 +451,7 @@ public class WCTable : MonoBehaviour
 
     }
 
-    public void TooglePanle(bool _state = true)
+    public void TogglePanel(bool _state = true)
     {
         if (_state == true)
         {

@@ -94,7 +94,7 @@ public class TableWorldCupManager : MonoBehaviour
                 }
             }
 
-            tableUI.TooglePanle();
+            tableUI.TogglePanel();
         }
     }
 
@@ -123,7 +123,7 @@ public class TableWorldCupManager : MonoBehaviour
         SetEnemyTeam();
 
         mainPanel.SetActive(true);
-        tableUI.TooglePanle();
+        tableUI.TogglePanel();
 
         if(MainRoot.Instance.userConfig.currentBallWC == null)
         {
