@@ -10,7 +10,7 @@ public class WCTableScroll : MonoBehaviour, IBeginDragHandler, IEndDragHandler
     [SerializeField]
     private ScrollRect scroll;
 
-    private float yVelocity;
+    private float velocity;
 
     private float targetValue;
 
@@ -31,8 +31,8 @@ public class WCTableScroll : MonoBehaviour, IBeginDragHandler, IEndDragHandler
         isDragging = false;
         if (Mathf.Abs((data.position - data.pressPosition).x) > 100)
         {
-            Vector3 result = (Vector3)(data.position - data.pressPosition).normalized;
-            DragDirection dragDirection = GetDragDirection(result);
+            Vector3 dragVectorDirection = (data.position - data.pressPosition).normalized;
+            DragDirection dragDirection = GetDragDirection(dragVectorDirection);
             if (dragDirection == DragDirection.Left)
             {
                 if (targetValue + step <= 1f + step / 2)
@@ -56,16 +56,14 @@ public class WCTableScroll : MonoBehaviour, IBeginDragHandler, IEndDragHandler
 
     private DragDirection GetDragDirection(Vector3 dragVector)
     {
-        DragDirection dragDirection = (dragVector.x > 0) ? DragDirection.Right : DragDirection.Left;
-        return dragDirection;
+        return (dragVector.x > 0) ? DragDirection.Right : DragDirection.Left;
     }
 
     private void Update()
     {
         if (!isDragging)
         {
-            float newPos = Mathf.SmoothDamp(scroll.horizontalNormalizedPosition, targetValue, ref yVelocity, smoothTime);
-            scroll.horizontalNormalizedPosition = newPos;
+            scroll.horizontalNormalizedPosition = Mathf.SmoothDamp(scroll.horizontalNormalizedPosition, targetValue, ref velocity, smoothTime);
         }
     }
 

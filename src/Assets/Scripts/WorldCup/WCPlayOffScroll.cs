@@ -8,7 +8,7 @@ public class WCPlayOffScroll : MonoBehaviour, IBeginDragHandler, IEndDragHandler
 	[SerializeField] RectTransform content;
 	[SerializeField] ScrollRect scroll;
 
-	float yVelocity;
+	float velocity;
 	float targetValue;
 	bool isDragging;
 	float step;
@@ -51,19 +51,16 @@ public class WCPlayOffScroll : MonoBehaviour, IBeginDragHandler, IEndDragHandler
 	}
 	DragDirection GetDragDirection(Vector3 dragVector)
 	{
-		DragDirection draggedDir = (dragVector.x > 0)
+		return (dragVector.x > 0)
 						? (DragDirection.Right)
 						: (DragDirection.Left);
-
-
-		return draggedDir;
 	}
 
 	void Update()
 	{
 		if (!isDragging)
 		{
-			scroll.horizontalNormalizedPosition = Mathf.SmoothDamp(scroll.horizontalNormalizedPosition, targetValue, ref yVelocity, smoothTime);
+			scroll.horizontalNormalizedPosition = Mathf.SmoothDamp(scroll.horizontalNormalizedPosition, targetValue, ref velocity, smoothTime);
 		}
 	}
 
@@ -76,7 +73,7 @@ public class WCPlayOffScroll : MonoBehaviour, IBeginDragHandler, IEndDragHandler
 			if (index == 3) index = content.childCount - 1;
 		}
 		else if (index > 0) index--;
-		targetValue = (float)index * step;
+		targetValue = index * step;
 		scroll.horizontalNormalizedPosition = targetValue;
 	}
 
