@@ -27,7 +27,7 @@ public class ShootOutManager : MonoBehaviour
     public static event ScoreChanged UpdatePlayerScore;
     public static event ScoreChanged UpdateEnemyScore;
 
-    public delegate void ShootOutDone(int winner, int score0, int score1);
+    public delegate void ShootOutDone(int winner, int playerScore, int enemyScore);
 
     public static event ShootOutDone Finish;
 

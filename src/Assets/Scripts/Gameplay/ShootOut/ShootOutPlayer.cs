@@ -46,15 +46,15 @@ public class ShootOutPlayer : MonoBehaviour {
             }
             else if (MainRoot.Instance.gameMode == GAMEMODE.CRAZY)
             {
-                var data = ServiceXML.Instance.GetCCConfigInfo(MainRoot.Instance.userConfig.levelStage);
-                if (MainRoot.Instance.userConfig.ccPlayerTeamId == data.teamId)
+                var conf = ServiceXML.Instance.GetCCConfigInfo(MainRoot.Instance.userConfig.levelStage);
+                if (MainRoot.Instance.userConfig.ccPlayerTeamId == conf.teamId)
                 {
-                    TeamUniform.ChangePlayerSkin(data.teamId + "Alt", anim);
+                    TeamUniform.ChangePlayerSkin(conf.teamId + "Alt", anim);
 
                 }
                 else
                 {
-                    TeamUniform.ChangePlayerSkin(data.teamId, anim);
+                    TeamUniform.ChangePlayerSkin(conf.teamId, anim);
                 }
             }
         }

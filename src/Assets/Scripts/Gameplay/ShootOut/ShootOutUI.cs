@@ -85,14 +85,14 @@ public class ShootOutUI : MonoBehaviour
         else if (MainRoot.Instance.gameMode == GAMEMODE.CRAZY)
         {
             playerPreview.sprite = ServiceSprites.Instance.GetFlag(MainRoot.Instance.userConfig.ccPlayerTeamId);
-            var data = ServiceXML.Instance.GetCCConfigInfo(MainRoot.Instance.userConfig.levelStage);
-            if (MainRoot.Instance.userConfig.ccPlayerTeamId != data.teamId)
+            var conf = ServiceXML.Instance.GetCCConfigInfo(MainRoot.Instance.userConfig.levelStage);
+            if (MainRoot.Instance.userConfig.ccPlayerTeamId != conf.teamId)
             {
-                enemyPreview.sprite = ServiceSprites.Instance.GetFlag(data.teamId);
+                enemyPreview.sprite = ServiceSprites.Instance.GetFlag(conf.teamId);
             }
             else
             {
-                enemyPreview.sprite = ServiceSprites.Instance.GetFlag(data.teamId + "Alt");
+                enemyPreview.sprite = ServiceSprites.Instance.GetFlag(conf.teamId + "Alt");
             }
         }
 
