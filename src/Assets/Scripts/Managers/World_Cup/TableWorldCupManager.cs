@@ -86,8 +86,8 @@ public class TableWorldCupManager : MonoBehaviour
 
                 if (stage > 2 && stage < 7)
                 {
-                    Team pTeam = playOffTeams.Find(t => t.id == MainRoot.Instance.userConfig.wcPlayerTeamId);
-                    if (pTeam == null)
+                    Team playerTeam = playOffTeams.Find(t => t.id == MainRoot.Instance.userConfig.wcPlayerTeamId);
+                    if (playerTeam == null)
                     {
                         GenerateNotFinishedGames();
                     }
