@@ -86,15 +86,15 @@ public class TableWorldCupManager : MonoBehaviour
 
                 if (stage > 2 && stage < 7)
                 {
-                    Team pTeam = playOffTeams.Find(t => t.id == MainRoot.Instance.userConfig.wcPlayerTeamId);
-                    if (pTeam == null)
+                    Team playerTeam = playOffTeams.Find(t => t.id == MainRoot.Instance.userConfig.wcPlayerTeamId);
+                    if (playerTeam == null)
                     {
                         GenerateNotFinishedGames();
                     }
                 }
             }
 
-            tableUI.TooglePanle();
+            tableUI.TogglePanel();
         }
     }
 
@@ -123,7 +123,7 @@ public class TableWorldCupManager : MonoBehaviour
         SetEnemyTeam();
 
         mainPanel.SetActive(true);
-        tableUI.TooglePanle();
+        tableUI.TogglePanel();
 
         if(MainRoot.Instance.userConfig.currentBallWC == null)
         {
