@@ -54,9 +54,9 @@ public class BallController : MonoBehaviour
         rightWall = GameObject.Find("RightWall");
     }
 
-    public void EnableCollider(bool isFlag)
+    public void EnableCollider(bool enable)
     {
-        coll.enabled = isFlag;
+        coll.enabled = enable;
     }
     public void StartAnimation()
     {
@@ -217,10 +217,10 @@ public class BallController : MonoBehaviour
         if (rb != null)
             rb.velocity = Vector2.zero;
     }
-    public void IsKinematic(bool isFlag)
+    public void IsKinematic(bool kinematic)
     {
         if (rb != null)
-            rb.isKinematic = isFlag;
+            rb.isKinematic = kinematic;
     }
     private void OnEnable()
     {

@@ -589,14 +589,14 @@ public class EndlessManager : MonoBehaviour
         AkSoundEngine.PostEvent("TimerPause", gameObject);
     }
 
-    public void SetPause(bool isFlag)
+    public void SetPause(bool paused)
     {
-        StartCoroutine(StartTimerPause(isFlag));
+        StartCoroutine(StartTimerPause(paused));
     }
 
-    IEnumerator StartTimerPause(bool isFlag)
+    IEnumerator StartTimerPause(bool paused)
     {
-        if (isFlag)
+        if (paused)
         {
             isOpenPause = true;
             isPause = true;
@@ -604,7 +604,7 @@ public class EndlessManager : MonoBehaviour
             Time.timeScale = 0;
             DOTween.Kill(45);
         }
-        if (!isFlag)
+        if (!paused)
         {
             isPause = false;
             StartCoroutine(TimerDT());

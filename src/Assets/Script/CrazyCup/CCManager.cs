@@ -106,9 +106,9 @@ public class CCManager : MonoBehaviour
     bool isPause;
     bool isOpenPause;
    
-    public void SetPause(bool isFlag)
+    public void SetPause(bool paused)
     {
-        StartCoroutine(StartTimerPause(isFlag));
+        StartCoroutine(StartTimerPause(paused));
     }
 
     bool isTickTimer;
@@ -1693,9 +1693,9 @@ public class CCManager : MonoBehaviour
         AkSoundEngine.PostEvent("TimerPause", this.gameObject);
     }
 
-    IEnumerator StartTimerPause(bool isFlag)
+    IEnumerator StartTimerPause(bool paused)
     {
-        if (isFlag)
+        if (paused)
         {
             AkSoundEngine.PostEvent("ButtonUI", this.gameObject);
             isOpenPause = true;
@@ -1705,7 +1705,7 @@ public class CCManager : MonoBehaviour
             DOTween.Kill(45);
         }
 
-        if (!isFlag)
+        if (!paused)
         {
             AkSoundEngine.PostEvent("ButtonUI", this.gameObject);
             isPause = false;

@@ -1231,14 +1231,14 @@ public class EPLManager : MonoBehaviour
         AkSoundEngine.PostEvent("TimerPause", gameObject);
     }
 
-    public void SetPause(bool isFlag)
+    public void SetPause(bool paused)
     {
-        StartCoroutine(StartTimerPause(isFlag));
+        StartCoroutine(StartTimerPause(paused));
     }
 
-    IEnumerator StartTimerPause(bool isFlag)
+    IEnumerator StartTimerPause(bool paused)
     {
-        if (isFlag)
+        if (paused)
         {
             AkSoundEngine.PostEvent("ButtonUI", gameObject);
             isOpenPause = true;
@@ -1248,7 +1248,7 @@ public class EPLManager : MonoBehaviour
             DOTween.Kill(45, false);
         }
 
-        if (!isFlag)
+        if (!paused)
         {
             AkSoundEngine.PostEvent("ButtonUI", gameObject);
             isPause = false;

@@ -1426,14 +1426,14 @@ public class WCManager : MonoBehaviour
         AkSoundEngine.PostEvent("TimerPause", gameObject);
     }
 
-    public void SetPause(bool isFlag)
+    public void SetPause(bool paused)
     {
-        StartCoroutine(StartTimerPause(isFlag));
+        StartCoroutine(StartTimerPause(paused));
     }
 
-    IEnumerator StartTimerPause(bool isFlag)
+    IEnumerator StartTimerPause(bool paused)
     {
-        if (isFlag == true)
+        if (paused == true)
         {
             AkSoundEngine.PostEvent("ButtonUI", this.gameObject);
             isOpenPause = true;
@@ -1442,7 +1442,7 @@ public class WCManager : MonoBehaviour
             Time.timeScale = 0;
             DOTween.Kill(45);
         }
-        if (isFlag == false)
+        if (paused == false)
         {
             AkSoundEngine.PostEvent("ButtonUI", this.gameObject);
             isPause = false;
